@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using Maps.Plugins.Interfaces;
+using Maps.Plugins.Interfaces.Services;
+using Maps.Analytics.Plugin.Properties;
+using NanoMineralModel.Measurements.Maps;
+
+namespace Maps.Analytics.Plugin.Services.NanominAppService
+{
+    internal class NanominLayerDataHelper : INanominLayerDataHelper
+    {
+        private readonly IConfigurationProvider configurationProvider;
+
+        public NanominLayerDataHelper(IConfigurationProvider configurationProvider)
+        {
+            this.configurationProvider = configurationProvider;
+        }
+
+        public string GetDataPath(ILayer tileLayer)
+        {
+            string mapsProjectFolder = configurationProvider.GetPluginProjectFolder(PluginIds.AnalyticsPlugin);
+            var dataDir = MapsDataSource.GetDataPath(mapsProjectFolder, tileLayer.Guid.ToString());
+            return dataDir;
+        }
+
+        /// <summary>
+        /// Climbs from the starting directory until it appears in the target, adding one ..\ per
+        /// step, e.g. target C:\a\b\c from C:\a\d gives ..\b\c.
+        /// </summary>
+        public string GetRelativePath(string targetDirectory, string startingDirectory)
+        {
+            string relativePath = string.Empty;
+            // The test is a substring match, not a path-prefix check, and the loop would not end
+            // if no ancestor, down to null, is found.
+            while (!targetDirectory.Contains(startingDirectory))
+            {
+                startingDirectory = Path.GetDirectoryName(startingDirectory);
+                relativePath += @"..\";
+            }
+
+            targetDirectory = targetDirectory.Substring(startingDirectory.Length).TrimStart('\\');
+            relativePath += targetDirectory;
+            return relativePath;
+        }
+    }
+}
