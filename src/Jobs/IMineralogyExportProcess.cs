@@ -2,7 +2,7 @@ using System;
 
 namespace Maps.Analytics.Plugin.Jobs
 {
-    public interface IMineralogyExportProcess
+    public interface IMineralogyExportProcess : IDisposable
     {
         /// <summary>
         /// Reports progress and the current step while the export runs.

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Common.PositionCalculator;
-using Maps.Analytics.Plugin.Controls.MineralogyView;
 using Maps.Analytics.Plugin.Services.NanominAppService;
 using Maps.Analytics.Plugin.Services.NanominDatabaseService;
 using Maps.Common.PerseusBase;

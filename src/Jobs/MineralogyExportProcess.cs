@@ -109,6 +109,15 @@ namespace Maps.Analytics.Plugin.Jobs
             Log.Info($"[Mineralogy Export Performance][{node}] Execute time: " + (DateTime.Now - startTime).ToString(performanceTimeLongFormat));
         }
 
+        /// <summary>
+        /// Drops the subscribers of this run's events.
+        /// </summary>
+        public void Dispose()
+        {
+            ProgressChanged = null;
+            DescriptionChanged = null;
+        }
+
         private void Step_DescriptionChanged(object sender, string newDescription)
         {
             DescriptionChanged?.Invoke(this, newDescription);

@@ -1,5 +1,4 @@
 using Rendario.Applications.NanoMineral.Database;
-using Maps.Analytics.Plugin.Properties;
 using Maps.Plugins.Interfaces.Analytics;
 using Maps.Plugins.Services;
 using Nano.Utils.Common.Collections;

@@ -2,7 +2,6 @@ using Maps.Analytics.Plugin.Common.CsvParser;
 using NUnit.Framework;
 using System;
 using System.IO;
-using Maps.Analytics.Plugin.Common.CsvData;
 namespace Maps.Analytics.Plugin.Common.CsvParser
 {
     [TestFixture]

@@ -232,7 +232,7 @@ namespace Maps.Analytics.Plugin.Common.Settings
 			// provider. Every other combination is valid.
 			if (!IsLicensedForMineralogy) return true;
 
-			if (SelectedAnalyticsProviderType == AnalyticsProviderType.Unknown) return true;
+			if (SelectedAnalyticsProviderType == AnalyticsProviderType.None) return true;
 
 			if (SelectedAnalyticsProviderType != AnalyticsProviderType.Bruker) return true;
 

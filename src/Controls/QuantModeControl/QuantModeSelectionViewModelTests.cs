@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.AnalyticsLayerDataService;
 using Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService;

@@ -576,7 +576,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             IsEdsAcquisitionChecked = !IsEdsAcquisitionChecked;
             if (IsVeloxUsed && IsEdsAcquisitionChecked)
             {
-                VeloxParametersViewModel.Setup(isInitial: true);
+                VeloxParametersViewModel.Setup(changeResolution: true);
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Maps.Analytics.Plugin.Common;
-using Maps.Analytics.Plugin.Properties;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.BseCalibrationService;
 using Maps.Analytics.Plugin.Services.BseStandardPositioningService;

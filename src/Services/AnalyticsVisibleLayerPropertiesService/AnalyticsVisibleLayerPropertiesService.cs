@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset;
 using Maps.Analytics.Plugin.Services.AnalyticsLayerDataService;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services;
@@ -13,6 +14,7 @@ using Maps.Plugins.Services.AnalyticsService;
 using Maps.Plugins.Services.Layers.DataCache;
 using Maps.Plugins.Services.ProjectDatabase.DataTransportObject;
 using Maps.Analytics.Plugin.Properties;
+using Log = Maps.Plugins.Services.Log;
 using Maps.Common.Services;
 
 namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset;
 using Maps.Analytics.Plugin.Services.AnalyticsLayerDataService;
 using Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService;
 using Maps.Common.Services;

@@ -6,7 +6,6 @@ using Maps.Plugins.Interfaces;
 using System.Xml.Serialization;
 using Maps.Plugins.Services;
 using Fei.Applications.NanoMineral.Utils.Interfaces.Services;
-using Maps.Analytics.Plugin.Settings;
 
 namespace Maps.Analytics.Plugin.Services.BseStandardPositioningService
 {

@@ -1,4 +1,5 @@
 using Maps.Analytics.Plugin.Properties;
+using Log = Maps.Plugins.Services.Log;
 using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Services;
 using System;

@@ -50,11 +50,11 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
         {
             if (!mineralogyCsvImportValidation.IsSystemReadyForImport())
             {
-                return new MineralogyCsvImportResult(success: false, errorMessage: "cancelled", cancelled: true);
+                return new MineralogyCsvImportResult(succeeded: false, errorMessage: "cancelled", cancelled: true);
             }
             if (!mineralogyCsvImportValidation.ValidateCsvFile(file, out string validationErrorMessage))
             {
-                return new MineralogyCsvImportResult(success: false, errorMessage: validationErrorMessage);
+                return new MineralogyCsvImportResult(succeeded: false, errorMessage: validationErrorMessage);
             }
 
             // The file is parsed a second time here after validation. Rows are used as parsed, so

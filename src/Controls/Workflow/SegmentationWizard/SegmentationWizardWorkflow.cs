@@ -142,7 +142,7 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard
             
             // Any acquisition mode other than "Grid" is treated as a single map.
             bool isGridAcquisition = tileLayer.GetAnalyticsDataset().DatasetParameters.AcquisitionMode.Value == "Grid";
-            Mode = isGridAcquisition ? SegmentationWizardMode.FullWorkflowGrid : SegmentationWizardMode.FullWorkflowSingleMap;
+            Mode = isGridAcquisition ? SegmentationWizardMode.Grid : SegmentationWizardMode.Centroid;
 
             var storedSettings = segmentationSettingsFileHandlerService.GetSettings(currentSegmentationSettingsName);
             this.ParticleSplitSettings = storedSettings.ParticleSplitterSettings;

@@ -28,7 +28,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
     using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.LayerData;
     using Maps.Plugins.Services;
 
-    using Channel = Maps.Analytics.Plugin.Services.AnalyticsLayerDataService.Channel;
     using ILicenseService = Maps.Licensing.Interfaces.ILicenseService;
 
     public class FdiAnalyticsDataset : IAnalyticsDataset, IDisposable

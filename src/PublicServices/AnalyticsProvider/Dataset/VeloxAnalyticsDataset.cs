@@ -11,6 +11,7 @@ using Maps.Analytics.Plugin.Services.BseCalibrationService;
 using Maps.Analytics.Plugin.Services.ConfigurationService;
 using Maps.Analytics.Plugin.Services.VeloxService;
 using Maps.Analytics.Plugin.Properties;
+using Log = Maps.Plugins.Services.Log;
 using Maps.Analytics.Velox.Model.DatasetModel;
 using Maps.Common.PerseusBase;
 using Maps.Common.Utils.Extensions;

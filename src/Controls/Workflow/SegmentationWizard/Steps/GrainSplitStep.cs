@@ -76,7 +76,7 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
 
         public double FallbackGridSizeUm
         {
-            get => workflow.GrainSegmentationSettings.AdvancedSettings.FallBackGridModePixelSize.Value;
+            get => workflow.GrainSegmentationSettings.AdvancedSettings.FallBackGridModePixelSizeInMicrons;
             set
             {
                 if (workflow != null)
