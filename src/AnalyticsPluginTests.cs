@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using FluentAssertions;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.FdiService;
+using Maps.Analytics.Plugin.Services.VeloxService;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
 using Maps.Licensing.Interfaces;
@@ -94,8 +95,8 @@ namespace Maps.Analytics.Plugin
             licenseOption.Stub(l => l.IsActivated).Return(false);
 
             var licenseService = MockRepository.GenerateStub<ILicenseService>();
-            licenseService.Stub(l => l.GetLicense(LicenseOptionName.Analytics)).Return(licenseOption);
-            licenseService.Stub(l => l.GetLicense(LicenseOptionName.Reporting)).Return(licenseOption);
+            licenseService.Stub(l => l.GetLicense(LicenseOptionName.SelectAnalytics_V0)).Return(licenseOption);
+            licenseService.Stub(l => l.GetLicense(LicenseOptionName.Mineralogy_V0)).Return(licenseOption);
 
             // The license service is stubbed after the plugin exists, which only works if Active
             // and IsLicensed look up the license each time they are read.
@@ -116,7 +117,7 @@ namespace Maps.Analytics.Plugin
             licenseOption.Stub(l => l.IsActivated).Return(true);
 
             var licenseService = MockRepository.GenerateStub<ILicenseService>();
-            licenseService.Stub(l => l.GetLicense(LicenseOptionName.Analytics)).Return(licenseOption);
+            licenseService.Stub(l => l.GetLicense(LicenseOptionName.SelectAnalytics_V0)).Return(licenseOption);
 
             serviceLocatorStub.Stub(s => s.GetService<ILicenseService>()).Return(licenseService);
 
@@ -136,6 +137,7 @@ namespace Maps.Analytics.Plugin
             closedFdi.Stub(f => f.CloseFdi()).WhenCalled(_ => closeCalledOnFdi = true);
 
             serviceLocatorStub.Stub(s => s.GetService<IFdiService>()).Return(closedFdi);
+            serviceLocatorStub.Stub(s => s.GetService<IVeloxService>()).Return(MockRepository.GenerateStub<IVeloxService>());
 
             analyticsPlugin.Close();
 

@@ -111,7 +111,7 @@ namespace Maps.Analytics.Plugin.Common
         [Test]
         public void ConstructorTest()
         {
-            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler();
+            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler("MineralogyDataDir");
         }
 
         [Test]
@@ -120,7 +120,7 @@ namespace Maps.Analytics.Plugin.Common
             // No Read stub is set, so any empty result here must come from the missing-file
             // branch.
             GivenSavedTagsFileDoesNotExist();
-            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler();
+            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler("MineralogyDataDir");
             
             System.Collections.Generic.List<MiningTagSuggestion> result = fileHandlerUnderTest.ReadAllSavedMiningTagInputs();
 
@@ -140,7 +140,7 @@ namespace Maps.Analytics.Plugin.Common
             miningSuggestionsOnDiskStub.Add(savedSuggestion1);
             miningSuggestionsOnDiskStub.Add(savedSuggestion2);
 
-            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler();
+            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler("MineralogyDataDir");
             
             System.Collections.Generic.List<MiningTagSuggestion> result = fileHandlerUnderTest.ReadAllSavedMiningTagInputs();
 
@@ -156,7 +156,7 @@ namespace Maps.Analytics.Plugin.Common
         {
             GivenSavedTagsFileExists();
             
-            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler();
+            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler("MineralogyDataDir");
             
             // The handler is built before Read is stubbed; this works only because Read is looked
             // up when called, not in the constructor.
@@ -176,7 +176,7 @@ namespace Maps.Analytics.Plugin.Common
             // the test.
             dataContractSerializerWrapperStub.Stub(d => d.Save(Arg<string>.Is.Anything,Arg<System.Collections.Generic.List<MiningTagSuggestion>>.Is.Anything)).WhenCalled(p => { saveRequested = true; });
 
-            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler();
+            fileHandlerUnderTest = new MiningTagSuggestionsFileHandler("MineralogyDataDir");
 
             //when
             fileHandlerUnderTest.SaveAllMiningTags(new System.Collections.Generic.List<MiningTagSuggestion>());

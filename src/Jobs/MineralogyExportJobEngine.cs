@@ -9,7 +9,7 @@ using Maps.Analytics.Plugin.Services.NanominDatabaseService;
 using Maps.Common.PerseusBase;
 using Maps.Common.Utils;
 using Maps.Plugins.Interfaces;
-using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces.Services.DialogService;
 using Maps.Plugins.Services;
 using Maps.Analytics.Plugin.Services.ConfigurationService;

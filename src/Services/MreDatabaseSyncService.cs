@@ -1,4 +1,4 @@
-using Rendario.Applications.NanoMineral.Database;
+using Fei.Applications.NanoMineral.Database;
 using Maps.Plugins.Interfaces.Analytics;
 using Maps.Plugins.Services;
 using Nano.Utils.Common.Collections;

@@ -11,6 +11,7 @@ namespace Rhino.Mocks
     /// <summary>The state of one mock: its stubs and expectations, the calls made, property values and event handlers.</summary>
     internal sealed class MockInterceptor : IInterceptor
     {
+        private readonly object sync = new object();
         private readonly bool isStub;
         private readonly List<Expectation> expectations = new List<Expectation>();
         private readonly List<Tuple<MethodInfo, object[]>> calls = new List<Tuple<MethodInfo, object[]>>();
@@ -45,7 +46,7 @@ namespace Rhino.Mocks
                 return;
             }
             Expectation expectation = null;
-            lock (this)
+            lock (sync)
             {
                 calls.Add(Tuple.Create(method, arguments));
                 var name = method.Name;
@@ -85,7 +86,7 @@ namespace Rhino.Mocks
 
         internal void Add(Expectation expectation)
         {
-            lock (this)
+            lock (sync)
             {
                 expectations.Add(expectation);
             }
@@ -93,7 +94,7 @@ namespace Rhino.Mocks
 
         internal void Verify()
         {
-            lock (this)
+            lock (sync)
             {
                 var failed = expectations.FirstOrDefault(e => e.Violated || (e.IsExpect && e.Count < e.Min));
                 if (failed != null)
@@ -106,7 +107,7 @@ namespace Rhino.Mocks
 
         internal IList<object[]> CallsTo(Expectation query, bool matchArguments)
         {
-            lock (this)
+            lock (sync)
             {
                 return calls
                     .Where(c => matchArguments ? query.Matches(c.Item1, c.Item2) : query.Method.Equals(c.Item1))
@@ -122,7 +123,7 @@ namespace Rhino.Mocks
                 throw new InvalidOperationException("Raise needs an event subscription: x => x.Event += null.");
             }
             Delegate handler;
-            lock (this)
+            lock (sync)
             {
                 handlers.TryGetValue(eventAccessor.DeclaringType.FullName + "." + eventAccessor.Name.Substring(4), out handler);
             }

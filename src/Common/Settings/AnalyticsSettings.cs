@@ -13,7 +13,7 @@ using Maps.Licensing.Interfaces;
 using Maps.Plugins;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services.AnalyticsService;
-using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces.Services.DialogService;
 using Maps.Plugins.Services;
 using Maps.Plugins.ViewModels.Interfaces;

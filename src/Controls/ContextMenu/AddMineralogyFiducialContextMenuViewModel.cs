@@ -10,7 +10,7 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
     using Maps.Common.Services;
     using Maps.Plugins.Interfaces;
     using Maps.Plugins.Interfaces.Services.AnalyticsService;
-    using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+    using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
     using Maps.Plugins.Interfaces.Services.DialogService;
     using Maps.Plugins.Services;
     using Maps.Plugins.ViewModels;

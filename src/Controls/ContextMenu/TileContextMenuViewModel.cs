@@ -29,7 +29,7 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
             this.configurationProvider = configurationProvider;
             this.directoryWrapper = directoryWrapper;
 
-            OpenAnalyticsTileDataFolderCommand = new MapsCommand(_ => OpenAnalyticsTileDataFolder(), "OpenAnalyticsTileDataFolderCommand");
+            OpenAnalyticsTileDataFolderCommand = new MapsCommand(_ => OpenAnalyticsTileDataFolder(), _ => AnalyticsFolderAvailable, "OpenAnalyticsTileDataFolderCommand");
 
             // Folder availability depends on both the layer and the tiles, so either change
             // re-raises AnalyticsFolderAvailable.
@@ -59,13 +59,12 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
         /// </summary>
         private string GetAnalyticsDataFolder()
         {
-            if (selectionService.CurrentLayer == null || selectionService.CurrentTiles.Count == 0)
+            // Only a tile layer has tile folders.
+            var layer = selectionService.CurrentLayer as ITileLayer;
+            if (layer == null || selectionService.CurrentTiles.Count == 0)
             {
                 return null;
             }
-
-            // The cast assumes the current layer is a tile layer; any other layer type throws.
-            var layer = (ITileLayer) selectionService.CurrentLayer;
 
             var tileLayerDataFolder = configurationProvider.GetTileLayerDataFolder(layer);
 

@@ -12,6 +12,7 @@ using NUnit.Framework;
 using Rhino.Mocks;
 using System;
 using System.Collections.Generic;
+using SystemInterface.IO;
 
 namespace Maps.Analytics.Plugin.Controls.ContextMenu
 {
@@ -31,6 +32,7 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
         private IConfigurationProvider configurationProvider;
         private IAnalyticsService analyticsService;
         private IDialogService dialogService;
+        private IDirectory directory;
 
         /// <summary>
         /// The locator lambda reads the static field on every call, so each test sees the stub
@@ -65,7 +67,8 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
 
             // The view model is built after all services are registered, so any lookups it makes
             // while being constructed already find these stubs.
-            viewModelUnderTest = new TileContextMenuViewModel();
+            directory = MockRepository.GenerateStub<IDirectory>();
+            viewModelUnderTest = new TileContextMenuViewModel(selectionService, configurationProvider, directory);
         }
 
         #endregion
@@ -180,6 +183,9 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
             // tile layer with acquired tiles, and acquisition enabled.
             selectedLayer.Stub(tl => tl.HasAcquiredTiles).Return(true);
             selectionService.Stub(ss => ss.CurrentLayer).Return(selectedLayer);
+            // The view model now offers the command when the tile's analytics folder exists.
+            configurationProvider.Stub(c => c.GetTileLayerDataFolder(selectedLayer)).Return("layerFolder");
+            directory.Stub(d => d.Exists(Arg<string>.Is.Anything)).Return(true);
 
             var analyticsDataset = MockRepository.GenerateStub<IAnalyticsDataset>();
             analyticsDataset.IsAcquisitionEnabled = true;

@@ -86,7 +86,7 @@ namespace Maps.Analytics.Plugin.Controls.MenuBar
                 "Mineralogy Measurement Template (*.csv)|*.csv",
                 "csv");
 
-            if (results.Result == Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog.Result.Accept)
+            if (results.Result == Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog.Result.Ok)
             {
                 // The task is not awaited; ImportAsync catches everything itself, so failures
                 // surface as dialogs rather than unobserved task exceptions.

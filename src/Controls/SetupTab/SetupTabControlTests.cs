@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Maps.Analytics.Plugin.Services;
-using Maps.Analytics.Plugin.Services.FdiStatusService;
 using Maps.Common.PerseusBase;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
@@ -42,8 +41,6 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
             // The control's constructor resolves these services from the analytics locator, so
             // each must return a stub rather than null.
-            IFdiStatusService fdiStatusService = MockRepository.GenerateStub<IFdiStatusService>();
-            serviceLocatorMock.Stub(sc => sc.GetService<IFdiStatusService>()).Return(fdiStatusService);
             Maps.Plugins.Interfaces.Services.ISelectionService selectionServiceMock = MockRepository.GenerateStub<Maps.Plugins.Interfaces.Services.ISelectionService>();
             serviceLocatorMock.Stub(sc => sc.GetService<Maps.Plugins.Interfaces.Services.ISelectionService>()).Return(selectionServiceMock);
             IJobDirector iJobDirectorMock = MockRepository.GenerateStub<IJobDirector>();
@@ -57,6 +54,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
         }
 
         [Test]
+        [Category("Wpf")]
         [Apartment(ApartmentState.STA)]
         [TestCase(true, true, true)]
         [TestCase(false, true, false)]

@@ -33,7 +33,7 @@ using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.AnalyticsService;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset;
-using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces.Services.DialogService;
 using Maps.Plugins.Services;
 using Maps.Plugins.Services.AnalyticsService;

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using Rhino.Mocks;
 using Maps.Plugins.Interfaces;
 using NUnit.Framework;
-using Rendario.Applications.Perseus.Base.Types;
-using Rendario.Types;
+using Fei.Applications.Perseus.Base.Types;
+using Fei.Types;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.FdiService;
-using Maps.Analytics.Plugin.Services.FdiStatusService;
 using Maps.Common.Extensions;
 using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.AnalyticsService;
@@ -15,7 +14,7 @@ using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset;
 using Maps.Plugins.Interfaces.Services.ConfigurationService;
 using Maps.Plugins.Interfaces.Services.DialogFactoryService;
-using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces.Services.DialogService;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
 using Maps.Analytics.Plugin.Services.ConfigurationService;
@@ -66,7 +65,6 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             serviceLocatorStub = MockRepository.GenerateStub<IPluginsServiceLocator>();
             serviceContainerStub = MockRepository.GenerateStub<IServiceContainer>();
             selectionService = MockRepository.GenerateStub<ISelectionService>();
-            var fdiStatusService = MockRepository.GenerateStub<IFdiStatusService>();
             dialogFactoryService = MockRepository.GenerateStub<IDialogFactoryService>();
             layerManager = MockRepository.GenerateStub<ILayersManagerService>();
             var jobDirector = MockRepository.GenerateStub<IJobDirector>();
@@ -83,13 +81,15 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             configStub = MockRepository.GenerateStub<Configuration>();
             configurationService.Stub(i => i.Configuration).Return(configStub);
             analyticsService.Stub(i => i.Current).Return(analyticsProvider);
-            serviceLocatorStub.Stub(i => i.GetService<IFdiStatusService>()).Return(fdiStatusService);
+            analyticsProvider.Stub(i => i.ProviderService).Return(fdiService);
             serviceLocatorStub.Stub(i => i.GetService<IDialogFactoryService>()).Return(dialogFactoryService);
             serviceLocatorStub.Stub(i => i.GetService<IFdiService>()).Return(fdiService);
             serviceLocatorStub.Stub(i => i.GetService<ISelectionService>()).Return(selectionService);
             serviceLocatorStub.Stub(i => i.GetService<IAnalyticsProvider>()).Return(analyticsProvider);
             serviceLocatorStub.Stub(i => i.GetService<IAnalyticsService>()).Return(analyticsService);
             serviceLocatorStub.Stub(i => i.GetService<IJobDirector>()).Return(jobDirectorStub);
+            serviceLocatorStub.Stub(i => i.GetService<IAcquisitionJobDirector>()).Return(MockRepository.GenerateStub<IAcquisitionJobDirector>());
+            serviceLocatorStub.Stub(i => i.GetService<IWorkflowService>()).Return(MockRepository.GenerateStub<IWorkflowService>());
 
             // IJobDirector is registered twice with different stubs: the container returns
             // jobDirector, the plugin locator returns jobDirectorStub. Tests that assert on one
@@ -147,8 +147,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             // With the service unavailable, setting the property to true must be ignored, so
             // reading it back still gives false.
             analyticsService.Stub(a => a.IsAvailable).Return(false);
-            setupTabViewModel.IsAcquisitionEnabled = true;
-            Assert.IsFalse(setupTabViewModel.IsAcquisitionEnabled, "Without analytics service being available, eds acquisition should never be enabled.");
+            setupTabViewModel.IsEdsAcquisitionChecked = true;
+            Assert.IsFalse(setupTabViewModel.IsEdsAcquisitionChecked, "Without analytics service being available, eds acquisition should never be enabled.");
         }
 
         [Test]
@@ -159,6 +159,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             var fdi = MockRepository.GenerateStub<IFdi>();
             fdi.Stub(f => f.IsQueuingSupported).Return(true);
             fdiService.Stub(fs => fs.Fdi).Return(fdi);
+            fdiService.Stub(fs => fs.IsQueuingSupported).Return(fdi.IsQueuingSupported);
 
             var dataSet = MockRepository.GenerateStub<IAnalyticsDataset>();
 
@@ -173,9 +174,9 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
             // Right after selection the flag mirrors the dataset, which starts with
             // IsAcquisitionEnabled false.
-            Assert.IsFalse(setupTabViewModel.IsAcquisitionEnabled);
-            setupTabViewModel.IsAcquisitionEnabled = true;
-            Assert.IsTrue(setupTabViewModel.IsAcquisitionEnabled, "Current fdi supports queueing so enabled tile set for EDS should work");
+            Assert.IsFalse(setupTabViewModel.IsEdsAcquisitionChecked);
+            setupTabViewModel.IsEdsAcquisitionChecked = true;
+            Assert.IsTrue(setupTabViewModel.IsEdsAcquisitionChecked, "Current fdi supports queueing so enabled tile set for EDS should work");
         }
 
         [Test]
@@ -186,6 +187,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             var fdi = MockRepository.GenerateStub<IFdi>();
             fdi.Stub(f => f.IsQueuingSupported).Return(true);
             fdiService.Stub(fs => fs.Fdi).Return(fdi);
+            fdiService.Stub(fs => fs.IsQueuingSupported).Return(fdi.IsQueuingSupported);
 
             // The configured default, here 0.2, is expected to be copied onto the tile layer's
             // AdditiveOpacity once acquisition is enabled.
@@ -200,7 +202,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
             selectionService.Raise(s => s.CurrentLayerChanged += null, selectionService, EventArgs.Empty);
 
-            setupTabViewModel.IsAcquisitionEnabled = true;
+            setupTabViewModel.IsEdsAcquisitionChecked = true;
 
             Assert.AreEqual(0.2, tileLayer.AdditiveOpacity, "tileLayer.AdditiveOpacity was not set when analytics acquisition enabled.");
         }
@@ -213,6 +215,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             var fdi = MockRepository.GenerateStub<IFdi>();
             fdi.Stub(f => f.IsQueuingSupported).Return(false);
             fdiService.Stub(fs => fs.Fdi).Return(fdi);
+            fdiService.Stub(fs => fs.IsQueuingSupported).Return(fdi.IsQueuingSupported);
 
             var dataSet = MockRepository.GenerateStub<IAnalyticsDataset>();
 
@@ -224,15 +227,15 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
             // This checks the initial state before GetAllLayers is stubbed, so the view model must
             // not need the layer manager to report it.
-            Assert.IsFalse(setupTabViewModel.IsAcquisitionEnabled);
+            Assert.IsFalse(setupTabViewModel.IsEdsAcquisitionChecked);
 
             // The only layer is the current one, so without queuing there is no other acquisition
             // layer to conflict with, and enabling must succeed.
             layerManager.Stub(lm => lm.GetAllLayers()).Return(new List<ILayer>() { tileLayer });
             serviceLocatorStub.Stub(s => s.GetService<ILayersManagerService>()).Return(layerManager);
-            setupTabViewModel.IsAcquisitionEnabled = true;
+            setupTabViewModel.IsEdsAcquisitionChecked = true;
 
-            Assert.IsTrue(setupTabViewModel.IsAcquisitionEnabled, "Current fdi supports queueing so enabled tile set for EDS should work");
+            Assert.IsTrue(setupTabViewModel.IsEdsAcquisitionChecked, "Current fdi supports queueing so enabled tile set for EDS should work");
         }
 
         [Test]
@@ -244,7 +247,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             // With Ok, the other layer's 20 µm HFW and 20×20 pixel size should replace the current
             // layer's 10 µm and 10×10.
             MockEdsTilesetsQueuing(expectedHfw, expectedWidth, expectedHeight, MessageDialog.Result.Ok);
-            Assert.IsTrue(setupTabViewModel.IsAcquisitionEnabled, "User accepted linking parameters, EDS acquisition should be enabled");
+            Assert.IsTrue(setupTabViewModel.IsEdsAcquisitionChecked, "User accepted linking parameters, EDS acquisition should be enabled");
             Assert.AreEqual(expectedHfw, tileLayer.TileHfw.ToBaseType(), "tile HFW was supposed to be copied but wasn't");
             Assert.AreEqual(expectedWidth, tileLayer.TilePixelWidth,
                             "resolution width was supposed to be copied but wasn't");
@@ -261,7 +264,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             // With Cancel, the current layer must keep 10 µm and 10×10. The values 15 are chosen
             // so they differ from both the originals and the accepted case.
             MockEdsTilesetsQueuing(expectedHfw, expectedWidth, expectedHeight, MessageDialog.Result.Cancel);
-            Assert.IsFalse(setupTabViewModel.IsAcquisitionEnabled, "User canceled out of linking parameters, EDS acquisition should not be enabled.");
+            Assert.IsFalse(setupTabViewModel.IsEdsAcquisitionChecked, "User canceled out of linking parameters, EDS acquisition should not be enabled.");
             Assert.AreNotEqual(expectedHfw, tileLayer.TileHfw.ToBaseType(), "tile HFW was not supposed to be copied but wasn't");
             Assert.AreNotEqual(expectedWidth, tileLayer.TilePixelWidth,
                             "resolution width was not supposed to be copied but wasn't");
@@ -281,6 +284,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             var fdi = MockRepository.GenerateStub<IFdi>();
             fdi.Stub(f => f.IsQueuingSupported).Return(false);
             fdiService.Stub(fs => fs.Fdi).Return(fdi);
+            fdiService.Stub(fs => fs.IsQueuingSupported).Return(fdi.IsQueuingSupported);
 
             // The starting values of 10 are set apart from the expected ones so the copy
             // assertions can tell whether a copy happened.
@@ -299,7 +303,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
             selectionService.Raise(s => s.CurrentLayerChanged += null, selectionService, EventArgs.Empty);
 
-            Assert.IsFalse(setupTabViewModel.IsAcquisitionEnabled);
+            Assert.IsFalse(setupTabViewModel.IsEdsAcquisitionChecked);
             var previousEdsTileSet = MockRepository.GenerateStub<ITileLayer>();
             previousEdsTileSet.TileHfw = expectedHfw.ToPluginType();
             previousEdsTileSet.TilePixelWidth = expectedWidth;
@@ -317,7 +321,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             // dialog text, buttons or icon.
             dialogService.Stub(ds => ds.ShowMessage(Arg<string>.Is.Anything, Arg<string>.Is.Anything, Arg<MessageDialog.ButtonPreset>.Is.Anything, Arg<MessageDialog.DialogIcon>.Is.Anything)).Return(dialogAction);
 
-            setupTabViewModel.IsAcquisitionEnabled = true;
+            setupTabViewModel.IsEdsAcquisitionChecked = true;
         }
 
         [Test]

@@ -22,7 +22,7 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
                 case ConnectedStatus.Connected:
                     return Brushes.Green;
                 case ConnectedStatus.Disabled:
-                case ConnectedStatus.NotConnected:
+                case ConnectedStatus.Connecting:
                     return Brushes.Gray;
                 // Any other status value, present or added later, shows red.
                 default:

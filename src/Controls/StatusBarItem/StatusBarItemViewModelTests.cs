@@ -3,16 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.FdiService;
-using Maps.Analytics.Plugin.Services.FdiStatusService;
+using Maps.Common.Services;
+using Maps.Common.Services.ServiceContainer;
+using Maps.Plugins.Interfaces.Services.AnalyticsService;
+using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
 using NUnit.Framework;
 using Rhino.Mocks;
 
 namespace Maps.Analytics.Plugin.Controls.StatusBarItem
 {
-    using ConnectedStatus = Maps.Analytics.Plugin.Services.FdiStatusService.ConnectedStatus;
-
     [TestFixture]
+    [Category("Wpf")]
     public class StatusBarItemViewModelTests
     {
         /// <summary>
@@ -21,7 +23,7 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
         /// </summary>
         [ThreadStatic]
         private static IPluginsServiceLocator serviceLocatorStub;
-        private IFdiStatusService fdiStatusService;
+        private IAnalyticsProviderService fdiStatusService;
         private IFdiService fdiService;
         private StatusBarItemViewModel statusBarItemViewModel;
 
@@ -35,10 +37,16 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
         {
             serviceLocatorStub = MockRepository.GenerateStub<IPluginsServiceLocator>();
             fdiService = MockRepository.GenerateStub<IFdiService>();
-            fdiStatusService = MockRepository.GenerateStub<IFdiStatusService>();
+            fdiStatusService = MockRepository.GenerateStub<IAnalyticsProviderService>();
 
             serviceLocatorStub.Stub(s => s.GetService<IFdiService>()).Return(fdiService);
-            serviceLocatorStub.Stub(s => s.GetService<IFdiStatusService>()).Return(fdiStatusService);
+            // The view model reads the provider service through IAnalyticsService.Current.
+            var analyticsService = MockRepository.GenerateStub<IAnalyticsService>();
+            analyticsService.Stub(a => a.Current).Return(MockRepository.GenerateStub<IAnalyticsProvider>());
+            analyticsService.Current.Stub(p => p.ProviderService).Return(fdiStatusService);
+            var serviceContainerStub = MockRepository.GenerateStub<IServiceContainer>();
+            serviceContainerStub.Stub(s => s.GetService<IAnalyticsService>()).Return(analyticsService);
+            MapsServices.SetLocationProvider(() => serviceContainerStub);
         }
 
         [TearDown]

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Rendario.Applications.Perseus.Base.Types;
+using Fei.Applications.Perseus.Base.Types;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.BseCalibrationService;

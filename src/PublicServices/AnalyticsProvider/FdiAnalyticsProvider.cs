@@ -137,8 +137,8 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
         {
             switch (fdiStatus)
             {
-                case ConnectedStatus.Checking:
-                    return AnalyticsHealthStatus.Unknown;
+                case ConnectedStatus.Connecting:
+                    return AnalyticsHealthStatus.Connecting;
                 case ConnectedStatus.Disconnected:
                     return AnalyticsHealthStatus.Disconnected;
                 case ConnectedStatus.Connected:

@@ -149,12 +149,12 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
 
         public AnalyticsHealthStatus GetHealthStatus()
         {
-            // An unavailable service always reports Error, whatever its connected status.
+            // An unavailable service always reports Disabled, whatever its connected status.
             if (IsAvailable)
             {
                 return TranslateHealthStatus(VeloxService.ConnectedStatus);
             }
-            return AnalyticsHealthStatus.Error;
+            return AnalyticsHealthStatus.Disabled;
         }
 
         private AnalyticsHealthStatus TranslateHealthStatus(ConnectedStatus fdiStatus)
@@ -167,8 +167,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
                     return AnalyticsHealthStatus.Connecting;
                 case ConnectedStatus.Disconnected:
                     return AnalyticsHealthStatus.Disconnected;
-                case ConnectedStatus.Error:
-                    return AnalyticsHealthStatus.Error;
                 default:
                     // Any status value not listed here throws instead of being mapped to a
                     // default.

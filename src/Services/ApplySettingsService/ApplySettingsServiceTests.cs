@@ -3,7 +3,7 @@ using Maps.Analytics.Plugin.Services.FdiDiscoveryService.FdiDefinitionModel;
 using Maps.Analytics.Plugin.Services.FdiService;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
-using Maps.Common.Services.LoggingService;
+using Maps.Common.Services.Logging;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
 using NUnit.Framework;
 using System;

@@ -1,5 +1,5 @@
 using FluentAssertions;
-using Rendario.Applications.Perseus.Base.Types;
+using Fei.Applications.Perseus.Base.Types;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Services.BseStandardPositioningService;
 using Maps.Plugins.Interfaces;

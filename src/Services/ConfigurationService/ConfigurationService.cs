@@ -41,8 +41,9 @@ namespace Maps.Analytics.Plugin.Services.ConfigurationService
             //Get additional ip address from App.Config
             var appConfig = System.Configuration.ConfigurationManager.OpenExeConfiguration(Assembly.GetExecutingAssembly().Location);
             var thirdPcIp = appConfig.AppSettings.Settings["ThirdPCIp"];
+            var nanominServiceIp = appConfig.AppSettings.Settings["NanominServiceIp"]?.Value ?? "192.168.0.2";
 
-            var nanominServicesToCheck = new List<string> { "192.168.0.2", "localhost" };
+            var nanominServicesToCheck = new List<string> { nanominServiceIp, "localhost" };
             if (thirdPcIp != null)
             {
                 nanominServicesToCheck.Insert(1, thirdPcIp.Value);

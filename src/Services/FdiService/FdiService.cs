@@ -46,8 +46,8 @@ namespace Maps.Analytics.Plugin.Services.FdiService
         public event EventHandler ConnectedStatusHintChanged;
 
         /// <summary>
-        /// Health status maps to connection state as follows: Active becomes Active, Inactive
-        /// becomes Connected, anything else becomes Failed.
+        /// Health status maps to connection state as follows: Active becomes Connecting, Inactive
+        /// becomes Connected, anything else becomes Disconnected.
         /// </summary>
         public ConnectedStatus ConnectedStatus
         {
@@ -55,12 +55,12 @@ namespace Maps.Analytics.Plugin.Services.FdiService
             {
                 if (Fdi == null)
                 {
-                    return ConnectedStatus.NotSelected;
+                    return ConnectedStatus.Disabled;
                 }
 
                 if (Fdi.HealthCheck.Status == HealthStatus.Active)
                 {
-                    return ConnectedStatus.Active;
+                    return ConnectedStatus.Connecting;
                 }
 
                 if (Fdi.HealthCheck.Status == HealthStatus.Inactive)
@@ -68,7 +68,7 @@ namespace Maps.Analytics.Plugin.Services.FdiService
                     return ConnectedStatus.Connected;
                 }
 
-                return ConnectedStatus.Failed;
+                return ConnectedStatus.Disconnected;
             }
         }
 
@@ -82,9 +82,9 @@ namespace Maps.Analytics.Plugin.Services.FdiService
                 {
                     case ConnectedStatus.Connected:
                         return "Connected to " + Fdi.About.ApplicationName + " analytics provider";
-                    case ConnectedStatus.NotSelected:
+                    case ConnectedStatus.Disabled:
                         return "No Analytics provider selected. Open Settings => Analytics and select a provider";
-                    case ConnectedStatus.Active:
+                    case ConnectedStatus.Connecting:
                         return Fdi.HealthCheck.Hint;
                     default:
                         return "Failed to connect Analytics provider. " + Fdi.HealthCheck.Hint;

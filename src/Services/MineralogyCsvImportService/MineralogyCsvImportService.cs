@@ -113,7 +113,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
             ISampleAreaDefinition sampleArea = sampleAreas[index];
             // The stage region depends on the current stage rotation R, so the same CSV can give
             // different regions if the stage is rotated between imports.
-            Rendario.Applications.Perseus.Base.Types.FovRectangle stageRegion = holderService.CalculateSampleAreaStageRegion(sampleArea, microscopeManager.CurrentStagePosition.R.Value);
+            Fei.Applications.Perseus.Base.Types.FovRectangle stageRegion = holderService.CalculateSampleAreaStageRegion(sampleArea, microscopeManager.CurrentStagePosition.R.Value);
             ILayerGroup sampleAreaLayerGroup = GetOrCreateSampleAreaLayerGroup(sampleArea.Name);
 
             ITileSetTemplate tileSetTemplate = null;
@@ -124,14 +124,14 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
                 tileSetTemplate = tileSetTemplatesService.Templates.First(t => t.DisplayName == info.Template);
             }
             var parameters = new TileLayerCreationParameters(
-                new Rendario.Applications.Perseus.Base.Types.Position(stageRegion.X.Meters, stageRegion.Y.Meters, null, stageRegion.Angle.Radians),
+                new Fei.Applications.Perseus.Base.Types.Position(stageRegion.X.Meters, stageRegion.Y.Meters, null, stageRegion.Angle.Radians),
                 false)
             {
                 Name = info.SampleCode,
                 AreaRotation = stageRegion.RotationAngle.ToBaseType(),
                 Shape = MaskShape.Rectangle,
-                Width = Rendario.Applications.Perseus.Base.Types.Length.FromMeters(stageRegion.Width.Meters),
-                Height = Rendario.Applications.Perseus.Base.Types.Length.FromMeters(stageRegion.Height.Meters),
+                Width = Fei.Applications.Perseus.Base.Types.Length.FromMeters(stageRegion.Width.Meters),
+                Height = Fei.Applications.Perseus.Base.Types.Length.FromMeters(stageRegion.Height.Meters),
                 CoverBounds = false,
                 TargetGroup = sampleAreaLayerGroup,
                 TileSetTemplate = tileSetTemplate

@@ -8,7 +8,7 @@ using Maps.Analytics.Plugin.Common.MiningTags.Validation;
 using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.AnalyticsService;
 using Maps.Plugins.Interfaces.Services.DialogService;
-using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces;
 
 namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService

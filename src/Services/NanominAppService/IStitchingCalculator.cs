@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Fei.Applications.NanoMineral.BasicTypes.Models.StitchInformation;
+using Fei.Applications.NanoMineral.BasicTypes.Models;
 using Maps.Plugins.Interfaces;
 
 namespace Maps.Analytics.Plugin.Services.NanominAppService

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using Fei.Applications.NanoMineral.BasicTypes.Models.StitchInformation;
+using Fei.Applications.NanoMineral.BasicTypes.Models;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Services;

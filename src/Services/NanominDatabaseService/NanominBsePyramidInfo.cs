@@ -1,4 +1,4 @@
-using Rendario.Applications.NanoMineral.BasicTypes;
+using Fei.Applications.NanoMineral.BasicTypes;
 
 namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
 {
@@ -8,7 +8,7 @@ namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
         /// Delegates to MapsBsePyramidInfo so the file name and format match what the analysis side
         /// reads.
         /// </summary>
-        public string NanominBsePyramidInfoFileName => Rendario.Applications.NanoMineral.BasicTypes.MapsBsePyramidInfo.SavedFileName;
+        public string NanominBsePyramidInfoFileName => Fei.Applications.NanoMineral.BasicTypes.MapsBsePyramidInfo.SavedFileName;
 
         public void SaveRelativePath(string datadir, string relativePath)
         {

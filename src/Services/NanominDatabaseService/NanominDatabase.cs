@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using Rendario.Applications.NanoMineral.BasicTypes.Models;
-using Rendario.Applications.NanoMineral.Database;
+using Fei.Applications.NanoMineral.BasicTypes.Models;
+using Fei.Applications.NanoMineral.Database;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Common.PositionCalculator;
 using Maps.Plugins.Interfaces;

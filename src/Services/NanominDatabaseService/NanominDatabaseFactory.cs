@@ -1,4 +1,4 @@
-using Rendario.Applications.NanoMineral.Database;
+using Fei.Applications.NanoMineral.Database;
 
 namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
 {

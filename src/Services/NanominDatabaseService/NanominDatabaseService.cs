@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Rendario.Applications.NanoMineral.BasicTypes.Models;
+using Fei.Applications.NanoMineral.BasicTypes.Models;
 using Maps.Analytics.Plugin.Common.PositionCalculator;
 using Maps.Common.Utils;
 using Maps.Plugins.Interfaces;
@@ -161,11 +161,11 @@ namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
             var imageSize = pyramidParameters.ImageSize;
             var tileSize = pyramidParameters.TileSize;
 
-            double physicalWidth = pyramidParameters.PhysicalSize.Width.GetValue(Rendario.Types.LinearUnit.Micrometers);
-            double physicalHeight = pyramidParameters.PhysicalSize.Height.GetValue(Rendario.Types.LinearUnit.Micrometers);
+            double physicalWidth = pyramidParameters.PhysicalSize.Width.GetValue(Fei.Applications.Perseus.Base.Types.LinearUnit.Micrometers);
+            double physicalHeight = pyramidParameters.PhysicalSize.Height.GetValue(Fei.Applications.Perseus.Base.Types.LinearUnit.Micrometers);
             // Only the X pixel size is used, so square pixels are assumed for both overlay
             // dimensions.
-            double pixelSize = pyramidParameters.PixelSize.Width.GetValue(Rendario.Types.LinearUnit.Micrometers);
+            double pixelSize = pyramidParameters.PixelSize.Width.GetValue(Fei.Applications.Perseus.Base.Types.LinearUnit.Micrometers);
 
             // One tile's extent in micrometers, e.g. 1024 px at 0.5 um/px gives 512 um.
             double overlayWidth = tileSize.Width * pixelSize; // px * (um/px)

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Rendario.Types;
+using Fei.Types;
 using Maps.Plugins.Interfaces;
 
 namespace Maps.Analytics.Plugin.Services.SampleFiducialService

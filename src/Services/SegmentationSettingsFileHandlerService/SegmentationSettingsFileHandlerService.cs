@@ -5,7 +5,7 @@ using Fei.Applications.NanoMineral.Report.Types;
 using ImageProcessing.SampleSegmentation;
 using Fei.Types;
 using Maps.Plugins.Interfaces.Services;
-using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs;
+using MessageDialog = Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 using Maps.Plugins.Interfaces.Services.DialogService;
 using System.IO;
 

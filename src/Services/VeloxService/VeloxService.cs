@@ -96,25 +96,25 @@ namespace Maps.Analytics.Plugin.Services.VeloxService
         {
             get
             {
-                // A missing manager or health check counts as Unselected, not Faulty, so the hint
+                // A missing manager or health check counts as Disabled, not Disconnected, so the hint
                 // tells the user to choose a provider.
                 if (VeloxManager?.HealthCheck == null)
                 {
-                    return ConnectedStatus.Unselected;
+                    return ConnectedStatus.Disabled;
                 }
 
                 if (VeloxManager?.HealthCheck.Status == Velox.Interface.HealthCheck.HealthStatus.Healthy)
                 {
-                    return ConnectedStatus.Healthy;
+                    return ConnectedStatus.Connected;
                 }
 
                 if (VeloxManager?.HealthCheck.Status == Velox.Interface.HealthCheck.HealthStatus.Unknown)
                 {
-                    return ConnectedStatus.Unknown;
+                    return ConnectedStatus.Connecting;
                 }
 
-                // Any health status other than Healthy or Unknown is reported as Faulty.
-                return ConnectedStatus.Faulty;
+                // Any health status other than Healthy or Unknown is reported as Disconnected.
+                return ConnectedStatus.Disconnected;
             }
         }
 
@@ -127,13 +127,13 @@ namespace Maps.Analytics.Plugin.Services.VeloxService
             {
                 switch (ConnectedStatus)
                 {
-                    case ConnectedStatus.Healthy:
+                    case ConnectedStatus.Connected:
                         return $"Connected to {ProviderApplicationName} analytics provider";
 
-                    case ConnectedStatus.Unselected:
+                    case ConnectedStatus.Disabled:
                         return "No Analytics provider selected. Open Settings => Analytics and select a provider";
 
-                    case ConnectedStatus.Unknown:
+                    case ConnectedStatus.Connecting:
                         // The provider's own hint is shown as is; it may be null.
                         return VeloxManager?.HealthCheck.Hint;
 

@@ -22,5 +22,8 @@ namespace Fei.Applications.Perseus.Base.Types
         public Length Height { get; }
 
         public Angle Angle { get; }
+
+        /// <summary>The rotation as a plain plug-in side value.</summary>
+        public Fei.Types.AngleValue RotationAngle => new Fei.Types.AngleValue(Angle.Radians);
     }
 }

@@ -17,7 +17,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters
         public void EnsureIsValidChangedPropagates()
         {
             var parameter = GenerateParameterStub();
-            DatasetParameterViewModelBase viewModel = new DatasetParameterViewModelBase(parameter);
+            DatasetParameterViewModelBase viewModel = new DatasetParameterViewModelBase();
+            viewModel.UpdateParameterWatched(parameter);
 
             int isValidChangedCount = 0;
 
@@ -44,7 +45,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters
         public void EnsureIsValidHintChangedPropagates()
         {
             var parameter = GenerateParameterStub();
-            DatasetParameterViewModelBase viewModel = new DatasetParameterViewModelBase(parameter);
+            DatasetParameterViewModelBase viewModel = new DatasetParameterViewModelBase();
+            viewModel.UpdateParameterWatched(parameter);
 
             int isValidHintChangedCount = 0;
 
@@ -67,7 +69,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters
         public void EnsureIsAvailableChangedPropagates()
         {
             var parameter = GenerateParameterStub();
-            DatasetParameterViewModelBase viewModel = new DatasetParameterViewModelBase(parameter);
+            DatasetParameterViewModelBase viewModel = new DatasetParameterViewModelBase();
+            viewModel.UpdateParameterWatched(parameter);
 
             int isAvailableChangedCount = 0;
 

@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using Rendario.Types;
+using Fei.Types;
 using Maps.Analytics.Plugin.Common;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.LayerData;
 

@@ -10,7 +10,7 @@ using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Workflow;
 using Maps.Plugins.Services;
 using Maps.Plugins.Services.AnalyticsService;
-using Rendario.Applications.NanoMineral.ImageProcessing.SampleSegmentation;
+using ImageProcessing.SampleSegmentation;
 
 namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard
 {

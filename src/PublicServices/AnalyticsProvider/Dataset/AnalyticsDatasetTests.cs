@@ -10,7 +10,7 @@ using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Acquisition;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.FdiService;
 using Maps.Common.Services;
-using Maps.Common.Services.LoggingService;
+using Maps.Common.Services.Logging;
 using Maps.Common.Services.ServiceContainer;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services;

@@ -5,7 +5,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
     using System.Linq;
     using System.Windows.Media;
 
-    using Rendario.Applications.NanoMineral.Database.Fluent3;
+    using Fei.Applications.NanoMineral.Database.Fluent3;
 
     using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Acquisition;
     using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset.AnalyticsDatasetParameters;

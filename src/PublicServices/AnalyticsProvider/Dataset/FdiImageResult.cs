@@ -1,4 +1,3 @@
-using Fdi.Interface.Dataset.Results;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset;
 using System;
 using System.Collections.Generic;

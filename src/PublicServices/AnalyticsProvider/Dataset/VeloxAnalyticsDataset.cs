@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Fei.Applications.Common.Services.PerformanceLoggingService;
+using Rendario.Applications.Common.Services.PerformanceLoggingService;
 using Fei.Types;
 using Fei.Types.DataTransferObjects;
 using Maps.Analytics.Plugin.Services.AnalyticsDatasetStorageService;
@@ -28,7 +28,7 @@ using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLa
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.Template;
 using Maps.Plugins.Interfaces.Services.CoordinateServices.IntialConsistency;
 using Maps.Plugins.Services;
-using Perseus.Base.Types;
+using Fei.Applications.Perseus.Base.Types;
 using VeloxResults = Maps.Analytics.Velox.Interface.Dataset.Results;
 using Fei.Applications.NanoMineral.Database.Fluent3;
 using Maps.Analytics.Velox.Interface.AcquisitionReporter;

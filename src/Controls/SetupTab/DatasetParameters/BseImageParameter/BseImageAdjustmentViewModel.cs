@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Rendario.Types;
+using Fei.Types;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.BseCalibrationService;
 using Maps.Analytics.Plugin.Services.ConfigurationService;
@@ -190,7 +190,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
         {
             Content = new BseImageAdjustmentViewModel(startingPercentage);
             Title = "BSE Adjustments";
-            SetButtonPreset(ButtonPreset.OKCancel);
+            SetButtonPreset(ButtonPreset.OkCancel);
             // Non-modal, so the operator can keep using the main window while adjusting the
             // threshold.
             IsModal = false;

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BSEImageParameter
+namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImageParameter
 {
     /// <summary>
     /// Interaction logic for BseImageParameterView.xaml

@@ -1,4 +1,4 @@
-using Rendario.Types;
+using Fei.Types;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Controls.Workflow;
 using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard;
@@ -308,7 +308,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
             {
                 // Can only have one workflow at a time
                 dialogService.ShowMessage("Workflow in progress", "A workflow is currently in progress. You must exit that workflow to start a new one.",
-                                          ButtonPreset.OK, DialogIcon.Information);
+                                          ButtonPreset.Ok, DialogIcon.Information);
                 return;
             }
 

@@ -1,4 +1,4 @@
-using Rendario.Types;
+using Fei.Applications.Perseus.Base.Types;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset.AnalyticsDatasetParameters;
 
 namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.GrainSize

@@ -1,7 +1,7 @@
 using Maps.Analytics.Plugin.Services;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset.AnalyticsDatasetParameters;
-using Rendario.Types;
+using Fei.Applications.Perseus.Base.Types;
 using Maps.Common.Services;
 
 namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.XRaySpacing

@@ -185,8 +185,8 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
             string title = "Update System State";
             string message = "We must apply the tile set's imaging conditions to the microscope to ensure a correct BSE threshold value. This is required to continue. Are you okay updating the state of the microscope?";
             MessageDialog.Result result = dialogService.ShowMessage(title, message,
-                MessageDialog.ButtonPreset.Ok_Cancel, MessageDialog.DialogIcon.Question);
-            return result == MessageDialog.Result.OK;
+                MessageDialog.ButtonPreset.OkCancel, MessageDialog.DialogIcon.Question);
+            return result == MessageDialog.Result.Ok;
         }
         /// <summary>
         /// Applies the tile set settings to microscope.

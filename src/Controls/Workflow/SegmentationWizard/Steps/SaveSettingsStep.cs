@@ -4,7 +4,7 @@ using Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services.AnalyticsService;
 using Maps.Plugins.Services.AnalyticsService;
-using Perseus.ImageProcessing.SampleSegmentation;
+using ImageProcessing.SampleSegmentation;
 
 namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
 {

@@ -5,7 +5,7 @@ using Maps.Plugins.Interfaces.Services.DialogService;
 using Maps.Plugins.ViewModels;
 using System;
 using System.Windows.Media.Imaging;
-using Rendario.Types;
+using Fei.Types;
 
 namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.ViewModels
 {

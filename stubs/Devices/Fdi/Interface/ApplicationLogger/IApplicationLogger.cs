@@ -1,0 +1,19 @@
+// Stand-in for the analytics device interface (FDI): not the real product.
+using System;
+
+namespace Fdi.Interface.ApplicationLogger
+{
+    /// <summary>The logger a device writes to; the plug-in implements it.</summary>
+    public interface IApplicationLogger
+    {
+        void LogInfo(string message, string originator);
+
+        void LogWarn(string message, string originator);
+
+        void LogWarn(string message, Exception exception, string originator);
+
+        void LogError(string message, Exception exception, string originator);
+
+        void LogPerformance(string message, TimeSpan timeSpan, string originator);
+    }
+}

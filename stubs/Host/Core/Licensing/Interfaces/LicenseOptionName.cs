@@ -1,0 +1,22 @@
+// Stand-in for the host application's plug-in API: not the real product.
+namespace Maps.Licensing.Interfaces
+{
+    /// <summary>
+    /// The licence options the plug-in asks about.
+    /// </summary>
+    public enum LicenseOptionName
+    {
+        Analytics,
+        AnalyticsPlugin,
+        SelectAnalytics_V0,
+        Mineralogy,
+        MineralogyPlugin,
+        Mineralogy_V0,
+        MineralogyAnalysis,
+        IsMineralogyClassification,
+        NanoMineralize,
+        NanomineralReports,
+        Reporting,
+        VeloxReporting
+    }
+}

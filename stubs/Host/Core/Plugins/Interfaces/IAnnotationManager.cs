@@ -1,0 +1,24 @@
+// Stand-in for the host application's plug-in API: not the real product.
+namespace Maps.Plugins.Interfaces
+{
+    using System;
+
+    /// <summary>
+    /// A plug-in's handler of the annotation layers it creates.
+    /// </summary>
+    public interface IAnnotationManager
+    {
+        string DisplayName { get; }
+
+        string AnnotationDefaultName { get; }
+
+        Guid PluginGuid { get; }
+
+        bool CanServe(IAnnotationLayer layer);
+
+        /// <summary>
+        /// Called when a new annotation layer of this manager is created; false refuses it.
+        /// </summary>
+        bool OnCreateNewAnnotationLayer(IAnnotationLayer layer);
+    }
+}

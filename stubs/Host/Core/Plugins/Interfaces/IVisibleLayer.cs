@@ -1,0 +1,11 @@
+// Stand-in for the host application's plug-in API: not the real product.
+namespace Maps.Plugins.Interfaces
+{
+    /// <summary>
+    /// A layer with image content.
+    /// </summary>
+    public interface IVisibleLayer : ILayer
+    {
+        bool IsVisible { get; set; }
+    }
+}

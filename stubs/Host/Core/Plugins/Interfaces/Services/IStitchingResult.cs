@@ -1,0 +1,8 @@
+// Stand-in for the host application's plug-in API: not the real product.
+namespace Maps.Plugins.Interfaces.Services
+{
+    public interface IStitchingResult
+    {
+        IStitchedTileInfo GetStitchedTileInfo(int row, int column);
+    }
+}

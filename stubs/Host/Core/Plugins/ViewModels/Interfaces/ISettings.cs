@@ -1,0 +1,24 @@
+// Stand-in for the host application's plug-in API: not the real product.
+namespace Maps.Plugins.ViewModels.Interfaces
+{
+    using System;
+    using Maps.Plugins.Interfaces;
+
+    /// <summary>
+    /// A plug-in's settings model behind a settings tab.
+    /// </summary>
+    public interface ISettings
+    {
+        event EventHandler AreSettingsChanged;
+
+        bool IsValid { get; }
+
+        bool IsDirty { get; }
+
+        ApplySettingsResult Apply();
+
+        void ImportSettings();
+
+        void RefreshSettings();
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the maker's NanoMineral model (live-time data migration): not the real product.
+using Fei.Applications.NanoMineral.Database.Fluent3;
+using NanoMineralModel.MineralDatabase;
+
+namespace NanoMineralModel.LogicMigrations
+{
+    /// <summary>Runs once a database; this store holds no mineral spectra, so there are no live times to
+    /// recompute and the run is only recorded.</summary>
+    public class MineralLiveTimeLogicMigration : ILogicMigration
+    {
+        private const string Name = "MineralLiveTime";
+        private readonly MineralService mineralService;
+
+        public MineralLiveTimeLogicMigration(MineralService mineralService)
+        {
+            this.mineralService = mineralService;
+        }
+
+        public void Apply(XRayDatabaseContent content)
+        {
+            if (!content.AppliedLogicMigrations.Contains(Name))
+            {
+                content.AppliedLogicMigrations.Add(Name);
+            }
+        }
+    }
+}

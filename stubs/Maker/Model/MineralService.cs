@@ -1,0 +1,15 @@
+// Stand-in for the maker's NanoMineral model (mineral service): not the real product.
+using Fei.Applications.NanoMineral.Database;
+
+namespace NanoMineralModel.MineralDatabase
+{
+    public class MineralService
+    {
+        private readonly INearbyMineralFinderService nearbyMineralFinderService;
+
+        public MineralService(INearbyMineralFinderService nearbyMineralFinderService)
+        {
+            this.nearbyMineralFinderService = nearbyMineralFinderService;
+        }
+    }
+}
