@@ -107,7 +107,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
             {
                 if (l is IMultiChannelVisibleLayer visibleLayer)
                 {
-                    visibleLayer.ChannelDefinitions.CollectionChanged -=
+                    ((INotifyCollectionChanged)visibleLayer.ChannelDefinitions).CollectionChanged -=
                         ChannelDefinitions_CollectionChanged;
                 }
             }
@@ -123,7 +123,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
             {
                 if (l is IMultiChannelVisibleLayer visibleLayer)
                 {
-                    visibleLayer.ChannelDefinitions.CollectionChanged +=
+                    ((INotifyCollectionChanged)visibleLayer.ChannelDefinitions).CollectionChanged +=
                         ChannelDefinitions_CollectionChanged;
                     adapterCache.Add(visibleLayer.ChannelDefinitions, visibleLayer);
                 }
@@ -133,7 +133,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
         {
             if (args.Layer is IMultiChannelVisibleLayer visibleLayer)
             {
-                visibleLayer.ChannelDefinitions.CollectionChanged +=
+                ((INotifyCollectionChanged)visibleLayer.ChannelDefinitions).CollectionChanged +=
                     ChannelDefinitions_CollectionChanged;
                 adapterCache.Add(visibleLayer.ChannelDefinitions, visibleLayer);
             }
@@ -143,7 +143,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
         {
             if (args.Layer is IMultiChannelVisibleLayer visibleLayer)
             {
-                visibleLayer.ChannelDefinitions.CollectionChanged -=
+                ((INotifyCollectionChanged)visibleLayer.ChannelDefinitions).CollectionChanged -=
                     ChannelDefinitions_CollectionChanged;
                 // Tile layer properties live on their layer data rather than in the cache, and
                 // their adapter entry is kept, so only other layers are dropped here.
