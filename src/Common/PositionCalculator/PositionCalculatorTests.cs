@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Media;
 using FluentAssertions;
 using Fei.Applications.Perseus.Base.Types;
 using Fei.Types;
@@ -192,6 +193,8 @@ namespace Maps.Analytics.Plugin.Common.PositionCalculator
             var fiducialAidLayerStagePosition = new PositionValue(10, 0, null, Angle.FromDegrees(90).Radians, null, null);
             var fiducialAid1 = MockRepository.GenerateStub<IAnnotationLayer>();
             fiducialAid1.Stub(a => a.StagePosition).Return(fiducialAidLayerStagePosition);
+            // Under Mono, default(Matrix) is the zero matrix, not the identity WPF gives.
+            fiducialAid1.Stub(a => a.AggregatedTransform).Return(Matrix.Identity);
 
             var fiducialAids = new List<IAnnotationLayer> { fiducialAid1 };
             var sampleAreaDefinition = MockRepository.GenerateStub<ISampleAreaDefinition>();
@@ -271,6 +274,8 @@ namespace Maps.Analytics.Plugin.Common.PositionCalculator
             var layerStageRotation = new AngleValue(0);
             var layerDimensionsStub = MockRepository.GenerateStub<IImageLayer>();
             layerDimensionsStub.Stub(l => l.StagePosition).Return(layerStagePosition);
+            // Under Mono, default(Matrix) is the zero matrix, not the identity WPF gives.
+            layerDimensionsStub.Stub(l => l.AggregatedTransform).Return(Matrix.Identity);
             layerDimensionsStub.Stub(l => l.LayerRotation).Return(layerStageRotation);
             // A 5 by 5 layer, so each corner lies 2.5 from the centre on both axes.
             layerDimensionsStub.Stub(l => l.Width).Return(new LengthValue(5));
@@ -348,6 +353,8 @@ namespace Maps.Analytics.Plugin.Common.PositionCalculator
             var layerStageRotation = new AngleValue(Angle.FromDegrees(90).Radians);
             var layerDimensionsStub = MockRepository.GenerateStub<IImageLayer>();
             layerDimensionsStub.Stub(l => l.StagePosition).Return(layerStagePosition);
+            // Under Mono, default(Matrix) is the zero matrix, not the identity WPF gives.
+            layerDimensionsStub.Stub(l => l.AggregatedTransform).Return(Matrix.Identity);
             layerDimensionsStub.Stub(l => l.LayerRotation).Return(layerStageRotation);
             layerDimensionsStub.Stub(l => l.Width).Return(new LengthValue(5));
             layerDimensionsStub.Stub(l => l.Height).Return(new LengthValue(5));
@@ -421,6 +428,8 @@ namespace Maps.Analytics.Plugin.Common.PositionCalculator
             var layerStageRotation = new AngleValue(Angle.FromDegrees(90).Radians);
             var layerDimensionsStub = MockRepository.GenerateStub<IImageLayer>();
             layerDimensionsStub.Stub(l => l.StagePosition).Return(layerStagePosition);
+            // Under Mono, default(Matrix) is the zero matrix, not the identity WPF gives.
+            layerDimensionsStub.Stub(l => l.AggregatedTransform).Return(Matrix.Identity);
             layerDimensionsStub.Stub(l => l.LayerRotation).Return(layerStageRotation);
             layerDimensionsStub.Stub(l => l.Width).Return(new LengthValue(5));
             layerDimensionsStub.Stub(l => l.Height).Return(new LengthValue(5));

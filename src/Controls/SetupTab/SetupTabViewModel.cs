@@ -781,8 +781,12 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
                                                                                                      .Warning);
                     if (warning == MessageDialog.Result.Ok)
                     {
-                        // After the user accepts, this layer is resized to the shared setup result
-                        // before acquisition is enabled.
+                        // After the user accepts, this layer takes the other tile set's tile size
+                        // and resolution, then the shared setup result, before acquisition is
+                        // enabled.
+                        thisTileLayer.TileHfw = tl.TileHfw;
+                        thisTileLayer.TilePixelWidth = tl.TilePixelWidth;
+                        thisTileLayer.TilePixelHeight = tl.TilePixelHeight;
                         AnalyticsService.UpdateTileLayer(thisTileLayer, setupResult);
                         return true;
                     }

@@ -43,7 +43,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsTileLayerNameMonitor
             // reachable in these tests.
             var nanoMineralizeOption = MockRepository.GenerateMock<ILicenseOption>();
             nanoMineralizeOption.Stub(l=>l.IsActivated).Return(true);
-            licenseService.Stub(l => l.GetLicense(LicenseOptionName.NanoMineralize)).Return(nanoMineralizeOption);
+            licenseService.Stub(l => l.GetLicense(LicenseOptionName.Mineralogy)).Return(nanoMineralizeOption);
             analyticsServicesStub.Stub(s => s.GetService<ILicenseService>()).Return(licenseService);
         }
 

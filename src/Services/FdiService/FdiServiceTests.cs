@@ -68,10 +68,10 @@ namespace Maps.Analytics.Plugin.Services.FdiService
             analyticsLicenseStub = MockRepository.GenerateStub<ILicenseOption>();
             licenseServiceStub = MockRepository.GenerateStub<ILicenseService>();
 
-            licenseServiceStub.Stub(l => l.GetLicense(LicenseOptionName.AnalyticsPlugin))
+            licenseServiceStub.Stub(l => l.GetLicense(LicenseOptionName.Analytics))
                               .Return(analyticsLicenseStub);
 
-            licenseServiceStub.Stub(l => l.GetLicense(LicenseOptionName.MineralogyPlugin))
+            licenseServiceStub.Stub(l => l.GetLicense(LicenseOptionName.Mineralogy))
                               .Return(mineralogyLicenseStub);
 
             serviceLocatorStub.Stub(i => i.GetService<ILicenseService>())

@@ -30,11 +30,12 @@ namespace Maps.Analytics.Plugin.Services.NanominAppService
         public string GetRelativePath(string targetDirectory, string startingDirectory)
         {
             string relativePath = string.Empty;
-            // The test is a substring match, not a path-prefix check, and the loop would not end
-            // if no ancestor, down to null, is found.
+            // The test is a substring match, not a path-prefix check, and it throws if no ancestor
+            // is found. The parent is cut at the last '\' or '/' whatever the platform, as the
+            // paths are Windows paths.
             while (!targetDirectory.Contains(startingDirectory))
             {
-                startingDirectory = Path.GetDirectoryName(startingDirectory);
+                startingDirectory = startingDirectory.Substring(0, startingDirectory.LastIndexOfAny(new[] { '\\', '/' }));
                 relativePath += @"..\";
             }
 

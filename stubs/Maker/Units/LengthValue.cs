@@ -2,7 +2,7 @@
 namespace Fei.Types
 {
     /// <summary>A plain length in meters.</summary>
-    public class LengthValue
+    public struct LengthValue
     {
         public LengthValue(double meters)
         {

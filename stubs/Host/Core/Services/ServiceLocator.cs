@@ -42,6 +42,11 @@ namespace Maps.Plugins.Services.ServiceLocator
                              .ToList();
         }
 
+        /// <summary>
+        /// The service types registered, in the order they were registered.
+        /// </summary>
+        public IList<Type> RegisteredTypes => Snapshot().Select(r => r.ServiceType).ToList();
+
         public void InitializeServices()
         {
             foreach (var registration in Snapshot())
