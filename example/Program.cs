@@ -13,7 +13,9 @@ using Maps.Plugins.Services.ServiceLocator;
 using Maps.Stubs.Devices;
 using Rendario.Applications.Common.Services.PerformanceLoggingService;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -52,7 +54,7 @@ namespace Maps.Analytics.Plugin.Example
 
             MapsServices.SetLocationProvider(() => host);
 
-            var catalog = new AssemblyCatalog(Assembly.Load("Maps.Analytics.Plugin"));
+            var catalog = PluginCatalog(Assembly.Load("Maps.Analytics.Plugin"));
             var plugins = new CompositionContainer(catalog).GetExportedValues<IPluginFactory>().ToList();
             foreach (var plugin in plugins)
             {
@@ -81,19 +83,55 @@ namespace Maps.Analytics.Plugin.Example
             }
         }
 
+        /// <summary>
+        /// The plug-in assembly's catalog. Under Mono (no PresentationCore/PresentationFramework) some of
+        /// its types do not load or cannot be inspected, so an AssemblyCatalog fails as a whole: the
+        /// catalog then holds the types MEF can inspect.
+        /// </summary>
+        private static ComposablePartCatalog PluginCatalog(Assembly assembly)
+        {
+            var catalog = new AssemblyCatalog(assembly);
+            try
+            {
+                catalog.Parts.ToList();
+                return catalog;
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                var inspected = e.Types.Where(t => t != null && Inspectable(t)).ToList();
+                Console.WriteLine($"{e.Types.Length - inspected.Count} of the plug-in's {e.Types.Length} types cannot be inspected ({e.LoaderExceptions.First().Message})");
+                return new TypeCatalog(inspected);
+            }
+        }
+
+        private static bool Inspectable(Type type)
+        {
+            try
+            {
+                new TypeCatalog(type).Parts.SelectMany(p => p.ExportDefinitions).ToList();
+                return true;
+            }
+            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         private static void Print(IPluginFactory plugin, PopulationService population, HostAnalyticsService analytics)
         {
-            Console.WriteLine("Controls:");
-            population.Controls.ToList().ForEach(c => Console.WriteLine($"  {c.GetType().FullName}"));
-            Console.WriteLine("Menu add-ons:");
-            population.MenuAddons.ToList().ForEach(a => Console.WriteLine($"  {a.Item1} ({a.Item2})"));
-            Console.WriteLine("Workflows:");
-            ((plugin as IWorkflowFactory)?.GetWorkflows() ?? new IWorkflow[0]).ToList().ForEach(w => Console.WriteLine($"  {w.Name}"));
-            Console.WriteLine("Job engines:");
-            population.JobEngines.ToList().ForEach(j => Console.WriteLine($"  {j.GetType().FullName}"));
-            Console.WriteLine($"Analytics provider: {analytics.Current?.GetType().FullName ?? "(none)"}");
-            Console.WriteLine("Services in AnalyticsServices:");
-            ((ServiceLocator)AnalyticsServices.Current).RegisteredTypes.ToList().ForEach(t => Console.WriteLine($"  {t.FullName}"));
+            List("Controls", population.Controls.Select(c => c.GetType().FullName));
+            List("Menu add-ons", population.MenuAddons.Select(a => $"{a.Item1} ({a.Item2})"));
+            List("Workflows", ((plugin as IWorkflowFactory)?.GetWorkflows() ?? new List<IWorkflow>()).Select(w => w.Name));
+            List("Job engines", population.JobEngines.Select(j => j.GetType().FullName));
+            List("Analytics provider", new[] { analytics.Current?.GetType().FullName }.Where(p => p != null));
+            List("Services in AnalyticsServices", ((ServiceLocator)AnalyticsServices.Current).RegisteredTypes.Select(t => t.FullName));
+        }
+
+        private static void List(string title, IEnumerable<string> items)
+        {
+            var list = items.ToList();
+            Console.WriteLine($"{title}:{(list.Count == 0 ? " (none)" : "")}");
+            list.ForEach(item => Console.WriteLine($"  {item}"));
         }
     }
 }

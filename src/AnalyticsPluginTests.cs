@@ -1,12 +1,24 @@
 using System;
 using System.ComponentModel.Composition;
+using System.IO;
 using FluentAssertions;
+using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider;
 using Maps.Analytics.Plugin.Services;
+using Maps.Analytics.Plugin.Services.AnalyticsLayerExportHandler;
+using Maps.Analytics.Plugin.Services.ConfigurationService;
+using Maps.Analytics.Plugin.Services.NanominAppService;
 using Maps.Analytics.Plugin.Services.FdiService;
 using Maps.Analytics.Plugin.Services.VeloxService;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
+using Maps.Licensing;
 using Maps.Licensing.Interfaces;
+using Maps.Plugins.Interfaces;
+using Maps.Plugins.Interfaces.Services.AnalyticsService;
+using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider;
+using Maps.Plugins.Services.AnalyticsService;
+using Maps.Plugins.Services.Host;
+using Maps.Plugins.Services.ServiceLocator;
 using Maps.Plugins.DataTypes;
 using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
@@ -143,5 +155,145 @@ namespace Maps.Analytics.Plugin
 
             Assert.IsTrue(closeCalledOnFdi, "analytics plugins should forward the close call to the fdi service when it is closed");
         }       
+
+        /// <summary>
+        /// Initialize with the stand-in host (it refuses every licence) in a fresh folder. Under Mono
+        /// the views made in RegisterControls cannot load (no PresentationFramework), so Initialize
+        /// stops there; what it did before that (migration, services) is what the tests check.
+        /// </summary>
+        private PopulationService InitializeWithStandInHost(string root, params string[] legacyDirNames)
+        {
+            var population = new PopulationService();
+            var host = new ServiceContainer();
+            host.RegisterService<IConfigurationProvider>(() => new ConfigurationProvider(root, "Maps", legacyDirNames));
+            host.RegisterService<ILicenseService>(() => new LicenseService());
+            host.RegisterService<ISelectionService>(() => new SelectionService());
+            host.RegisterService<ILayersManagerService>(() => new LayersManagerService());
+            host.RegisterService<IAnalyticsService>(() => new HostAnalyticsService());
+            host.RegisterService<IUIPopulationService>(() => population);
+            host.RegisterService<IMenuPopulationService>(() => population);
+            serviceContainerStub = host;
+            serviceLocatorStub = new ServiceLocator();
+
+            try
+            {
+                analyticsPlugin.Initialize(host);
+            }
+            catch (Exception e) when ((e is FileNotFoundException || e is TypeLoadException) && e.Message.Contains("PresentationFramework"))
+            {
+                // Mono: the first use of a view fails, later ones fail to load the view's type.
+            }
+
+            return population;
+        }
+
+        private static string NewFolder(string path, string fileName = null)
+        {
+            Directory.CreateDirectory(path);
+            if (fileName != null)
+            {
+                File.WriteAllText(Path.Combine(path, fileName), fileName);
+            }
+
+            return path;
+        }
+
+        [Test]
+        public void InitializeCopiesOnlyTheFirstLegacyMineralogyFolderFound()
+        {
+            var root = NewFolder(Path.Combine(Path.GetTempPath(), "AnalyticsPluginTests_" + Guid.NewGuid()));
+            NewFolder(Path.Combine(root, "V1"));
+            NewFolder(Path.Combine(root, "V2", AnalyticsPlugin.MineralogyFolderName, "Sub"), "first.txt");
+            NewFolder(Path.Combine(root, "V3", AnalyticsPlugin.MineralogyFolderName), "second.txt");
+            try
+            {
+                InitializeWithStandInHost(root, "V1", "V2", "V3");
+
+                var mineralogy = Path.Combine(root, "Maps", AnalyticsPlugin.MineralogyFolderName);
+                analyticsPlugin.MineralogySystemDataDir.Should().Be(mineralogy);
+                File.Exists(Path.Combine(mineralogy, "Sub", "first.txt")).Should().BeTrue("the first legacy mineralogy folder is copied with its sub-folders");
+                File.Exists(Path.Combine(mineralogy, "second.txt")).Should().BeFalse("later legacy folders are ignored");
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Test]
+        public void InitializeLeavesAnExistingMineralogyFolderAsItIs()
+        {
+            var root = NewFolder(Path.Combine(Path.GetTempPath(), "AnalyticsPluginTests_" + Guid.NewGuid()));
+            NewFolder(Path.Combine(root, "Maps", AnalyticsPlugin.MineralogyFolderName));
+            NewFolder(Path.Combine(root, "V1", AnalyticsPlugin.MineralogyFolderName), "old.txt");
+            try
+            {
+                InitializeWithStandInHost(root, "V1");
+
+                Directory.GetFiles(Path.Combine(root, "Maps", AnalyticsPlugin.MineralogyFolderName)).Should().BeEmpty();
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// Without a licence only the ungated parts are set up: no provider for the host, no
+        /// mineralogy services, job engine or workflows, but the layer export handler is added.
+        /// </summary>
+        [Test]
+        public void InitializeWithoutLicenceSetsUpOnlyTheUngatedParts()
+        {
+            var root = NewFolder(Path.Combine(Path.GetTempPath(), "AnalyticsPluginTests_" + Guid.NewGuid()));
+            try
+            {
+                var population = InitializeWithStandInHost(root);
+
+                MapsServices.GetService<ILayerExportHandler>().Should().BeOfType<AnalyticsLayerExportHandler>();
+                AnalyticsServices.Get<IConfigurationService>().Should().NotBeNull();
+                AnalyticsServices.Get<IFdiAnalyticsProvider>().Should().BeNull();
+                AnalyticsServices.Get<INanominAppService>().Should().BeNull();
+                MapsServices.GetService<IAnalyticsService>().Current.Should().BeNull();
+                population.JobEngines.Should().BeEmpty();
+                analyticsPlugin.GetWorkflows().Should().BeEmpty();
+                analyticsPlugin.GetService<IFdiService>().Should().BeNull();
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// Close also ends a live Velox connection (the real service, connected to the stand-in
+        /// Velox).
+        /// </summary>
+        [Test]
+        public void CloseDisconnectsVelox()
+        {
+            var root = NewFolder(Path.Combine(Path.GetTempPath(), "AnalyticsPluginTests_" + Guid.NewGuid()));
+            try
+            {
+                serviceLocatorStub = new ServiceLocator();
+                serviceContainerStub = new ServiceContainer();
+                AnalyticsServices.Register<IConfigurationProvider>(() => new ConfigurationProvider(root));
+                AnalyticsServices.Register<ILicenseService>(() => new LicenseService());
+                AnalyticsServices.Register<IConfigurationService>(() => new ConfigurationService());
+                AnalyticsServices.Register<IFdiService>(() => MockRepository.GenerateStub<IFdiService>());
+                var velox = new VeloxService();
+                AnalyticsServices.Register<IVeloxService>(() => velox);
+                velox.Connect();
+
+                analyticsPlugin.Close();
+
+                velox.IsActive.Should().BeFalse();
+                velox.ConnectedStatus.Should().Be(ConnectedStatus.Disabled);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }

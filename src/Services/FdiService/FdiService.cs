@@ -159,13 +159,18 @@ namespace Maps.Analytics.Plugin.Services.FdiService
 
         private void DetermineAvailableFdiProviders()
         {
-            // None is always offered. Bruker requires the Mineralogy license, and Simulator is
-            // added only during automation runs.
+            // None is always offered. Bruker requires the Mineralogy license, Velox the Analytics
+            // license, and Simulator is added only during automation runs.
             availableFdis.Add(FdiType.None);
 
             if (IsMineralogyLicensed)
             {
                 availableFdis.Add(FdiType.Bruker);
+            }
+
+            if (IsAnalyticsLicensed)
+            {
+                availableFdis.Add(FdiType.Velox);
             }
 
             bool isSimulatorLicensed = false;

@@ -50,8 +50,10 @@ namespace Maps.Analytics.Plugin.Services.MineralogyTileSyncService
             if (!e.Left && !e.Up) { return; }
 
             //allow for movement in the layer due to it being resized
-            int columnOffset = (int)(e.TileLayer.Columns - e.OldColumns);
-            int rowOffset = (int)(e.TileLayer.Rows - e.OldRows);
+            // Only the sides that grew left or up renumber tiles: a resize to the left and down
+            // used to shift the rows as well (mended).
+            int columnOffset = e.Left ? (int)(e.TileLayer.Columns - e.OldColumns) : 0;
+            int rowOffset = e.Up ? (int)(e.TileLayer.Rows - e.OldRows) : 0;
             
             using (dialogService.ShowWaitingDialog("Updating acquired mineralogy data from tile set size shift.\n\nPlease Wait...",
                                                    "Adjusting Mineralogy Database"))

@@ -1,0 +1,203 @@
+using System;
+using System.IO;
+using System.Linq;
+using FluentAssertions;
+using Maps.Analytics.Plugin.Common;
+using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider;
+using Maps.Analytics.Plugin.Services;
+using Maps.Analytics.Plugin.Services.FdiService;
+using Maps.Analytics.Plugin.Services.VeloxService;
+using Maps.Common.Services;
+using Maps.Common.Services.ServiceContainer;
+using Maps.Plugins.Interfaces;
+using Maps.Plugins.Interfaces.Services.ServiceLocator;
+using Maps.Plugins.Services.AnalyticsService;
+using Maps.Plugins.Services.ServiceLocator;
+using NUnit.Framework;
+using Rhino.Mocks;
+
+namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
+{
+    [TestFixture]
+    public class VeloxParametersViewModelTests
+    {
+        private static IServiceContainer container;
+        private static IPluginsServiceLocator locator;
+        private SetupTabHost host;
+        private VeloxParametersViewModel viewModel;
+
+        public VeloxParametersViewModelTests()
+        {
+            MapsServices.SetLocationProvider(() => container);
+            AnalyticsServices.SetLocationProvider(() => locator);
+        }
+
+        /// <summary>
+        /// The Velox provider (real VeloxService connected to the stand-in VeloxManager) and one
+        /// selected tile layer, with the panel built as the setup tab builds it.
+        /// </summary>
+        [SetUp]
+        public void SetUp()
+        {
+            container = new ServiceContainer();
+            locator = new ServiceLocator();
+            host = new SetupTabHost(container);
+            host.UseVelox();
+            host.AddTileLayer("Tile set 1", select: true);
+            viewModel = new VeloxParametersViewModel(AnalyticsServices.Get<IMicroscopeManager>(), host.Selection);
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            host.Dispose();
+        }
+
+        /// <summary>
+        /// B10: "From Velox" sets the dataset up through VeloxManager and shows its resolution and
+        /// tile time. The stand-in reports 512x442, which the TEM does not offer, so the panel must
+        /// show the blocking "not supported" error and reset the dataset.
+        /// </summary>
+        [Test]
+        public void FromVeloxCommand_SetsUpDatasetAndRejectsAResolutionTheMicroscopeDoesNotOffer()
+        {
+            viewModel.FromVeloxCommand.Execute(null);
+
+            viewModel.TileTime.Should().NotBeNull();
+            viewModel.HasDwellTimeError.Should().BeFalse();
+            viewModel.ResolutionError.IsNotBlocking.Should().BeFalse();
+            viewModel.ErrorMessage.Should().Contain("Choose a square image size");
+            viewModel.SetupResult.ResolutionWidth.Should().BeNull();
+            host.Selection.CurrentLayer.GetAnalyticsDataset().CanAcquire.Should().BeFalse();
+        }
+
+        /// <summary>
+        /// A square resolution the microscope offers is taken over with only a non-blocking
+        /// warning, and the setup result carries it on to the tile set.
+        /// </summary>
+        [Test]
+        public void FromVeloxCommand_SquareResolution_IsTakenWithANonBlockingWarning()
+        {
+            host.VeloxDevice(host.Selection.CurrentLayer).ResolutionHeight = 512;
+
+            viewModel.FromVeloxCommand.Execute(null);
+
+            viewModel.ResolutionError.Should().BeNull();
+            viewModel.SetupResult.ResolutionWidth.Should().Be(512);
+            viewModel.SetupResult.ResolutionHeight.Should().Be(512);
+            viewModel.SetupResult.IsProviderSetupProperly.Should().BeTrue();
+        }
+    }
+
+    /// <summary>
+    /// The stand-in host (services, layers, TEM microscope) joined with the plug-in by
+    /// AnalyticsPlugin.Initialize. The stand-in host refuses every licence, so the gated parts the
+    /// setup tab needs are then made as Initialize makes them when licensed: the provider
+    /// (UseFdi/UseVelox) and the mineralogy services (AddMineralogyServices).
+    /// </summary>
+    internal sealed class SetupTabHost : IDisposable
+    {
+        public SetupTabHost(IServiceContainer container)
+        {
+            Container = container;
+            Root = Path.Combine(Path.GetTempPath(), "SetupTabTests_" + Guid.NewGuid());
+            Directory.CreateDirectory(Root);
+            Microscope = new Maps.Stubs.Devices.StandInMicroscope(Properties.PluginIds.TemPlugin, Root);
+            var population = new Maps.Plugins.Services.Host.PopulationService();
+            foreach (var service in new object[]
+                     {
+                         new Maps.Common.Services.Logging.LoggingService(), new Rendario.Applications.Common.Services.PerformanceLoggingService.PerformanceLoggingService(),
+                         new Maps.Licensing.LicenseService(), new Maps.Plugins.Services.Host.ConfigurationProvider(Root), Application, Selection, Layers,
+                         new Maps.Plugins.Services.Host.HolderService(), Dialogs, new Maps.Plugins.Services.Host.DispatcherService(),
+                         new Maps.Plugins.Services.Host.ViewLookupService(), new Maps.Plugins.Services.Host.StitchingService(), Workflows,
+                         new Maps.Plugins.Services.Host.HistogramService(), population, Analytics, Jobs, Microscope
+                     })
+            {
+                container.AddService(service);
+            }
+
+            // The TEM plug-in's layers can be analysed (AnalyticsAvailableForLayer).
+            Analytics.AddAnalyticsConsumer(Properties.PluginIds.TemPlugin, MockRepository.GenerateStub<Maps.Plugins.Interfaces.Services.AnalyticsService.IAnalyticsConsumer>());
+            Plugin = new AnalyticsPlugin();
+            try
+            {
+                Plugin.Initialize(container);
+            }
+            catch (Exception e) when (e.ToString().Contains("PresentationFramework"))
+            {
+                // Under Mono the views made in RegisterControls do not load; the services are in.
+            }
+        }
+
+        public IServiceContainer Container { get; }
+
+        public string Root { get; }
+
+        public AnalyticsPlugin Plugin { get; }
+
+        public Maps.Stubs.Devices.StandInMicroscope Microscope { get; }
+
+        public Maps.Plugins.Services.Host.SelectionService Selection { get; } = new Maps.Plugins.Services.Host.SelectionService();
+
+        public Maps.Plugins.Services.Host.LayersManagerService Layers { get; } = new Maps.Plugins.Services.Host.LayersManagerService();
+
+        public Maps.Plugins.Services.Host.DialogService Dialogs { get; } = new Maps.Plugins.Services.Host.DialogService();
+
+        public Maps.Plugins.Services.Host.WorkflowService Workflows { get; } = new Maps.Plugins.Services.Host.WorkflowService();
+
+        public Maps.Plugins.Services.Host.ApplicationService Application { get; } = new Maps.Plugins.Services.Host.ApplicationService();
+
+        public Maps.Plugins.Services.Host.JobDirector Jobs { get; } = new Maps.Plugins.Services.Host.JobDirector(new System.Collections.Generic.List<Maps.Plugins.Interfaces.IJobEngine>());
+
+        public HostAnalyticsService Analytics { get; } = new HostAnalyticsService();
+
+        /// <summary>The FDI provider with the given device selected (as AP:244-257 and C4 Apply).</summary>
+        public IFdiService UseFdi(FdiType fdiType)
+        {
+            AnalyticsServices.Register<IFdiAnalyticsProvider>(() => new FdiAnalyticsProvider());
+            var fdiService = AnalyticsServices.Get<IFdiService>();
+            fdiService.SelectFdi(fdiType);
+            Analytics.SetAnalyticsProvider(AnalyticsServices.Get<IFdiAnalyticsProvider>());
+            return fdiService;
+        }
+
+        /// <summary>The Velox provider, connected (as AP:244-257 with IsVeloxSelected).</summary>
+        public void UseVelox()
+        {
+            AnalyticsServices.Register<IVeloxAnalyticsProvider>(() => new VeloxAnalyticsProvider());
+            AnalyticsServices.Get<IVeloxService>().Connect();
+            Analytics.SetAnalyticsProvider(AnalyticsServices.Get<IVeloxAnalyticsProvider>());
+        }
+
+        /// <summary>The stand-in device dataset behind a layer's Velox dataset.</summary>
+        public Maps.Stubs.Devices.StandInDataset VeloxDevice(ILayer layer)
+        {
+            var id = layer.GetAnalyticsDataset().Id;
+            return (Maps.Stubs.Devices.StandInDataset)AnalyticsServices.Get<IVeloxService>().GetDataset(id);
+        }
+
+        public Maps.Plugins.Services.Host.TileLayer AddTileLayer(string name, bool select = false)
+        {
+            var layer = Layers.AddLayer(new Maps.Plugins.Services.Host.TileLayer(name, Properties.PluginIds.TemPlugin));
+            if (select)
+            {
+                Selection.SelectLayer(layer);
+            }
+
+            return layer;
+        }
+
+        public void Dispose()
+        {
+            AnalyticsServices.Get<IFdiService>()?.CloseFdi();
+            AnalyticsServices.Get<IVeloxService>()?.Close();
+            try
+            {
+                Directory.Delete(Root, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
