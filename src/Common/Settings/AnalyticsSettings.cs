@@ -197,8 +197,8 @@ namespace Maps.Analytics.Plugin.Common.Settings
 				}
 			}
 
-			// Velox is added without a duplicate check.
-			if (veloxService.IsVeloxAvailable) AvailableAnalyticsProviderTypes.Add(AnalyticsProviderType.Velox);
+			// Velox is added once, whether the Velox FDI already offered it or not.
+			if (veloxService.IsVeloxAvailable && !AvailableAnalyticsProviderTypes.Contains(AnalyticsProviderType.Velox)) AvailableAnalyticsProviderTypes.Add(AnalyticsProviderType.Velox);
 
 			// Velox wins if either the configuration flag or the current detector type says so.
 			if (configurationService.Configuration.IsVeloxSelected || fdiService.CurrentFdiType == FdiType.Velox)

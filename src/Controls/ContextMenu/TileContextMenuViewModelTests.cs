@@ -217,5 +217,33 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
 
             Assert.IsFalse(viewModelUnderTest.OpenAnalyticsTileDataFolderCommand.CanExecute(null), "show analytics data folder should not be enabled for non analytics tile set");
         }
+
+        [Test]
+        public void AnalyticsFolderAvailable_OnlyForTheSelectedTilesOwnFolder()
+        {
+            // Real folders under the stand-in host's project folder: the tile in column 2, row 1
+            // has acquired data, the tile in column 1, row 2 has not.
+            var root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tilemenu-" + Guid.NewGuid().ToString("N"));
+            var host = new Maps.Plugins.Services.Host.ConfigurationProvider(root);
+            var selection = new Maps.Plugins.Services.Host.SelectionService();
+            var tileLayer = new Maps.Plugins.Services.Host.TileLayer("Tiles");
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(host.GetTileLayerDataFolder(tileLayer), "Analytics", "Tile_X2-Y1"));
+            var target = new TileContextMenuViewModel(selection, host, new SystemWrapper.IO.DirectoryWrap());
+            try
+            {
+                selection.SelectLayer(tileLayer);
+                selection.SelectTiles(Tuple.Create(1, 2));
+                target.AnalyticsFolderAvailable.Should().BeTrue();
+
+                selection.SelectTiles(Tuple.Create(2, 1));
+                target.AnalyticsFolderAvailable.Should().BeFalse();
+                selection.SelectTiles();
+                target.AnalyticsFolderAvailable.Should().BeFalse();
+            }
+            finally
+            {
+                System.IO.Directory.Delete(root, true);
+            }
+        }
     }
 }

@@ -76,11 +76,14 @@ namespace Maps.Analytics.Plugin.Services.ConfigurationService
             }
             else
             {
+                // Missing standard endpoints go in front in their own order (each used to be
+                // inserted at 0, which reversed their preference; mended).
+                var insertAt = 0;
                 foreach (var ip in connectionPoints)
                 {
                     if (!Configuration.NanominServiceEndpoints.Contains(ip))
                     {
-                        Configuration.NanominServiceEndpoints.Insert(0, ip);
+                        Configuration.NanominServiceEndpoints.Insert(insertAt++, ip);
                     }
                 }
             }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using FluentAssertions;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Properties;
 using Maps.Common.Services;
@@ -69,6 +71,42 @@ namespace Maps.Analytics.Plugin.Services.ConfigurationService
             configuration.Configuration.SelectedFdi = FdiType.Simulator;
 
             configurationProvider.AssertWasCalled(i => i.StoreSettings(Arg<System.Guid>.Is.Anything, Arg<object>.Is.Anything));
+        }
+
+        private static readonly string[] AppConfigEndpoints =
+        {
+            "net.tcp://127.0.0.1:9110/NanominService2", "net.tcp://127.0.0.1:9111/NanominService2",
+            "net.tcp://localhost:9110/NanominService2", "net.tcp://localhost:9111/NanominService2"
+        };
+
+        /// <summary>
+        /// A first start takes the Nanomin endpoints from the plug-in's App.config address, then
+        /// localhost, and forces the staging area; none of these fixes is stored yet.
+        /// </summary>
+        [Test]
+        public void FirstStartBuildsEndpointsFromAppConfig()
+        {
+            configuration.Configuration.NanominServiceEndpoints.Should().Equal(AppConfigEndpoints);
+            configuration.Configuration.MineralogyExportStagingArea.Should().Be(@"D:\MineralogyExportStagingArea");
+            configuration.Configuration.Templates.Should().BeEmpty();
+            configurationProvider.GetArgumentsForCallsMadeOn(i => i.StoreSettings(System.Guid.Empty, null)).Should().BeEmpty();
+        }
+
+        /// <summary>
+        /// Stored endpoints are kept after the standard ones, which keep their order of preference.
+        /// </summary>
+        [Test]
+        public void StoredEndpointsFollowTheStandardOnes()
+        {
+            var stored = new Configuration { NanominServiceEndpoints = new System.Collections.Generic.List<string> { "net.tcp://lab:9110/NanominService2" } };
+            var provider = new Maps.Plugins.Services.Host.ConfigurationProvider(System.IO.Path.GetTempPath());
+            provider.StoreSettings(PluginIds.AnalyticsPlugin, stored);
+            serviceLocatorStub = new Maps.Plugins.Services.ServiceLocator.ServiceLocator();
+            serviceLocatorStub.RegisterService<IConfigurationProvider>(() => provider);
+
+            var loaded = new ConfigurationService().Configuration;
+
+            loaded.NanominServiceEndpoints.Should().Equal(AppConfigEndpoints.Concat(new[] { "net.tcp://lab:9110/NanominService2" }));
         }
     }
 }

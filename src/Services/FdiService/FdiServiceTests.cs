@@ -173,5 +173,34 @@ namespace Maps.Analytics.Plugin.Services.FdiService
             fdiService = new FdiService();
             Assert.AreEqual(isLaunchedByAutomation, fdiService.AvailableFdiTypes.Contains(FdiType.Simulator));
         }
+
+        /// <summary>
+        /// A device made with the plug-in's FDI logger logs to Maps; its health is followed until
+        /// another provider is selected. (The real factory cannot be compiled under Mono: it names
+        /// the simulator, whose settings-window member is WPF-typed.)
+        /// </summary>
+        [Test]
+        public void SelectedDeviceLogsToMapsAndReportsItsHealthUntilReplaced()
+        {
+            fdiProviderFactoryStub.Stub(f => f.Create(FdiType.Velox)).Return(new Fdi.Velox.FdiModel.Fdi(new FdiLoggerService.FdiLoggerService()));
+            fdiService = new FdiService();
+            var statusChanges = 0;
+            fdiService.ConnectedStatusChanged += (s, e) => statusChanges++;
+
+            fdiService.SelectFdi(FdiType.Velox);
+
+            configuration.SelectedFdi.Should().Be(FdiType.Velox);
+            fdiService.ConnectedStatus.Should().Be(Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.ConnectedStatus.Connected);
+            loggingService.GetArgumentsForCallsMadeOn(l => l.LogInfo(null, null)).Should().Contain(a => (string)a[1] == fdiService.ProviderApplicationName);
+            var health = (Maps.Stubs.Devices.StandInHealthCheck)fdiService.Fdi.HealthCheck;
+            health.Report(Fdi.Interface.HealthCheck.HealthStatus.Error, "Detector cold");
+            fdiService.ConnectedStatusHint.Should().Be("Failed to connect Analytics provider. Detector cold");
+            statusChanges.Should().Be(2);
+
+            fdiService.SelectFdi(FdiType.None);
+            health.Report(Fdi.Interface.HealthCheck.HealthStatus.Inactive, "Detector warm");
+            statusChanges.Should().Be(3, "the replaced device is no longer followed");
+            fdiService.ConnectedStatus.Should().Be(Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.ConnectedStatus.Disabled);
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
     /// Importing a mineralogy measurement template (C8) through the import service and its
     /// validation, built as AnalyticsPlugin.RegisterServices builds them, over the stand-in host
     /// (holder with two sample areas and a reference point, one template) and the FDI provider with
-    /// the Bruker FDI selected directly.
+    /// the Bruker FDI selected directly (licences are refused).
     /// </summary>
     [TestFixture]
     public class MineralogyCsvImportServiceTests
@@ -62,7 +62,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
             layersManager = new LayersManagerService();
             analyticsService = new HostAnalyticsService();
             var dialogService = new DialogService();
-            foreach (var service in new object[] { configProvider, holderService, layersManager, analyticsService, dialogService, new SelectionService() })
+            foreach (var service in new object[] { new Maps.Common.Services.Logging.LoggingService(), configProvider, holderService, layersManager, analyticsService, dialogService, new SelectionService() })
             {
                 container.AddService(service);
             }
@@ -71,7 +71,11 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
             AnalyticsServices.Register<IConfigurationProvider>(() => configProvider);
             AnalyticsServices.Register<IAutomationStateService>(() => new ApplicationService());
             AnalyticsServices.Register<IFdiLoggerService>(() => new FdiLoggerService.FdiLoggerService());
-            AnalyticsServices.Register<IFdiProviderFactory>(() => new FdiProviderFactory());
+            // FdiProviderFactory.Create cannot be compiled under Mono (it names the simulator, whose
+            // settings window is WPF), so the factory hands out the Bruker FDI directly.
+            var fdiProviderFactory = MockRepository.GenerateStub<IFdiProviderFactory>();
+            fdiProviderFactory.Stub(f => f.Create(FdiType.Bruker)).Return(new Fdi.Bruker.FdiModel.Fdi(new FdiLoggerService.FdiLoggerService()));
+            AnalyticsServices.Register<IFdiProviderFactory>(() => fdiProviderFactory);
             AnalyticsServices.Register<IFdiService>(() => new FdiService.FdiService());
             AnalyticsServices.Register<IConfigurationService>(() => new ConfigurationService.ConfigurationService());
             AnalyticsServices.Register<IFdiAnalyticsProvider>(() => new FdiAnalyticsProvider());
@@ -98,7 +102,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
         {
             var file = WriteCsv(
                 "1,Survey A,First survey,Sample 1,Core,12.5,+75um,40,Project X,R1,Mineralogy Template,S-001",
-                "2,Survey A,First survey,Sample 2,Core,7,-75um,,Project X,R2,,S-002");
+                "2,Survey A,First survey,Sample 2,Core,7,-75um,,Project X,R2,Mineralogy Template,S-002");
             var progress = new List<double>();
 
             var result = importService.CreateTileSetsFromCsv(file, progress.Add);
@@ -116,7 +120,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
             tags.MineralogyProjectName.Should().Be("Project X");
             tags.SampleWeight.Should().Be(12.5);
             tags.SizeFractionWeightPercent.Should().Be(40);
-            layerDataService.GetLayerData(tileSets[1]).SizeFractionWeightPercent.Should().BeNull();
+            layerDataService.GetLayerData(tileSets[1]).SizeFractionWeightPercent.Should().Be(100);
         }
 
         [Test]

@@ -127,6 +127,41 @@ namespace Maps.Analytics.Plugin.Services.MineralogyTileSetExportService
             mineralogyTileSetExportLocationChanged.Should().BeTrue();
         }
 
+        /// <summary>
+        /// The real watcher over the real folder: removing the export folder and creating it again
+        /// are both reported, and the location's validity follows; other folders beside it are not.
+        /// </summary>
+        [Test]
+        public void RemovingAndRecreatingTheExportFolderIsReported()
+        {
+            var parent = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "MineralogyTileSetExportServiceTests_" + System.Guid.NewGuid());
+            var export = System.IO.Path.Combine(parent, "export");
+            System.IO.Directory.CreateDirectory(export);
+            testConfiguration.MineralogyTileSetExportLocation = export;
+            var changes = new System.Threading.SemaphoreSlim(0);
+            var changeCount = 0;
+            using (var service = new MineralogyTileSetExportService(new SystemWrapper.IO.DirectoryWrap(), configurationStub, new WriteAccessChecker()))
+            {
+                service.MineralogyTileSetExportLocationChanged += delegate
+                {
+                    System.Threading.Interlocked.Increment(ref changeCount);
+                    changes.Release();
+                };
+
+                System.IO.Directory.Delete(export);
+                changes.Wait(System.TimeSpan.FromSeconds(10)).Should().BeTrue("removing the folder is reported");
+                service.CurrentExportLocationIsValid().Should().BeFalse();
+
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(parent, "other"));
+                System.IO.Directory.CreateDirectory(export);
+                changes.Wait(System.TimeSpan.FromSeconds(10)).Should().BeTrue("creating the folder is reported");
+                service.CurrentExportLocationIsValid().Should().BeTrue();
+                changeCount.Should().Be(2);
+            }
+
+            System.IO.Directory.Delete(parent, true);
+        }
+
         private IMineralogyTileSetExportService CreateServiceUndertest()
         {
             return new MineralogyTileSetExportService(directoryWrapperStub, configurationStub, writeAccessCheckerStub);

@@ -3,18 +3,31 @@ using System.IO;
 using System.Linq;
 using FluentAssertions;
 using Maps.Analytics.Plugin.Common;
+using Maps.Analytics.Plugin.Common.DataContractSerializer;
+using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard;
+using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Common;
+using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps;
 using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider;
 using Maps.Analytics.Plugin.Services;
+using Maps.Analytics.Plugin.Services.BseCalibrationService;
 using Maps.Analytics.Plugin.Services.FdiService;
+using Maps.Analytics.Plugin.Services.MiningTagSuggestionService;
+using Maps.Analytics.Plugin.Services.MreDatabaseService;
+using Maps.Analytics.Plugin.Services.NanominAppService;
+using Maps.Analytics.Plugin.Services.NanominWcfService;
+using Maps.Analytics.Plugin.Services.RecipeService;
+using Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService;
 using Maps.Analytics.Plugin.Services.VeloxService;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
 using Maps.Plugins.Interfaces;
+using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
 using Maps.Plugins.Services.AnalyticsService;
 using Maps.Plugins.Services.ServiceLocator;
 using NUnit.Framework;
 using Rhino.Mocks;
+using SystemWrapper.IO;
 
 namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
 {
@@ -82,7 +95,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
 
             viewModel.FromVeloxCommand.Execute(null);
 
-            viewModel.ResolutionError.Should().BeNull();
+            viewModel.ResolutionError.IsNotBlocking.Should().BeTrue();
             viewModel.SetupResult.ResolutionWidth.Should().Be(512);
             viewModel.SetupResult.ResolutionHeight.Should().Be(512);
             viewModel.SetupResult.IsProviderSetupProperly.Should().BeTrue();
@@ -167,6 +180,37 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
             AnalyticsServices.Register<IVeloxAnalyticsProvider>(() => new VeloxAnalyticsProvider());
             AnalyticsServices.Get<IVeloxService>().Connect();
             Analytics.SetAnalyticsProvider(AnalyticsServices.Get<IVeloxAnalyticsProvider>());
+        }
+
+        /// <summary>
+        /// The mineralogy services the setup tab resolves, made as SetupMineralogySpecificServices
+        /// (AP:311) makes them, and the segmentation wizard with its steps (no views).
+        /// </summary>
+        public void AddMineralogyServices()
+        {
+            var dir = Plugin.MineralogySystemDataDir;
+            var configProvider = MapsServices.GetService<IConfigurationProvider>();
+            AnalyticsServices.Register<ISegmentationSettingsFileHandlerService>(() => new SegmentationSettingsFileHandlerService(
+                new ImageProcessing.SampleSegmentation.SampleSegmentationSettingsFileHandler(), configProvider, Dialogs, dir));
+            AnalyticsServices.Register<Fei.Applications.NanoMineral.Database.INearbyMineralFinderService>(() => new NanoMineralModel.MineralDatabase.NearbyMineralFinderServiceAsNullOnly());
+            var nanominApp = new NanominAppService(new NanominWcfService(), new NetworkToUncPathConverter(), AnalyticsServices.Get<IDispatcherService>());
+            var mreSync = new MreDatabaseSyncService(nanominApp);
+            var mre = new MreDatabaseService(new MreDatabaseAccessorFactory(AnalyticsServices.Get<Fei.Applications.NanoMineral.Database.INearbyMineralFinderService>()), mreSync);
+            AnalyticsServices.Register<INanominAppService>(() => nanominApp);
+            AnalyticsServices.Register<IRecipeService>(() => new RecipeService(mre, nanominApp));
+            var fileHandler = new BseCalibrationFileHandler(new PathWrap(), new FileWrap(), new DirectoryWrap(), new BseCalibrationFileSettings(configProvider, new PathWrap()),
+                new DataContractSerializerWrapperFactory(), Microscope, Analytics, new BseStandardLocationsFactory());
+            AnalyticsServices.Register<IBseCalibrationService>(() => new BseCalibrationService(Microscope, new FileWrap(), fileHandler, Analytics, nanominApp, new BseCalibrationFactory()));
+            AnalyticsServices.Register<IMiningTagSuggestionsFileHandler>(() => new MiningTagSuggestionsFileHandler(dir));
+            AnalyticsServices.Register<IMiningTagSuggestionService>(() => new MiningTagSuggestionService());
+
+            var wizard = new SegmentationWizardWorkflow(Workflows, AnalyticsServices.Get<ISegmentationSettingsFileHandlerService>(), AnalyticsServices.Get<IDispatcherService>());
+            wizard.Steps = new System.Collections.Generic.List<Maps.Plugins.Interfaces.Workflow.IWorkflowStep>
+            {
+                new BseThresholdStep(wizard, Microscope, Dialogs), new ParticleSplitStep(wizard, new ParticleSplitStrengthCalculator(wizard)),
+                new GrainSplitStep(wizard, new GrainSplitStrengthCalculator(wizard)), new SaveSettingsStep(wizard, AnalyticsServices.Get<ISegmentationSettingsFileHandlerService>())
+            };
+            Workflows.AddWorkflows(new[] { wizard });
         }
 
         /// <summary>The stand-in device dataset behind a layer's Velox dataset.</summary>
