@@ -22,6 +22,10 @@ using Maps.Common.PerseusBase;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
 using Fdi.Interface;
+using FluentAssertions;
+using Maps.Analytics.Plugin.Common;
+using Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters;
+using Maps.Plugins.Services.AnalyticsService;
 
 namespace Maps.Analytics.Plugin.Controls.SetupTab
 {
@@ -366,6 +370,131 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
             selectionService.Raise(s => s.CurrentLayerChanged += null, selectionService, EventArgs.Empty);
             Assert.IsTrue(setupTabViewModel.IsEnabled);
+        }
+
+        /// <summary>
+        /// Points both locators at the stand-in host joined with the plug-in (SetupTabHost).
+        /// </summary>
+        private static SetupTabHost JoinStandInHost()
+        {
+            serviceLocatorStub = new Maps.Plugins.Services.ServiceLocator.ServiceLocator();
+            serviceContainerStub = new ServiceContainer();
+            return new SetupTabHost(serviceContainerStub);
+        }
+
+        /// <summary>
+        /// B1 with Velox: the toggle enables the dataset with the configured opacity and
+        /// equalization, runs the Velox setup, and its result resizes the tile set.
+        /// </summary>
+        [Test]
+        public void ToggleAcquisition_Velox_EnablesDatasetAndAppliesTheVeloxSetupResult()
+        {
+            using (var host = JoinStandInHost())
+            {
+                host.UseVelox();
+                AnalyticsServices.Get<IConfigurationService>().Configuration.DefaultAdditiveOpacity = 0.3;
+                var viewModel = new SetupTabViewModel();
+                var layer = host.AddTileLayer("Tile set 1", select: true);
+                host.VeloxDevice(layer).ResolutionHeight = 512;
+
+                viewModel.ToggleIsAcquisitionAllowedCommand.Execute(null);
+
+                layer.GetAnalyticsDataset().IsAcquisitionEnabled.Should().BeTrue();
+                layer.AdditiveOpacity.Should().Be(0.3);
+                layer.AutoHistogramEqualization.Should().BeTrue();
+                layer.TilePixelWidth.Should().Be(512);
+                layer.TilePixelHeight.Should().Be(512);
+
+                viewModel.ToggleIsAcquisitionAllowedCommand.Execute(null);
+
+                layer.GetAnalyticsDataset().IsAcquisitionEnabled.Should().BeFalse();
+                layer.AdditiveOpacity.Should().BeNull();
+                layer.AutoHistogramEqualization.Should().BeFalse();
+            }
+        }
+
+        /// <summary>
+        /// B2 with a device without queuing: after the dialog, the dataset is set up and its
+        /// resolution goes to this tile set and the other pending EDS tile sets, but not to one
+        /// that already holds acquired tiles.
+        /// </summary>
+        [Test]
+        public void SetupCommand_NoQueuing_ResizesThisAndOtherPendingEdsTileSets()
+        {
+            using (var host = JoinStandInHost())
+            {
+                host.UseFdi(FdiType.Velox);
+                var viewModel = new SetupTabViewModel();
+                var other = host.AddTileLayer("Other");
+                var acquired = host.AddTileLayer("Acquired");
+                acquired.Rows = 2;
+                acquired.MarkAcquired(0, 0);
+                other.GetAnalyticsDataset().IsAcquisitionEnabled = true;
+                acquired.GetAnalyticsDataset().IsAcquisitionEnabled = true;
+                var layer = host.AddTileLayer("Tile set 1", select: true);
+                viewModel.IsEdsAcquisitionChecked = true;
+
+                viewModel.SetupCommand.CanExecute(null).Should().BeTrue();
+                viewModel.SetupCommand.Execute(null);
+
+                layer.GetAnalyticsDataset().CanAcquire.Should().BeTrue();
+                viewModel.IsSetup.Should().BeTrue();
+                new[] { layer.TilePixelWidth, layer.TilePixelHeight, other.TilePixelWidth, other.TilePixelHeight }.Should().Equal(512, 442, 512, 442);
+                acquired.TilePixelWidth.Should().Be(1024);
+            }
+        }
+
+        /// <summary>
+        /// B4: selecting a tile set with integrated acquisition binds the parameter view models to
+        /// its dataset; values are written in seconds and metres, and edge particles to the layer
+        /// data.
+        /// </summary>
+        [Test]
+        public void IntegratedAcquisition_ParameterViewModelsWriteTheDatasetOfTheSelectedTileSet()
+        {
+            using (var host = JoinStandInHost())
+            {
+                host.AddMineralogyServices();
+                host.UseFdi(FdiType.Bruker);
+                var viewModel = new SetupTabViewModel();
+                var layer = host.AddTileLayer("Tile set 1", select: true);
+                var parameters = layer.GetAnalyticsDataset().DatasetParameters;
+
+                viewModel.DwellViewModel.EdsDwellTime = new Dwell(20, TimeUnit.Microseconds);
+                viewModel.XRaySpacingParameterViewModel.XRaySpacing = Length.FromMicrometers(3);
+                viewModel.DatasetParameterGrainSizeViewModel.GrainSize = Length.FromMicrometers(5);
+                viewModel.AcquisitionModeParameterViewModel.IncludeEdgeParticles = false;
+
+                parameters.DwellTime.Value.Should().BeApproximately(20e-6, 1e-12);
+                parameters.XRaySpacing.Value.Should().BeApproximately(3e-6, 1e-12);
+                parameters.GrainSize.Value.Should().BeApproximately(5e-6, 1e-12);
+                AnalyticsServices.Get<Maps.Analytics.Plugin.Services.AnalyticsLayerDataService.IAnalyticsLayerDataService>()
+                                 .GetLayerData(layer).SkipEdgeParticles.Should().BeTrue();
+            }
+        }
+
+        /// <summary>
+        /// The acquisition mode's name decides which fields show: "grid" only X-ray spacing,
+        /// "centroid" only grain size, any other both.
+        /// </summary>
+        [Test]
+        public void AcquisitionModeName_ShowsOnlyTheFieldsTheModeNeeds()
+        {
+            using (var host = JoinStandInHost())
+            {
+                host.AddMineralogyServices();
+                host.UseFdi(FdiType.Bruker);
+                var viewModel = new SetupTabViewModel();
+                host.AddTileLayer("Tile set 1", select: true);
+                var mode = viewModel.AcquisitionModeParameterViewModel;
+
+                mode.AcquisitionMode = "Grid";
+                new[] { viewModel.IsXRaySpacingNeeded, viewModel.IsGrainSizeNeeded }.Should().Equal(true, false);
+                mode.AcquisitionMode = "Centroid (beta)";
+                new[] { viewModel.IsXRaySpacingNeeded, viewModel.IsGrainSizeNeeded, mode.CentroidModeSelected }.Should().Equal(false, true, true);
+                mode.AcquisitionMode = "Mapping";
+                new[] { viewModel.IsXRaySpacingNeeded, viewModel.IsGrainSizeNeeded }.Should().Equal(true, true);
+            }
         }
     }
 }

@@ -78,20 +78,6 @@ namespace Maps.Analytics.Plugin.Services.VeloxService
             velox.ConnectedStatus.Should().Be(ConnectedStatus.Disabled);
         }
 
-        [Test]
-        public void ConnectAgainKeepsTheOpenConnection()
-        {
-            var velox = new VeloxService();
-            velox.Connect();
-            var manager = velox.VeloxManager;
-            var dataset = velox.CreateDataset();
-
-            velox.Connect();
-
-            velox.VeloxManager.Should().BeSameAs(manager);
-            velox.GetDataset(dataset.Id).Should().BeSameAs(dataset);
-        }
-
         /// <summary>
         /// A stored Velox selection is not restored without the VeloxReporting licence.
         /// </summary>

@@ -4,9 +4,6 @@ using System.Linq;
 using FluentAssertions;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Common.DataContractSerializer;
-using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard;
-using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Common;
-using Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps;
 using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider;
 using Maps.Analytics.Plugin.Services;
 using Maps.Analytics.Plugin.Services.BseCalibrationService;
@@ -164,9 +161,19 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
 
         public HostAnalyticsService Analytics { get; } = new HostAnalyticsService();
 
-        /// <summary>The FDI provider with the given device selected (as AP:244-257 and C4 Apply).</summary>
+        /// <summary>
+        /// The FDI provider with the given device (Bruker or Velox) selected (as AP:244-257 and C4
+        /// Apply). Under Mono FdiProviderFactory.Create cannot be compiled (it names the simulator,
+        /// whose settings window is WPF), so a factory stub hands out the same stand-in device.
+        /// </summary>
         public IFdiService UseFdi(FdiType fdiType)
         {
+            var logger = AnalyticsServices.Get<Maps.Analytics.Plugin.Services.FdiLoggerService.IFdiLoggerService>();
+            var factory = MockRepository.GenerateStub<IFdiProviderFactory>();
+            factory.Stub(f => f.Create(fdiType)).Return(fdiType == FdiType.Bruker
+                ? (global::Fdi.Interface.IFdi)new global::Fdi.Bruker.FdiModel.Fdi(logger)
+                : new global::Fdi.Velox.FdiModel.Fdi(logger));
+            AnalyticsServices.Register<IFdiProviderFactory>(() => factory);
             AnalyticsServices.Register<IFdiAnalyticsProvider>(() => new FdiAnalyticsProvider());
             var fdiService = AnalyticsServices.Get<IFdiService>();
             fdiService.SelectFdi(fdiType);
@@ -184,12 +191,14 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
 
         /// <summary>
         /// The mineralogy services the setup tab resolves, made as SetupMineralogySpecificServices
-        /// (AP:311) makes them, and the segmentation wizard with its steps (no views).
+        /// (AP:311) makes them. Not the segmentation wizard: its steps hold WPF images (no
+        /// PresentationCore under Mono).
         /// </summary>
         public void AddMineralogyServices()
         {
             var dir = Plugin.MineralogySystemDataDir;
             var configProvider = MapsServices.GetService<IConfigurationProvider>();
+            AnalyticsServices.Register<IDataContractSerializerWrapperFactory>(() => new DataContractSerializerWrapperFactory());
             AnalyticsServices.Register<ISegmentationSettingsFileHandlerService>(() => new SegmentationSettingsFileHandlerService(
                 new ImageProcessing.SampleSegmentation.SampleSegmentationSettingsFileHandler(), configProvider, Dialogs, dir));
             AnalyticsServices.Register<Fei.Applications.NanoMineral.Database.INearbyMineralFinderService>(() => new NanoMineralModel.MineralDatabase.NearbyMineralFinderServiceAsNullOnly());
@@ -203,14 +212,6 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
             AnalyticsServices.Register<IBseCalibrationService>(() => new BseCalibrationService(Microscope, new FileWrap(), fileHandler, Analytics, nanominApp, new BseCalibrationFactory()));
             AnalyticsServices.Register<IMiningTagSuggestionsFileHandler>(() => new MiningTagSuggestionsFileHandler(dir));
             AnalyticsServices.Register<IMiningTagSuggestionService>(() => new MiningTagSuggestionService());
-
-            var wizard = new SegmentationWizardWorkflow(Workflows, AnalyticsServices.Get<ISegmentationSettingsFileHandlerService>(), AnalyticsServices.Get<IDispatcherService>());
-            wizard.Steps = new System.Collections.Generic.List<Maps.Plugins.Interfaces.Workflow.IWorkflowStep>
-            {
-                new BseThresholdStep(wizard, Microscope, Dialogs), new ParticleSplitStep(wizard, new ParticleSplitStrengthCalculator(wizard)),
-                new GrainSplitStep(wizard, new GrainSplitStrengthCalculator(wizard)), new SaveSettingsStep(wizard, AnalyticsServices.Get<ISegmentationSettingsFileHandlerService>())
-            };
-            Workflows.AddWorkflows(new[] { wizard });
         }
 
         /// <summary>The stand-in device dataset behind a layer's Velox dataset.</summary>

@@ -1,5 +1,4 @@
 // Stand-in for the analytics device drivers (FDI): not the real product.
-using System.Windows;
 using Fdi.Interface;
 using Fdi.Interface.ApplicationLogger;
 using Maps.Stubs.Devices;
@@ -14,6 +13,6 @@ namespace Fdi.Simulator.FdiModel.Fdi
         {
         }
 
-        public Window GetSettingsWindow() => new Window { Title = "Simulator settings" };
+        public SimulatorSettingsWindow GetSettingsWindow() => new SimulatorSettingsWindow("Simulator settings");
     }
 }
