@@ -362,7 +362,16 @@ namespace Maps.Analytics.Plugin.Jobs
         {
             if (currentMineralogyJob != null && State == JobState.Pending)
             {
-                CheckExportLocationIsValid();
+                // Mended: an invalid location threw OperationCanceledException out of this handler
+                // (into the settings change or the file watcher) and left the idle engine Stopped.
+                try
+                {
+                    CheckExportLocationIsValid();
+                }
+                catch (OperationCanceledException)
+                {
+                    State = JobState.Pending;
+                }
             }
         }
           

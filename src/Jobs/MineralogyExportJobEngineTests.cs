@@ -174,7 +174,7 @@ namespace Maps.Analytics.Plugin.Jobs
         [Test]
         public void RunningAnExportJob_WithAnInvalidExportLocation_WarnsAndStopsWithoutExporting()
         {
-            Directory.Delete(exportDir, true);
+            configurationService.Configuration.MineralogyTileSetExportLocation = Path.Combine(root, "Missing");
             var stopped = 0;
             engine.Stopped += (s, e) => stopped++;
 
@@ -188,6 +188,18 @@ namespace Maps.Analytics.Plugin.Jobs
                    .Single()[0].Should().Be("Invalid Export Location");
             database.GetArgumentsForCallsMadeOn(d => d.UpdateTileLayerEntryWithFinalResult(null, null, null, null)).Should().BeEmpty();
             Directory.Exists(Path.Combine(root, "Staging")).Should().BeFalse();
+        }
+
+        [Test]
+        public void ExportLocationBecomingInvalidAfterAnExport_MarksTheJobUnstartableAndLeavesTheEngineReady()
+        {
+            var job = QueueAndRun();
+
+            configurationService.Configuration.MineralogyTileSetExportLocation = Path.Combine(root, "Missing");
+
+            job.CanBeStarted.Should().BeFalse();
+            job.ErrorMessage.Should().Contain("Data Export Location");
+            engine.State.Should().Be(JobState.Pending);
         }
 
         [Test]

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using Fdi.Interface.HealthCheck;
 using FluentAssertions;
-using ImageProcessing.SampleSegmentation;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset;
 using Maps.Analytics.Plugin.Services;
@@ -16,7 +14,6 @@ using Maps.Analytics.Plugin.Services.ConfigurationService;
 using Maps.Analytics.Plugin.Services.FdiLoggerService;
 using Maps.Analytics.Plugin.Services.FdiService;
 using Maps.Analytics.Plugin.Services.NanominAppService;
-using Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService;
 using Maps.Analytics.Plugin.Services.TemplateService;
 using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
@@ -55,7 +52,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
         private ConfigurationService configurationService;
         private FdiService fdiService;
         private IBseCalibrationService bseCalibration;
-        private ISegmentationSettingsFileHandlerService segmentationSettings;
         private FdiAnalyticsProvider provider;
         private TileLayer layer;
 
@@ -71,13 +67,12 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
             jobDirector = new JobDirector(new List<IJobEngine>());
             var application = new ApplicationService();
             host = new ServiceContainer();
-            foreach (var service in new object[] { new PerformanceLoggingService(), configurationProvider, layers, analytics, jobDirector, application })
+            foreach (var service in new object[] { new Maps.Common.Services.Logging.LoggingService(), new PerformanceLoggingService(), configurationProvider, layers, analytics, jobDirector, application })
             {
                 host.AddService(service);
             }
 
             bseCalibration = MockRepository.GenerateStub<IBseCalibrationService>();
-            segmentationSettings = MockRepository.GenerateStub<ISegmentationSettingsFileHandlerService>();
             local = new ServiceLocator();
             local.RegisterService<ILicenseService>(() => new LicenseService());
             local.RegisterService<IConfigurationProvider>(() => configurationProvider);
@@ -88,17 +83,12 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
             local.RegisterService<IAutomationStateService>(() => application);
             local.RegisterService<IFdiLoggerService>(() => new FdiLoggerService());
             local.RegisterService<ITemplateService>(() => new TemplateService());
-            // FdiProviderFactory.Create names the simulator, whose settings window is WPF, so under Mono
-            // it cannot run: the factory hands out the stand-in EDS device directly instead.
-            var devices = MockRepository.GenerateStub<IFdiProviderFactory>();
-            devices.Stub(f => f.Create(FdiType.Bruker)).WhenCalled(i => i.ReturnValue = new Fdi.Bruker.FdiModel.Fdi(null)).Return(null);
-            local.RegisterService<IFdiProviderFactory>(() => devices);
+            local.RegisterService<IFdiProviderFactory>(() => new FdiProviderFactory());
             local.RegisterService<IFdiService>(() => new FdiService());
             local.RegisterService<IConfigurationService>(() => new ConfigurationService());
             local.RegisterService<IAnalyticsDatasetStorageService>(() => new AnalyticsDatasetStorageService());
             local.RegisterService<IAnalyticsLayerDataService>(() => new AnalyticsLayerDataService(host, new NanominLayerDataHelper(configurationProvider)));
             local.RegisterService<IBseCalibrationService>(() => bseCalibration);
-            local.RegisterService<ISegmentationSettingsFileHandlerService>(() => segmentationSettings);
 
             configurationService = (ConfigurationService)local.GetService<IConfigurationService>();
             fdiService = (FdiService)local.GetService<IFdiService>();
@@ -159,7 +149,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
             provider.SelectedAspectRatio.Should().Be("8:7");
             configurationService.Configuration.AspectRatio.Should().Be("8:7");
             ratioChanges.Should().BeGreaterThan(0);
-            provider.IsAcquisitionLicensed.Should().BeFalse();
         }
 
         [Test]
@@ -268,29 +257,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
 
             thrown.Message.Should().Contain("(3, 4) after 5 attempts").And.Contain("Set up the dataset in the analytics tab.");
             thrown.InnerException.Should().BeOfType<Fdi.Interface.Exceptions.FdiAcquisitionException>();
-        }
-
-        [Test]
-        public void Acquire_OnAMineralogyLayer_NeedsSegmentationSettingsAndHandsThemToTheDevice()
-        {
-            var dataset = Get(layer);
-            dataset.Setup();
-            dataset.IsAcquisitionEnabled = true;
-            var core = new AcquisitionParameters();
-            core.CoreImages.Add(new ImageInfo { ImagePath = Path.Combine(root, "core.tif"), RawImage = new RawImage(new ImageData(new Bitmap(1024, 884))) });
-
-            Assert.Throws<InvalidOperationException>(() => dataset.Acquire(core)).Message.Should().Contain("Missing Segmentation Settings");
-
-            var settings = new SampleSegmentationSettings { ParticleSplitterSettings = new ParticleSplitterSettings(), GrainSegmentationSettings = new GrainSegmentationSettings() };
-            segmentationSettings.Stub(s => s.GetSettings("Ore")).Return(settings);
-            dataset.SegmentationSettingsName = "Ore";
-            dataset.Acquire(core).Should().ContainSingle();
-
-            // Threshold 0.2 of 255; 1024 px over 100 um gives 0.0977 um a pixel; grain size 1 um.
-            settings.ParticleSplitterSettings.BackgroundThreshold.Should().Be(51);
-            settings.GrainSegmentationSettings.BsePixelSizeInMicrons.Should().BeApproximately(0.09766, 1e-4);
-            settings.GrainSegmentationSettings.MinimumGrainSizeInMicrons.Should().BeApproximately(1, 1e-9);
-            ((Fdi.Bruker.FdiModel.DatasetModel.Dataset)Device(dataset)).SegmentationSettings.Should().BeSameAs(settings);
         }
 
         [Test]

@@ -73,5 +73,27 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.SetupDialog
             SetupDialogViewModel viewModel = new SetupDialogViewModel();
         }
 
+        /// <summary>
+        /// B3: "To microscope" applies the selected tile set to the connected microscope (the
+        /// stand-in TEM), which takes over its resolution.
+        /// </summary>
+        [Test]
+        public void ToMicroscopeCommand_AppliesTheSelectedTileSetToTheMicroscope()
+        {
+            serviceLocatorStub = new Maps.Plugins.Services.ServiceLocator.ServiceLocator();
+            serviceContainerStub = new ServiceContainer();
+            using (var host = new VeloxParameters.SetupTabHost(serviceContainerStub))
+            {
+                var layer = host.AddTileLayer("Tile set 1", select: true);
+                layer.TilePixelWidth = 2048;
+                layer.TilePixelHeight = 2048;
+
+                new SetupDialogContentViewModel().ToMicroscopeCommand.Execute(null);
+
+                Assert.AreSame(layer, host.Microscope.AppliedTileLayer);
+                Assert.AreEqual(2048, host.Microscope.Resolution.Width);
+            }
+        }
+
     }
 }
