@@ -76,11 +76,7 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
             AnalyticsServices.Register<IAutomationStateService>(() => applicationService);
             AnalyticsServices.Register<IDialogService>(() => dialogService);
             AnalyticsServices.Register<IFdiLoggerService>(() => new FdiLoggerService());
-            // FdiProviderFactory.Create cannot be compiled under Mono (it names the simulator, whose
-            // settings window is WPF), so the factory hands out the Bruker FDI directly.
-            var fdiProviderFactory = MockRepository.GenerateStub<IFdiProviderFactory>();
-            fdiProviderFactory.Stub(f => f.Create(FdiType.Bruker)).Return(new Fdi.Bruker.FdiModel.Fdi(new FdiLoggerService()));
-            AnalyticsServices.Register<IFdiProviderFactory>(() => fdiProviderFactory);
+            AnalyticsServices.Register<IFdiProviderFactory>(() => new FdiProviderFactory());
             AnalyticsServices.Register<IFdiService>(() => new FdiService());
             AnalyticsServices.Register<IConfigurationService>(() => new ConfigurationService());
             AnalyticsServices.Register<IFdiAnalyticsProvider>(() => new FdiAnalyticsProvider());

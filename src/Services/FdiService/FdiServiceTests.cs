@@ -176,8 +176,7 @@ namespace Maps.Analytics.Plugin.Services.FdiService
 
         /// <summary>
         /// A device made with the plug-in's FDI logger logs to Maps; its health is followed until
-        /// another provider is selected. (The real factory cannot be compiled under Mono: it names
-        /// the simulator, whose settings-window member is WPF-typed.)
+        /// another provider is selected.
         /// </summary>
         [Test]
         public void SelectedDeviceLogsToMapsAndReportsItsHealthUntilReplaced()

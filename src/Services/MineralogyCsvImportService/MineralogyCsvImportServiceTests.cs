@@ -71,11 +71,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
             AnalyticsServices.Register<IConfigurationProvider>(() => configProvider);
             AnalyticsServices.Register<IAutomationStateService>(() => new ApplicationService());
             AnalyticsServices.Register<IFdiLoggerService>(() => new FdiLoggerService.FdiLoggerService());
-            // FdiProviderFactory.Create cannot be compiled under Mono (it names the simulator, whose
-            // settings window is WPF), so the factory hands out the Bruker FDI directly.
-            var fdiProviderFactory = MockRepository.GenerateStub<IFdiProviderFactory>();
-            fdiProviderFactory.Stub(f => f.Create(FdiType.Bruker)).Return(new Fdi.Bruker.FdiModel.Fdi(new FdiLoggerService.FdiLoggerService()));
-            AnalyticsServices.Register<IFdiProviderFactory>(() => fdiProviderFactory);
+            AnalyticsServices.Register<IFdiProviderFactory>(() => new FdiProviderFactory());
             AnalyticsServices.Register<IFdiService>(() => new FdiService.FdiService());
             AnalyticsServices.Register<IConfigurationService>(() => new ConfigurationService.ConfigurationService());
             AnalyticsServices.Register<IFdiAnalyticsProvider>(() => new FdiAnalyticsProvider());

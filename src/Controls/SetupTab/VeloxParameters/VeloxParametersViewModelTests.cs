@@ -163,17 +163,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
 
         /// <summary>
         /// The FDI provider with the given device (Bruker or Velox) selected (as AP:244-257 and C4
-        /// Apply). Under Mono FdiProviderFactory.Create cannot be compiled (it names the simulator,
-        /// whose settings window is WPF), so a factory stub hands out the same stand-in device.
+        /// Apply).
         /// </summary>
         public IFdiService UseFdi(FdiType fdiType)
         {
-            var logger = AnalyticsServices.Get<Maps.Analytics.Plugin.Services.FdiLoggerService.IFdiLoggerService>();
-            var factory = MockRepository.GenerateStub<IFdiProviderFactory>();
-            factory.Stub(f => f.Create(fdiType)).Return(fdiType == FdiType.Bruker
-                ? (global::Fdi.Interface.IFdi)new global::Fdi.Bruker.FdiModel.Fdi(logger)
-                : new global::Fdi.Velox.FdiModel.Fdi(logger));
-            AnalyticsServices.Register<IFdiProviderFactory>(() => factory);
             AnalyticsServices.Register<IFdiAnalyticsProvider>(() => new FdiAnalyticsProvider());
             var fdiService = AnalyticsServices.Get<IFdiService>();
             fdiService.SelectFdi(fdiType);
