@@ -73,7 +73,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
                 p => DriveToTileSet(),
                 a => CanDriveToTileSet());
             DriveToTileSetCommand.IsAsynchronous = true;
-            AcquireNewImageCommand.IsExecutedOnUiThread = false;
+            DriveToTileSetCommand.IsExecutedOnUiThread = false;
         }
 
         private void AdjustThresholdPercentage(object sender, EventArgs e)
