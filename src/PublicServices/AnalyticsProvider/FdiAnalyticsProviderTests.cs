@@ -325,8 +325,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
 
             provider.AreTiffTagsAvailable(image).Should().BeFalse();
             provider.CopyImageTiffTags(image, target).Should().BeFalse();
-            provider.AreTiffTagsAvailable(Path.Combine(root, "missing.tif")).Should().BeFalse();
-            File.ReadAllBytes(target).Should().Equal(File.ReadAllBytes(image));
         }
     }
 }

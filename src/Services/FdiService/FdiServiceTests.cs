@@ -181,7 +181,9 @@ namespace Maps.Analytics.Plugin.Services.FdiService
         [Test]
         public void SelectedDeviceLogsToMapsAndReportsItsHealthUntilReplaced()
         {
-            fdiProviderFactoryStub.Stub(f => f.Create(FdiType.Velox)).Return(new Fdi.Velox.FdiModel.Fdi(new FdiLoggerService.FdiLoggerService()));
+            // The device comes from the plug-in's own factory, with the logger it resolves.
+            serviceLocatorStub.Stub(i => i.GetService<FdiLoggerService.IFdiLoggerService>()).Return(new FdiLoggerService.FdiLoggerService());
+            fdiProviderFactoryStub.Stub(f => f.Create(FdiType.Velox)).Return(new FdiProviderFactory().Create(FdiType.Velox));
             fdiService = new FdiService();
             var statusChanges = 0;
             fdiService.ConnectedStatusChanged += (s, e) => statusChanges++;

@@ -1,5 +1,4 @@
 // Stand-in for the mineral-analysis server contract (NanominService.Interface): not the real product.
-using System;
 using System.ServiceModel;
 
 namespace NanominService.Interface
@@ -8,13 +7,5 @@ namespace NanominService.Interface
     [ServiceContract]
     public interface ILogCallback
     {
-        [OperationContract(IsOneWay = true)]
-        void OnInfo(string message, string originator);
-
-        [OperationContract(IsOneWay = true)]
-        void OnWarn(string message, Exception exception, string originator);
-
-        [OperationContract(IsOneWay = true)]
-        void OnError(string message, Exception exception, string originator);
     }
 }

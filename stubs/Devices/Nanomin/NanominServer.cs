@@ -70,9 +70,6 @@ namespace Maps.Stubs.Devices
             }
         }
 
-        /// <summary>Tells every client that the database file has changed.</summary>
-        public void NotifyMreDatabaseChanged() => Tell(c => c.OnMreDatabaseChange());
-
         private void Tell(Action<INanominServiceCallback> message)
         {
             lock (clients)

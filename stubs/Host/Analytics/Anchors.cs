@@ -15,13 +15,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.Profiles
     }
 }
 
-namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Acquisition
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.Segmentation
 {
     internal static class NamespaceMarker

@@ -1,13 +1,6 @@
 // Stand-in for the host application's plug-in API: not the real product.
 // Namespaces that src imports but takes no type from; each holds one internal marker so that
 // it exists.
-namespace Maps.Plugins
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace Maps.Plugins.Data.DataTypes
 {
     internal static class NamespaceMarker
@@ -57,13 +50,6 @@ namespace Maps.Plugins.Interfaces.Data.Layer
     }
 }
 
-namespace Maps.Plugins.Interfaces.Data.Plugin
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace Maps.Plugins.Interfaces.Services.ConfigurationService
 {
     internal static class NamespaceMarker
@@ -100,13 +86,6 @@ namespace Maps.Plugins.Services.ProjectDatabase.DataTransportObject
 }
 
 namespace Maps.Plugins.Services.TileLayerList
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace Maps.Plugins.Views.Services.DialogFactoryService.Dialogs
 {
     internal static class NamespaceMarker
     {

@@ -1,6 +1,4 @@
 // Stand-in for the maker's NanoMineral basic types (BSE value in percent, 8 and 16 bit): not the real product.
-using System;
-
 namespace Fei.Applications.NanoMineral.BasicTypes.Models.BseCalibration
 {
     /// <summary>A BSE grey value, held in percent of full scale.</summary>
@@ -14,8 +12,6 @@ namespace Fei.Applications.NanoMineral.BasicTypes.Models.BseCalibration
         public double Percent { get; }
 
         public byte As8Bit => (byte)System.Math.Round(Percent * byte.MaxValue / 100d);
-
-        public ushort As16Bit => (ushort)System.Math.Round(Percent * ushort.MaxValue / 100d);
 
         public static BseValue FromPercent(double percent) => new BseValue(percent);
     }

@@ -4,10 +4,5 @@ namespace Fei.Applications.NanoMineral.BasicTypes
     /// <summary>A SEM configuration recipes are valid for.</summary>
     public interface ISemConfiguration
     {
-        string SemType { get; }
-
-        string XRayDetectorModel { get; }
-
-        double BeamVoltageKeV { get; }
     }
 }

@@ -8,11 +8,6 @@ namespace Fei.Applications.NanoMineral.BasicTypes.Models
     [DataContract]
     public class TileSet
     {
-        public TileSet(Guid id)
-        {
-            Id = id;
-        }
-
         [DataMember] public Guid Id { get; set; }
         [DataMember] public string Description { get; set; }
         [DataMember] public string Survey { get; set; }

@@ -9,11 +9,8 @@ namespace NanoMineralModel.LogicMigrations
     public class MineralLiveTimeLogicMigration : ILogicMigration
     {
         private const string Name = "MineralLiveTime";
-        private readonly MineralService mineralService;
-
         public MineralLiveTimeLogicMigration(MineralService mineralService)
         {
-            this.mineralService = mineralService;
         }
 
         public void Apply(XRayDatabaseContent content)

@@ -5,11 +5,8 @@ namespace NanoMineralModel.MineralDatabase
 {
     public class MineralService
     {
-        private readonly INearbyMineralFinderService nearbyMineralFinderService;
-
         public MineralService(INearbyMineralFinderService nearbyMineralFinderService)
         {
-            this.nearbyMineralFinderService = nearbyMineralFinderService;
         }
     }
 }

@@ -29,10 +29,6 @@ namespace Fei.Applications.Perseus.Base.Types
 
         public override int GetHashCode() => Radians.GetHashCode();
 
-        public static bool operator ==(Angle a, Angle b) => a.Equals(b);
-
-        public static bool operator !=(Angle a, Angle b) => !a.Equals(b);
-
         public override string ToString() => Degrees.ToString(CultureInfo.InvariantCulture) + "°";
     }
 }

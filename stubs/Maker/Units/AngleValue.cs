@@ -10,7 +10,5 @@ namespace Fei.Types
         }
 
         public double Radians { get; }
-
-        public double Degrees => Radians * 180d / System.Math.PI;
     }
 }

@@ -29,11 +29,7 @@ namespace Fei.Applications.Perseus.Base.Types
 
         public double Meters { get; }
 
-        public double Millimeters => Meters * 1e3;
-
         public double Micrometers => Meters * 1e6;
-
-        public double Nanometers => Meters * 1e9;
 
         public static Length FromMeters(double meters) => new Length(meters, LinearUnit.Meters);
 
@@ -42,8 +38,6 @@ namespace Fei.Applications.Perseus.Base.Types
         public static Length FromMicrometers(double micrometers) => new Length(micrometers, LinearUnit.Micrometers);
 
         public double GetValue(LinearUnit unit) => Meters / Factor(unit);
-
-        public double GetValue(LengthUnit unit) => Meters / Factor(unit);
 
         private static double Factor(LinearUnit unit)
         {
@@ -74,14 +68,6 @@ namespace Fei.Applications.Perseus.Base.Types
         public override int GetHashCode() => Meters.GetHashCode();
 
         public int CompareTo(Length other) => Meters.CompareTo(other.Meters);
-
-        public static bool operator ==(Length a, Length b) => a.Equals(b);
-
-        public static bool operator !=(Length a, Length b) => !a.Equals(b);
-
-        public static Length operator +(Length a, Length b) => FromMeters(a.Meters + b.Meters);
-
-        public static Length operator -(Length a, Length b) => FromMeters(a.Meters - b.Meters);
 
         public override string ToString() => Micrometers.ToString(CultureInfo.InvariantCulture) + " µm";
     }

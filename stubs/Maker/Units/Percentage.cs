@@ -17,9 +17,6 @@ namespace Fei.Types
 
         public double RawValue { get; }
 
-        /// <summary>The value as a fraction (50 % is 0.5).</summary>
-        public double Fraction => RawValue / 100d;
-
         public bool Equals(Percentage other) => !(other is null) && RawValue.Equals(other.RawValue);
 
         public override bool Equals(object obj) => Equals(obj as Percentage);

@@ -45,10 +45,6 @@ namespace Fei.Applications.Perseus.Base.Types
 
         public override int GetHashCode() => (X, Y, Z, R, T, B).GetHashCode();
 
-        public static bool operator ==(Position a, Position b) => a.Equals(b);
-
-        public static bool operator !=(Position a, Position b) => !a.Equals(b);
-
         public override string ToString() => $"X={X}, Y={Y}, Z={Z}, R={R}, T={T}";
     }
 }

@@ -17,8 +17,6 @@ namespace Fei.Types
 
         public override int GetHashCode() => Value.GetHashCode();
 
-        public static implicit operator double(StronglyTypedDouble<T> value) => value.Value;
-
         public override string ToString() => Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }

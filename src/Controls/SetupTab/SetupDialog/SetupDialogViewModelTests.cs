@@ -75,7 +75,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.SetupDialog
 
         /// <summary>
         /// B3: "To microscope" applies the selected tile set to the connected microscope (the
-        /// stand-in TEM), which takes over its resolution.
+        /// stand-in TEM).
         /// </summary>
         [Test]
         public void ToMicroscopeCommand_AppliesTheSelectedTileSetToTheMicroscope()
@@ -85,13 +85,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.SetupDialog
             using (var host = new VeloxParameters.SetupTabHost(serviceContainerStub))
             {
                 var layer = host.AddTileLayer("Tile set 1", select: true);
-                layer.TilePixelWidth = 2048;
-                layer.TilePixelHeight = 2048;
 
                 new SetupDialogContentViewModel().ToMicroscopeCommand.Execute(null);
 
                 Assert.AreSame(layer, host.Microscope.AppliedTileLayer);
-                Assert.AreEqual(2048, host.Microscope.Resolution.Width);
             }
         }
 

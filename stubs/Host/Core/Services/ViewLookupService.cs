@@ -16,10 +16,5 @@ namespace Maps.Plugins.Services.Host
         {
             Views[typeof(TViewModel)] = viewFactory;
         }
-
-        public object CreateView(object viewModel)
-        {
-            return viewModel != null && Views.TryGetValue(viewModel.GetType(), out var factory) ? factory() : null;
-        }
     }
 }

@@ -25,11 +25,6 @@ namespace Maps.Plugins.Services.Host
 
         public RequestedWorkflowPanelSize PanelSize { get; private set; }
 
-        public void AddWorkflows(IEnumerable<IWorkflow> newWorkflows)
-        {
-            workflows.AddRange(newWorkflows);
-        }
-
         public IEnumerable<IWorkflow> GetWorkflows()
         {
             return workflows.ToList();

@@ -8,12 +8,6 @@ namespace Fdi.Interface.ApplicationLogger
     {
         void LogInfo(string message, string originator);
 
-        void LogWarn(string message, string originator);
-
-        void LogWarn(string message, Exception exception, string originator);
-
-        void LogError(string message, Exception exception, string originator);
-
         void LogPerformance(string message, TimeSpan timeSpan, string originator);
     }
 }

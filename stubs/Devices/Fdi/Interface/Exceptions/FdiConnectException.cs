@@ -6,9 +6,5 @@ namespace Fdi.Interface.Exceptions
     /// <summary>The device could not be connected.</summary>
     public class FdiConnectException : Exception
     {
-        public FdiConnectException(string message, Exception innerException = null)
-            : base(message, innerException)
-        {
-        }
     }
 }

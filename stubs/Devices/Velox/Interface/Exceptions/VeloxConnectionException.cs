@@ -5,9 +5,5 @@ namespace Maps.Analytics.Velox.Interface.Exceptions
 {
     public class VeloxConnectionException : Exception
     {
-        public VeloxConnectionException(string message, Exception innerException = null)
-            : base(message, innerException)
-        {
-        }
     }
 }

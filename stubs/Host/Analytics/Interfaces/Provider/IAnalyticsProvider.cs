@@ -1,9 +1,6 @@
 // Stand-in for the host application's analytics API: not the real product.
 using System;
-using Maps.Plugins.Interfaces;
-using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset;
-using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.LayerData;
 
 namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider
 {
@@ -22,15 +19,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider
 
         event EventHandler SelectedAspectRatioChanged;
 
-        event EventHandler ProviderChanged;
-
-        /// <summary>Raised when <see cref="GetHealthStatus"/> may answer differently.</summary>
-        event EventHandler StatusChanged;
-
-        AnalyticsHealthStatus GetHealthStatus();
-
         IAnalyticsDataset GetDataset(ILayer layer, IConfigurationProvider configurationProvider);
-
-        IAnalyticsLayerData GetLayerData(ILayer layer);
     }
 }

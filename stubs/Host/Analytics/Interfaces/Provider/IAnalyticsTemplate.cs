@@ -16,10 +16,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider
 
         Guid MapsTemplateId { get; set; }
 
-        string NanominProcessingRecipe { get; set; }
-
         string SegmentationSettingsName { get; set; }
-
-        event EventHandler Changed;
     }
 }

@@ -7,16 +7,12 @@ namespace Maps.Licensing.Interfaces
     public enum LicenseOptionName
     {
         Analytics,
-        AnalyticsPlugin,
         SelectAnalytics_V0,
         Mineralogy,
-        MineralogyPlugin,
         Mineralogy_V0,
         MineralogyAnalysis,
         IsMineralogyClassification,
-        NanoMineralize,
         NanomineralReports,
-        Reporting,
         VeloxReporting
     }
 }

@@ -10,8 +10,6 @@ namespace Maps.Plugins.DataTypes
     public enum LayerPermission
     {
         All = 0,
-        NoRemove = 1,
-        NoRename = 2,
-        NoMove = 4
+        NoRemove = 1
     }
 }

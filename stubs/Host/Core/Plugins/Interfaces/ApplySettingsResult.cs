@@ -3,8 +3,6 @@ namespace Maps.Plugins.Interfaces
 {
     public enum ApplySettingsResult
     {
-        Success,
-        Failed,
-        RestartRequired
+        Success
     }
 }

@@ -8,13 +8,7 @@ namespace Maps.Plugins.Interfaces
     /// </summary>
     public interface IAnnotationManager
     {
-        string DisplayName { get; }
-
-        string AnnotationDefaultName { get; }
-
         Guid PluginGuid { get; }
-
-        bool CanServe(IAnnotationLayer layer);
 
         /// <summary>
         /// Called when a new annotation layer of this manager is created; false refuses it.

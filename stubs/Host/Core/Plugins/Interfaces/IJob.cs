@@ -1,7 +1,6 @@
 // Stand-in for the host application's plug-in API: not the real product.
 namespace Maps.Plugins.Interfaces
 {
-    using System;
     using Maps.Common.PerseusBase;
 
     /// <summary>
@@ -9,19 +8,7 @@ namespace Maps.Plugins.Interfaces
     /// </summary>
     public interface IJob
     {
-        Guid PluginGuid { get; }
-
-        string DisplayName { get; }
-
-        bool UsesMicroscope { get; }
-
-        bool CanBeStarted { get; }
-
-        bool IsScheduled { get; }
-
         JobState JobState { get; set; }
-
-        double Progress { get; set; }
 
         string ErrorMessage { get; set; }
     }

@@ -2,44 +2,17 @@
 namespace Maps.Plugins.Interfaces
 {
     using System;
-    using Maps.Common.PerseusBase;
 
     /// <summary>
     /// Runs the jobs it can serve, one at a time.
     /// </summary>
     public interface IJobEngine : IDisposable
     {
-        event EventHandler CanStartChanged;
-
-        event EventHandler StateChanged;
-
-        event EventHandler ProgressChanged;
-
         event EventHandler Stopped;
 
         event EventHandler Completed;
 
-        event EventHandler CurrentActivityDescriptionChanged;
-
-        event EventHandler<WarningEventArgs> Warning;
-
         event EventHandler<JobErrorEventArgs> Error;
-
-        Guid EngineGuid { get; }
-
-        bool UsesMicroscope { get; }
-
-        IJob CurrentJob { get; }
-
-        bool CanStart { get; }
-
-        bool SupportsStop { get; }
-
-        JobState State { get; }
-
-        double Progress { get; }
-
-        string CurrentActivityDescription { get; }
 
         bool CanServeJob(IJob job);
 
@@ -50,7 +23,5 @@ namespace Maps.Plugins.Interfaces
         bool CheckPrerequisites(IJob job, out Tuple<string, Func<bool>> tupleCallback);
 
         void Start(IJob job);
-
-        void Stop();
     }
 }

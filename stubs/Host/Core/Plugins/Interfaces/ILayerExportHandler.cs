@@ -1,13 +1,11 @@
 // Stand-in for the host application's plug-in API: not the real product.
 namespace Maps.Plugins.Interfaces
 {
-    using Maps.Plugins.Interfaces.Services;
 
     /// <summary>
     /// Copies a plug-in's data of a layer when the layer is exported to another project.
     /// </summary>
     public interface ILayerExportHandler
     {
-        void OnExportLayer(ILayer sourceLayer, ILayer targetLayer, IConfigurationProvider targetProjectConfigurationProvider);
     }
 }

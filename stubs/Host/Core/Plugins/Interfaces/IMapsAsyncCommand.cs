@@ -6,6 +6,5 @@ namespace Maps.Plugins.Interfaces
     /// </summary>
     public interface IMapsAsyncCommand : IMapsCommand
     {
-        bool IsExecuting { get; }
     }
 }

@@ -11,8 +11,6 @@ namespace Maps.Plugins.Interfaces
     {
         Guid PluginGuid { get; }
 
-        IApplicationState DefaultState { get; }
-
         void Initialize(IServiceLocator serviceLocator);
 
         void Close();

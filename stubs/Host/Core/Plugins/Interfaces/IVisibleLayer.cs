@@ -6,6 +6,5 @@ namespace Maps.Plugins.Interfaces
     /// </summary>
     public interface IVisibleLayer : ILayer
     {
-        bool IsVisible { get; set; }
     }
 }

@@ -17,10 +17,6 @@ namespace Maps.Plugins.ViewModels
         private readonly Action<object> executeAction;
         private readonly Func<object, bool> canExecuteFunc;
 
-        protected Command()
-        {
-        }
-
         private Command(string name, Action<object> execute, Func<object, bool> canExecute)
         {
             Name = name;
@@ -35,8 +31,6 @@ namespace Maps.Plugins.ViewModels
         public bool IsAsynchronous { get; set; }
 
         public bool IsExecutedOnUiThread { get; set; } = true;
-
-        public bool ShowWaitCursor { get; set; }
 
         public static Command CreateCommand(string name, Action<object> execute, Func<object, bool> canExecute = null)
         {

@@ -19,7 +19,5 @@ namespace Maps.Plugins.Services.Host
         public ObservableCollection<IChannelDefinition> Channels { get; } = new ObservableCollection<IChannelDefinition>();
 
         public ReadOnlyObservableCollection<IChannelDefinition> ChannelDefinitions { get; }
-
-        public bool IsVisible { get; set; } = true;
     }
 }

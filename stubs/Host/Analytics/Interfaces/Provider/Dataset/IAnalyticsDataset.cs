@@ -1,7 +1,6 @@
 // Stand-in for the host application's analytics API: not the real product.
 using System;
 using System.Collections.Generic;
-using Maps.Plugins.Interfaces.Services;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset.AnalyticsDatasetParameters;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.LayerData;
 
@@ -26,8 +25,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
 
         bool CanSetup { get; }
 
-        event EventHandler SetupHintChanged;
-
         IAnalyticsSetupResult Setup();
 
         void Reset();
@@ -36,20 +33,12 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
 
         event EventHandler CanAcquireChanged;
 
-        List<IImageResult> Acquire(AcquisitionParameters acquisitionParameters);
-
-        void Stop();
-
         TimeSpan EstimatedTime { get; }
 
         List<IChannel> Channels { get; }
 
         List<IAnalyticsChannelGroup> ChannelGroups { get; }
 
-        Dictionary<string, string> Metadata { get; }
-
         void Copy(IAnalyticsDataset analyticsDataset);
-
-        void Save(IConfigurationProvider projectConfigurationProvider = null);
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the host application's analytics API: not the real product.
-using System;
 using System.Collections.Generic;
 
 namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset
@@ -11,12 +10,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
     {
         string Path { get; }
 
-        Guid ChannelId { get; }
-
-        AcquisitionParameters AcquisitionParameters { get; }
-
         Dictionary<string, string> Metadata { get; }
-
-        List<IResultFile> ResultFiles { get; }
     }
 }

@@ -7,7 +7,5 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
     public interface IResultFile
     {
         string Name { get; }
-
-        string File { get; }
     }
 }

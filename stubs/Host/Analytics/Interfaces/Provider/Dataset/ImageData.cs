@@ -10,11 +10,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
     {
         private readonly Bitmap bitmap;
 
-        public ImageData(Bitmap bitmap)
-        {
-            this.bitmap = bitmap;
-        }
-
         /// <summary>A copy, so the caller may change or dispose it.</summary>
         public Bitmap ToBitmap()
         {

@@ -6,11 +6,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
     /// </summary>
     public class RawImage
     {
-        public RawImage(ImageData image)
-        {
-            Image = image;
-        }
-
         public ImageData Image { get; }
     }
 }

@@ -1,8 +1,6 @@
 // Stand-in for the host application's plug-in API: not the real product.
 namespace Maps.Plugins.Interfaces.Controls
 {
-    using System;
-    using System.Windows.Controls;
 
     /// <summary>
     /// A control a plug-in adds to the host's UI. Only views touch Control; view models and
@@ -10,8 +8,5 @@ namespace Maps.Plugins.Interfaces.Controls
     /// </summary>
     public interface IPluginControl
     {
-        Guid PluginGuid { get; }
-
-        Control Control { get; }
     }
 }

@@ -7,11 +7,5 @@ namespace Maps.Plugins.Interfaces.Controls
     public interface ITileLayerMainEditControl : IPluginControl
     {
         string Header { get; }
-
-        string HeaderImageResourceString { get; }
-
-        int RequestedPositionInUi { get; }
-
-        bool CanServe(ITileLayer tileLayer);
     }
 }

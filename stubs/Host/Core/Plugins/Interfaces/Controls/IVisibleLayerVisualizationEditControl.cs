@@ -7,9 +7,5 @@ namespace Maps.Plugins.Interfaces.Controls
     public interface IVisibleLayerVisualizationEditControl : IPluginControl
     {
         string Header { get; }
-
-        int RequestedPositionInUi { get; }
-
-        bool CanServe(IVisibleLayer item);
     }
 }

@@ -4,7 +4,6 @@ namespace Maps.Plugins.Interfaces.Services
     public enum RequestedWorkflowPanelSize
     {
         DefaultPanel,
-        LargePanel,
         ExtraLargePanel
     }
 }

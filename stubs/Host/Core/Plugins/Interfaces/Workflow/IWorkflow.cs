@@ -2,7 +2,6 @@
 namespace Maps.Plugins.Interfaces.Workflow
 {
     using System;
-    using System.Collections.Generic;
 
     /// <summary>
     /// A guided sequence of steps the host shows in its workflow panel.
@@ -13,31 +12,13 @@ namespace Maps.Plugins.Interfaces.Workflow
 
         event EventHandler WorkflowFinished;
 
-        Guid Id { get; }
-
-        Guid PluginGuid { get; }
-
         string Name { get; }
 
-        string Description { get; }
-
-        IEnumerable<IWorkflowStep> Steps { get; set; }
-
         IWorkflowStep CurrentStep { get; set; }
-
-        bool CanStartWorkflow { get; }
-
-        string CantStartWorkflowReason { get; }
 
         void StartWorkflow();
 
         void MoveNext();
-
-        bool NextStepAvailable();
-
-        void MovePrevious();
-
-        bool PreviousStepAvailable();
 
         void EndWorkflow(bool interupt);
     }

@@ -9,7 +9,5 @@ namespace Maps.Plugins.Interfaces.Workflow
     public interface IWorkflowFactory
     {
         IList<IWorkflow> GetWorkflows();
-
-        void InitializeWorkflows(IWorkflowCreator creator);
     }
 }

@@ -1,17 +1,12 @@
 // Stand-in for the host application's plug-in API: not the real product.
 namespace Maps.Plugins.Interfaces.Workflow
 {
-    using System;
 
     /// <summary>
     /// One step of a workflow.
     /// </summary>
     public interface IWorkflowStep
     {
-        event EventHandler CompletedChanged;
-
-        event EventHandler LockedChanged;
-
         string Name { get; }
 
         bool SkipStep { get; }

@@ -6,6 +6,5 @@ namespace Maps.Plugins.Interfaces.Workflow
     /// </summary>
     public interface IWorkflowStepControlContainer : Maps.Plugins.Interfaces.Controls.IPluginControl
     {
-        IWorkflowStep Step { get; }
     }
 }

@@ -2,7 +2,6 @@
 namespace Maps.Plugins.ViewModels.Interfaces
 {
     using System;
-    using Maps.Plugins.Interfaces;
 
     /// <summary>
     /// A plug-in's settings model behind a settings tab.
@@ -10,15 +9,5 @@ namespace Maps.Plugins.ViewModels.Interfaces
     public interface ISettings
     {
         event EventHandler AreSettingsChanged;
-
-        bool IsValid { get; }
-
-        bool IsDirty { get; }
-
-        ApplySettingsResult Apply();
-
-        void ImportSettings();
-
-        void RefreshSettings();
     }
 }

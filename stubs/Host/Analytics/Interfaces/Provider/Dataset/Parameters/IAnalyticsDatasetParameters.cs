@@ -18,16 +18,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
 
         IAnalyticsBseThreshold BseThreshold { get; }
 
-        IAnalyticsTileImageHFW TileImageHfw { get; }
-
-        IAnalyticsExternalDatasetId ExternalDatasetId { get; }
-
-        IAnalyticsBseDwellTime BseDwellTime { get; }
-
-        IAnalyticsBseHighVoltage BseHighVoltage { get; }
-
-        IAnalyticsSystemType SystemType { get; }
-
         IAnalyticsProcessingRecipe ProcessingRecipe { get; }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the host application's analytics API: not the real product.
-using System;
 using System.Collections.Generic;
 
 namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset.AnalyticsDatasetParameters
@@ -9,8 +8,6 @@ namespace Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Da
     /// </summary>
     public interface IAnalyticsElements : IAnalyticsDatasetParameter
     {
-        event EventHandler ElementsChanged;
-
         List<string> GetElements();
 
         void SetElements(List<string> elements);

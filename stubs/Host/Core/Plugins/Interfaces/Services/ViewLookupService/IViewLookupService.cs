@@ -10,10 +10,5 @@ namespace Maps.Plugins.Interfaces.Services.ViewLookupService
     public interface IViewLookupService
     {
         void RegisterView<TViewModel>(Func<object> viewFactory);
-
-        /// <summary>
-        /// A new view for the view model's type, or null.
-        /// </summary>
-        object CreateView(object viewModel);
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host application's plug-in API: not the real product.
 namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs
 {
-    using System;
     using System.Collections.Generic;
     using Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageDialog;
 
@@ -10,8 +9,6 @@ namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs
     /// </summary>
     public interface IDialogViewModel
     {
-        event EventHandler Closed;
-
         string Title { get; }
 
         bool IsModal { get; }

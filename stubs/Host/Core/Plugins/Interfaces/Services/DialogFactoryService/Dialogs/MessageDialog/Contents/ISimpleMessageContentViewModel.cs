@@ -6,6 +6,5 @@ namespace Maps.Plugins.Interfaces.Services.DialogFactoryService.Dialogs.MessageD
     /// </summary>
     public interface ISimpleMessageContentViewModel
     {
-        string Message { get; }
     }
 }
