@@ -19,6 +19,7 @@ using Maps.Common.Services;
 using Maps.Common.Services.ServiceContainer;
 using Maps.Plugins.Interfaces;
 using Maps.Plugins.Interfaces.Services;
+using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
 using Maps.Plugins.Services.AnalyticsService;
 using Maps.Plugins.Services.ServiceLocator;
@@ -236,6 +237,41 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
             catch (IOException)
             {
             }
+        }
+    }
+
+    /// <summary>
+    /// The setup tab's parameter view-model tests: a Bruker tile set selected, with the mineralogy
+    /// services the setup tab resolves.
+    /// </summary>
+    public abstract class BrukerTileSetFixture
+    {
+        private static IServiceContainer container;
+        private static IPluginsServiceLocator locator;
+        private SetupTabHost host;
+        protected IAnalyticsDataset dataset;
+
+        protected BrukerTileSetFixture()
+        {
+            MapsServices.SetLocationProvider(() => container);
+            AnalyticsServices.SetLocationProvider(() => locator);
+        }
+
+        [SetUp]
+        public void SetUp()
+        {
+            container = new ServiceContainer();
+            locator = new ServiceLocator();
+            host = new SetupTabHost(container);
+            host.AddMineralogyServices();
+            host.UseFdi(FdiType.Bruker);
+            dataset = host.AddTileLayer("Tile set 1", select: true).GetAnalyticsDataset();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            host.Dispose();
         }
     }
 }
