@@ -57,7 +57,7 @@ namespace Maps.Analytics.Plugin.Common.Settings
 			{
 				selectedAnalyticsProviderType = value;
 				Log.Info($"Selected analytics provider changed to {selectedAnalyticsProviderType}. Not applied yet.");
-				isDirty = true;
+				IsDirty = true;
 			}
 		}
 		private AnalyticsProviderType selectedAnalyticsProviderType;

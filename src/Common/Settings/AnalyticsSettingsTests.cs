@@ -75,8 +75,11 @@ namespace Maps.Analytics.Plugin.Common.Settings
             settings.AvailableAnalyticsProviderTypes.Should().Equal(AnalyticsProviderType.None, AnalyticsProviderType.Simulator);
             settings.SelectedAnalyticsProviderType.Should().Be(AnalyticsProviderType.None);
             settings.IsDirty.Should().BeFalse();
+            var changes = 0;
+            settings.AreSettingsChanged += (s, e) => changes++;
 
             settings.SelectedAnalyticsProviderType = AnalyticsProviderType.Velox;
+            changes.Should().Be(1, "choosing a provider is signalled like any other setting");
             settings.DefaultAdditiveOpacity = 0.7;
             settings.SelectedAspectRatio = "3:2";
             settings.IsDirty.Should().BeTrue();

@@ -352,6 +352,7 @@ namespace Maps.Analytics.Plugin.Controls.Workflow
 
         private void ApplyUISettingsToCalibration()
         {
+            currentCalibration.StandardsUsed = Use3Standards ? 3 : 2;
             UpdateChosenIndices();
             UpdateAcquiredBseValues();
         }

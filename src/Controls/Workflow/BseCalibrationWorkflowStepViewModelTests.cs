@@ -163,6 +163,14 @@ namespace Maps.Analytics.Plugin.Controls.Workflow
             calibration.Standards.Select(s => s.ChosenIndex).Should().Equal(1, 2, 3);
             calibration.Standards.Should().OnlyContain(s => s.MeasuredBse == viewModel.CalibrationStandard1.BseValue);
             Directory.GetDirectories(Path.Combine(root, "Maps", "BSE Calibration Data", "Calibrations")).Should().HaveCount(1);
+
+            // Two standards measured: the saved calibration keeps that choice for the next start.
+            viewModel.ToggleUseOf3StandardsCommand.Execute(null);
+            viewModel.UpdateAllStandardsCommand.Execute(null);
+            ((Maps.Plugins.ViewModels.MapsAsyncCommand)viewModel.UpdateAllStandardsCommand).LastRun.Wait();
+            saved.Should().Be(2);
+            workflow.StartWorkflow();
+            viewModel.Use3Standards.Should().BeFalse();
         }
 
         [Test]
