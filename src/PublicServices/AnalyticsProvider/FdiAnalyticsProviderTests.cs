@@ -196,6 +196,14 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
             target.Id.Should().NotBe(source.Id);
             Device(target).Parameters.DwellTime.Value.Should().Be(2e-5);
             enabledChanges.Should().BeGreaterThan(0);
+
+            // Parameters and events follow the template's device dataset.
+            target.DatasetParameters.DwellTime.Value.Should().Be(2e-5);
+            var finished = 0;
+            target.ProcessingFinished += (s, e) => finished++;
+            target.Setup();
+            target.Acquire(new AcquisitionParameters { X = 0, Y = 0 });
+            finished.Should().BeGreaterThan(0);
             provider.HasTemplate(Guid.NewGuid()).Should().BeFalse();
         }
 

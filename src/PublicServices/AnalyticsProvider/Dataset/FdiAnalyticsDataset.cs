@@ -77,10 +77,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             // Several unrelated sources all funnel into CanAcquireChanged. ValidateCanAcquire is
             // pure on query, so listeners must re-read CanAcquire after each event.
             this.analyticsLayerData.MiningTagsAreValidChanged += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
-            this.fdiDataset.CanAcquireChanged += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
-            this.fdiDataset.CanAcquireHintChanged += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
-            this.fdiDataset.SetupHintChanged += (sender, args) => this.SetupHintChanged?.Invoke(this, EventArgs.Empty);
-            this.fdiDataset.AcquisitionReporter.StateChanged += this.AcquisitionReporter_StateChanged;
+            this.HookUpFdiDataset(null);
 
             // The calibration and export-location events are wired only when mineralogy is
             // licensed at construction time. A later activation does not add them.
@@ -89,16 +86,6 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                 this.BseCalibrationService.CalibrationCreated += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
                 this.MineralogyTileSetExportService.MineralogyTileSetExportLocationChanged += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
             }
-
-            this.fdiDataset.AcquisitionReporter.DescriptionChanged += this.AcquisitionReporterOnDescriptionChanged;
-
-            if (this.FdiService.Fdi.HasDatasetParameters)
-            {
-                this.DatasetParameters = new AnalyticsDatasetParameters.AnalyticsDatasetParameters(this.fdiDataset.Parameters);
-            }
-
-            this.fdiDataset.Results.ChannelListChanged += this.Results_ChannelListChanged;
-            this.fdiDataset.Results.ImageResultAvailable += this.Results_ImageResultAvailable;
 
             // The aspect ratio hook is made now if a provider is current, and again on each
             // provider change. This is because the current provider can be replaced after
@@ -112,6 +99,46 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                     this.HookUpToAspectRatioSettingChanging();
                 }
             }
+        }
+
+        private void HookUpFdiDataset(Fdi.Interface.Dataset.IDataset previousFdiDataset)
+        {
+            // The device dataset that a template replaced stops feeding this dataset; parameters,
+            // events and result storage follow the current one.
+            if (previousFdiDataset != null)
+            {
+                previousFdiDataset.CanAcquireChanged -= this.FdiDataset_CanAcquireChanged;
+                previousFdiDataset.CanAcquireHintChanged -= this.FdiDataset_CanAcquireChanged;
+                previousFdiDataset.SetupHintChanged -= this.FdiDataset_SetupHintChanged;
+                previousFdiDataset.AcquisitionReporter.StateChanged -= this.AcquisitionReporter_StateChanged;
+                previousFdiDataset.AcquisitionReporter.DescriptionChanged -= this.AcquisitionReporterOnDescriptionChanged;
+                previousFdiDataset.Results.ChannelListChanged -= this.Results_ChannelListChanged;
+                previousFdiDataset.Results.ImageResultAvailable -= this.Results_ImageResultAvailable;
+            }
+
+            this.fdiDataset.CanAcquireChanged += this.FdiDataset_CanAcquireChanged;
+            this.fdiDataset.CanAcquireHintChanged += this.FdiDataset_CanAcquireChanged;
+            this.fdiDataset.SetupHintChanged += this.FdiDataset_SetupHintChanged;
+            this.fdiDataset.AcquisitionReporter.StateChanged += this.AcquisitionReporter_StateChanged;
+            this.fdiDataset.AcquisitionReporter.DescriptionChanged += this.AcquisitionReporterOnDescriptionChanged;
+
+            if (this.FdiService.Fdi.HasDatasetParameters)
+            {
+                this.DatasetParameters = new AnalyticsDatasetParameters.AnalyticsDatasetParameters(this.fdiDataset.Parameters);
+            }
+
+            this.fdiDataset.Results.ChannelListChanged += this.Results_ChannelListChanged;
+            this.fdiDataset.Results.ImageResultAvailable += this.Results_ImageResultAvailable;
+        }
+
+        private void FdiDataset_CanAcquireChanged(object sender, EventArgs e)
+        {
+            this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void FdiDataset_SetupHintChanged(object sender, EventArgs e)
+        {
+            this.SetupHintChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void HookUpToAspectRatioSettingChanging()
@@ -165,7 +192,9 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             this.IsAcquisitionEnabled = analyticsTemplate.IsAcquisitionEnabled;
             // The template creates a fresh dataset in the workspace and stamps it with this
             // layer's Guid. Its id is written back to layer data so that a later reload finds it.
+            var previousFdiDataset = this.fdiDataset;
             this.fdiDataset = this.FdiService.Fdi.CreateDataset(analyticsTemplate.AnalyticsDatasetId, this.Workspace);
+            this.HookUpFdiDataset(previousFdiDataset);
             this.fdiDataset.Parameters.ExternalDatasetId.Value = this.layer.Guid;
             this.SegmentationSettingsName = analyticsTemplate.SegmentationSettingsName;
             this.FdiDatasetId = this.fdiDataset.Id;
@@ -173,7 +202,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        public IAnalyticsDatasetParameters DatasetParameters { get; }
+        public IAnalyticsDatasetParameters DatasetParameters { get; private set; }
 
         public bool HasNanominRecipeSelected => this.DatasetParameters != null && this.DatasetParameters.ProcessingRecipe.IsAvailable && !string.IsNullOrEmpty(this.DatasetParameters.ProcessingRecipe.Value);
 
