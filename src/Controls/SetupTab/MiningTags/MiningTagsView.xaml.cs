@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
@@ -10,6 +11,16 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
         public MiningTagsView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// When a tag's box loses focus, its value is written and kept as a suggestion.
+        /// </summary>
+        private void TagLostFocus(object sender, RoutedEventArgs e)
+        {
+            var box = (ComboBox)sender;
+            box.GetBindingExpression(ComboBox.TextProperty)?.UpdateSource();
+            (box.DataContext as MiningTagViewModelBase)?.SaveTagAsSuggestion();
         }
     }
 }
