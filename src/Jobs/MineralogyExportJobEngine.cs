@@ -362,8 +362,8 @@ namespace Maps.Analytics.Plugin.Jobs
         {
             if (currentMineralogyJob != null && State == JobState.Pending)
             {
-                // Mended: an invalid location threw OperationCanceledException out of this handler
-                // (into the settings change or the file watcher) and left the idle engine Stopped.
+                // An invalid location marks the job unstartable; the idle engine stays Pending and
+                // nothing is thrown into the settings change or the file watcher.
                 try
                 {
                     CheckExportLocationIsValid();

@@ -46,6 +46,7 @@ namespace Maps.Analytics.Plugin.Jobs
         private string root;
         private string dataDir;
         private string exportDir;
+        private string staging;
         private ConfigurationService configurationService;
         private MineralogyTileSetExportService exportService;
         private INanominDatabaseService database;
@@ -78,7 +79,7 @@ namespace Maps.Analytics.Plugin.Jobs
             local.RegisterService<IDirectory>(() => new DirectoryWrap());
 
             configurationService = new ConfigurationService();
-            configurationService.Configuration.MineralogyExportStagingArea = Path.Combine(root, "Staging");
+            staging = configurationService.Configuration.MineralogyExportStagingArea;
             configurationService.Configuration.MineralogyTileSetExportLocation = exportDir;
             local.RegisterService<IConfigurationService>(() => configurationService);
             var layerDataService = new AnalyticsLayerDataService(host, new NanominLayerDataHelper(configurationProvider));
@@ -121,9 +122,9 @@ namespace Maps.Analytics.Plugin.Jobs
         {
             exportService.Dispose();
             engine.Dispose();
-            if (Directory.Exists(root))
+            foreach (var dir in new[] { root, Path.Combine(staging, "Scan") }.Where(Directory.Exists))
             {
-                Directory.Delete(root, true);
+                Directory.Delete(dir, true);
             }
         }
 
@@ -151,7 +152,7 @@ namespace Maps.Analytics.Plugin.Jobs
             File.Exists(Path.Combine(final, "Data", "xray.db")).Should().BeTrue();
             File.Exists(Path.Combine(final, "Data", "BsePyramid", "tile_0_0.tif")).Should().BeTrue();
             File.Exists(Path.Combine(final, "Scan.mmd")).Should().BeTrue();
-            Directory.Exists(Path.Combine(root, "Staging", "Scan")).Should().BeFalse("the staging copy is cleaned up");
+            Directory.Exists(Path.Combine(staging, "Scan")).Should().BeFalse("the staging copy is cleaned up");
             database.GetArgumentsForCallsMadeOn(d => d.UpdateTileLayerEntryWithFinalResult(null, null, null, null))
                     .Single()[1].Should().Be(Path.Combine(dataDir, "Stitched", "CH0"));
             var triggered = nanominApp.GetArgumentsForCallsMadeOn(a => a.TriggerClassification(null, null, null)).Single();
@@ -161,14 +162,14 @@ namespace Maps.Analytics.Plugin.Jobs
         [Test]
         public void RunningAnExportJob_WhenTheNamesAreTaken_ExportsUnderNumberedNames()
         {
-            Directory.CreateDirectory(Path.Combine(root, "Staging", "Scan"));
+            Directory.CreateDirectory(Path.Combine(staging, "Scan"));
             Directory.CreateDirectory(Path.Combine(exportDir, "Gold", "Scan (2)"));
 
             QueueAndRun();
 
             // The final name starts from the staging name "Scan (2)", which is taken there too.
             File.Exists(Path.Combine(exportDir, "Gold", "Scan (2) (2)", "Scan.mmd")).Should().BeTrue();
-            Directory.Exists(Path.Combine(root, "Staging", "Scan (2)")).Should().BeFalse();
+            Directory.Exists(Path.Combine(staging, "Scan (2)")).Should().BeFalse();
         }
 
         [Test]
@@ -187,7 +188,7 @@ namespace Maps.Analytics.Plugin.Jobs
             dialogs.GetArgumentsForCallsMadeOn(d => d.ShowMessage(null, null, MessageDialog.ButtonPreset.Ok, MessageDialog.DialogIcon.Warning))
                    .Single()[0].Should().Be("Invalid Export Location");
             database.GetArgumentsForCallsMadeOn(d => d.UpdateTileLayerEntryWithFinalResult(null, null, null, null)).Should().BeEmpty();
-            Directory.Exists(Path.Combine(root, "Staging")).Should().BeFalse();
+            Directory.Exists(Path.Combine(staging, "Scan")).Should().BeFalse();
         }
 
         [Test]

@@ -21,7 +21,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Services
 {
     /// <summary>
-    /// The MRE database sync and the recipe list (G4), joined as SetupNanominService joins them,
+    /// The MRE database sync and the recipe list, joined as SetupNanominService joins them,
     /// against the stand-in Nanomin server. The local database goes to a temporary data folder.
     /// </summary>
     [TestFixture]

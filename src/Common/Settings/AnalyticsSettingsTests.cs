@@ -23,7 +23,7 @@ using NUnit.Framework;
 namespace Maps.Analytics.Plugin.Common.Settings
 {
     /// <summary>
-    /// The Analytics settings tab's model (C4) over the real FDI, Velox and configuration services,
+    /// The Analytics settings tab's model over the real FDI, Velox and configuration services,
     /// registered as AnalyticsPlugin.RegisterServices registers them. The stand-in host runs as an
     /// automation run, so the simulator is offered; it holds no licence, so Bruker and Velox are not
     /// (the simulator itself cannot be created under Mono: its settings window is WPF).

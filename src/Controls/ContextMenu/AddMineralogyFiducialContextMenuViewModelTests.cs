@@ -30,7 +30,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Controls.ContextMenu
 {
     /// <summary>
-    /// Adding mineralogy fiducials from the viewer's context menu (C7) with the real fiducial
+    /// Adding mineralogy fiducials from the viewer's context menu with the real fiducial
     /// service, built as AnalyticsPlugin registers it, over the stand-in host and microscope.
     /// </summary>
     [TestFixture]

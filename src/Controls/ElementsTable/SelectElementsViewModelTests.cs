@@ -6,7 +6,7 @@ using NUnit.Framework;
 namespace Maps.Analytics.Plugin.Controls.ElementsTable
 {
     /// <summary>
-    /// B5: the element dialog's view model. The dialog itself (ElementsParameterViewModel.SelectElements)
+    /// The element dialog's view model. The dialog itself (ElementsParameterViewModel.SelectElements)
     /// names a WPF alignment, so it does not run under Mono.
     /// </summary>
     [TestFixture]

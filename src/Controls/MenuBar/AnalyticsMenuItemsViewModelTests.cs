@@ -23,7 +23,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Controls.MenuBar
 {
     /// <summary>
-    /// The menu-bar import command (C8 entry): prompt, background import under a progress dialog,
+    /// The menu-bar import command: prompt, background import under a progress dialog,
     /// failure dialog. The import service it is handed is a stub here; the import itself is
     /// tested in MineralogyCsvImportServiceTests.
     /// </summary>

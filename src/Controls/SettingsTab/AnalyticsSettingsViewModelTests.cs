@@ -21,7 +21,7 @@ using SystemWrapper.IO;
 namespace Maps.Analytics.Plugin.Controls.SettingsTab
 {
     /// <summary>
-    /// Picking the mineralogy export location from the settings tab (C5) with the real export
+    /// Picking the mineralogy export location from the settings tab with the real export
     /// service (existence and write check) built as AnalyticsPlugin builds it.
     /// </summary>
     [TestFixture]

@@ -383,7 +383,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
         }
 
         /// <summary>
-        /// B1 with Velox: the toggle enables the dataset with the configured opacity and
+        /// With Velox, the toggle enables the dataset with the configured opacity and
         /// equalization, runs the Velox setup, and its result resizes the tile set.
         /// </summary>
         [Test]
@@ -414,7 +414,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
         }
 
         /// <summary>
-        /// B2 with a device without queuing: after the dialog, the dataset is set up and its
+        /// With a device without queuing, after the dialog, the dataset is set up and its
         /// resolution goes to this tile set and the other pending EDS tile sets, but not to one
         /// that already holds acquired tiles.
         /// </summary>
@@ -445,7 +445,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
         }
 
         /// <summary>
-        /// B4: selecting a tile set with integrated acquisition binds the parameter view models to
+        /// Selecting a tile set with integrated acquisition binds the parameter view models to
         /// its dataset; values are written in seconds and metres, and edge particles to the layer
         /// data.
         /// </summary>

@@ -29,7 +29,7 @@ using SystemWrapper.IO;
 namespace Maps.Analytics.Plugin.Controls.Workflow
 {
     /// <summary>
-    /// The BSE calibration workflow (D1-D3) as AnalyticsPlugin joins it: the real calibration,
+    /// The BSE calibration workflow as AnalyticsPlugin joins it: the real calibration,
     /// positioning and file services over a stand-in microscope and a temporary app-data folder.
     /// </summary>
     [TestFixture]

@@ -20,7 +20,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Services.AnalyticsLayerDataService
 {
     /// <summary>
-    /// The layer-data lifecycle (G7), built as AnalyticsPlugin builds it, over the stand-in host; the
+    /// The layer-data lifecycle, built as AnalyticsPlugin builds it, over the stand-in host; the
     /// host's current analytics provider is a stub.
     /// </summary>
     [TestFixture]

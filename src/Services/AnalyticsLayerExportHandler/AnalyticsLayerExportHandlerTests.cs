@@ -17,7 +17,7 @@ using NUnit.Framework;
 namespace Maps.Analytics.Plugin.Services.AnalyticsLayerExportHandler
 {
     /// <summary>
-    /// Exporting a layer to another project (G6). The stand-in host refuses the mineralogy
+    /// Exporting a layer to another project. The stand-in host refuses the mineralogy
     /// classification licence, so only the refusal can be seen through the handler.
     /// </summary>
     [TestFixture]

@@ -76,8 +76,7 @@ namespace Maps.Analytics.Plugin.Services.ConfigurationService
             }
             else
             {
-                // Missing standard endpoints go in front in their own order (each used to be
-                // inserted at 0, which reversed their preference; mended).
+                // Missing standard endpoints go in front, in their own order of preference.
                 var insertAt = 0;
                 foreach (var ip in connectionPoints)
                 {
@@ -88,9 +87,13 @@ namespace Maps.Analytics.Plugin.Services.ConfigurationService
                 }
             }
 
-            // This value is overwritten on every start, so a user-changed staging area does not
-            // survive a restart.
-            Configuration.MineralogyExportStagingArea = @"D:\MineralogyExportStagingArea";
+            // This value is overwritten on every start from the App.config setting, so a
+            // user-changed staging area does not survive a restart. A relative setting lies under
+            // the system's temporary folder.
+            var stagingArea = appConfig.AppSettings.Settings["MineralogyExportStagingArea"]?.Value;
+            Configuration.MineralogyExportStagingArea = stagingArea == null
+                ? @"D:\MineralogyExportStagingArea"
+                : System.IO.Path.Combine(System.IO.Path.GetTempPath(), stagingArea);
 
             // Subscribing last keeps the fixes above from writing to storage. Those fixes are
             // saved only on the next change.

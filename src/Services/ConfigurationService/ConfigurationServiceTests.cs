@@ -81,13 +81,13 @@ namespace Maps.Analytics.Plugin.Services.ConfigurationService
 
         /// <summary>
         /// A first start takes the Nanomin endpoints from the plug-in's App.config address, then
-        /// localhost, and forces the staging area; none of these fixes is stored yet.
+        /// localhost, and the staging area from App.config; none of these fixes is stored yet.
         /// </summary>
         [Test]
         public void FirstStartBuildsEndpointsFromAppConfig()
         {
             configuration.Configuration.NanominServiceEndpoints.Should().Equal(AppConfigEndpoints);
-            configuration.Configuration.MineralogyExportStagingArea.Should().Be(@"D:\MineralogyExportStagingArea");
+            configuration.Configuration.MineralogyExportStagingArea.Should().Be(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "MineralogyExportStagingArea"));
             configuration.Configuration.Templates.Should().BeEmpty();
             configurationProvider.GetArgumentsForCallsMadeOn(i => i.StoreSettings(System.Guid.Empty, null)).Should().BeEmpty();
         }

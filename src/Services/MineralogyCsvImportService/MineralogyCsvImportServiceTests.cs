@@ -31,7 +31,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Services.MineralogyCsvImportService
 {
     /// <summary>
-    /// Importing a mineralogy measurement template (C8) through the import service and its
+    /// Importing a mineralogy measurement template through the import service and its
     /// validation, built as AnalyticsPlugin.RegisterServices builds them, over the stand-in host
     /// (holder with two sample areas and a reference point, one template) and the FDI provider with
     /// the Bruker FDI selected directly (licences are refused).

@@ -51,7 +51,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyTileSyncService
 
             //allow for movement in the layer due to it being resized
             // Only the sides that grew left or up renumber tiles: a resize to the left and down
-            // used to shift the rows as well (mended).
+            // shifts the columns only.
             int columnOffset = e.Left ? (int)(e.TileLayer.Columns - e.OldColumns) : 0;
             int rowOffset = e.Up ? (int)(e.TileLayer.Rows - e.OldRows) : 0;
             

@@ -8,7 +8,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Services.MineralogyTileSyncService
 {
     /// <summary>
-    /// Moving stored mineralogy tile data after a resize (G12), constructed directly: AnalyticsPlugin
+    /// Moving stored mineralogy tile data after a resize, constructed directly: AnalyticsPlugin
     /// registers it under its concrete type and nothing asks for it.
     /// </summary>
     [TestFixture]

@@ -16,7 +16,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Services.NanominAppService
 {
     /// <summary>
-    /// The Nanomin connection state and calls (G3). The WCF channel cannot open under Mono, so the
+    /// The Nanomin connection state and calls. The WCF channel cannot open under Mono, so the
     /// connection is a stub whose service is the stand-in server itself.
     /// </summary>
     [TestFixture]

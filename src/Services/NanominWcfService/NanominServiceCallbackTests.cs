@@ -9,7 +9,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Services.NanominWcfService
 {
     /// <summary>
-    /// What the Nanomin server calls back (G3): its logs go to the host's log, a database change
+    /// What the Nanomin server calls back: its logs go to the host's log, a database change
     /// starts a sync.
     /// </summary>
     [TestFixture]

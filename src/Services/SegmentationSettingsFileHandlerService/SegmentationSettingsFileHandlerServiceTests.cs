@@ -9,7 +9,7 @@ using NUnit.Framework;
 namespace Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService
 {
     /// <summary>
-    /// The settings store the segmentation wizard's last step saves through (D8), built as
+    /// The settings store the segmentation wizard's last step saves through, built as
     /// AnalyticsPlugin builds it, over a temporary mineralogy folder.
     /// </summary>
     [TestFixture]

@@ -18,7 +18,7 @@ using ConnectedStatus = Maps.Plugins.Interfaces.Services.AnalyticsService.Analyt
 namespace Maps.Analytics.Plugin.Services.VeloxService
 {
     /// <summary>
-    /// The Velox connection (G2) with the plug-in's configuration service and the stand-in Velox.
+    /// The Velox connection with the plug-in's configuration service and the stand-in Velox.
     /// </summary>
     [TestFixture]
     public class VeloxServiceTests

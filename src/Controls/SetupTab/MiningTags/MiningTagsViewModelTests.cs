@@ -51,7 +51,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
         }
 
         /// <summary>
-        /// B9: a tag VM writes valid values to the layer data; an invalid one is refused with a
+        /// A tag VM writes valid values to the layer data; an invalid one is refused with a
         /// ValidationException and listed in ValidationErrors until a valid value replaces it.
         /// </summary>
         [Test]

@@ -74,7 +74,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.SetupDialog
         }
 
         /// <summary>
-        /// B3: "To microscope" applies the selected tile set to the connected microscope (the
+        /// "To microscope" applies the selected tile set to the connected microscope (the
         /// stand-in TEM).
         /// </summary>
         [Test]

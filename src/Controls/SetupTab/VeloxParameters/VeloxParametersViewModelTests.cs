@@ -65,7 +65,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
         }
 
         /// <summary>
-        /// B10: "From Velox" sets the dataset up through VeloxManager and shows its resolution and
+        /// "From Velox" sets the dataset up through VeloxManager and shows its resolution and
         /// tile time. The stand-in reports 512x442, which the TEM does not offer, so the panel must
         /// show the blocking "not supported" error and reset the dataset.
         /// </summary>
@@ -163,8 +163,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
         public HostAnalyticsService Analytics { get; } = new HostAnalyticsService();
 
         /// <summary>
-        /// The FDI provider with the given device (Bruker or Velox) selected (as AP:244-257 and C4
-        /// Apply).
+        /// The FDI provider with the given device (Bruker or Velox) selected (as RegisterServices
+        /// and the settings tab's Apply select it).
         /// </summary>
         public IFdiService UseFdi(FdiType fdiType)
         {
@@ -175,7 +175,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
             return fdiService;
         }
 
-        /// <summary>The Velox provider, connected (as AP:244-257 with IsVeloxSelected).</summary>
+        /// <summary>The Velox provider, connected (as RegisterServices selects it with IsVeloxSelected).</summary>
         public void UseVelox()
         {
             AnalyticsServices.Register<IVeloxAnalyticsProvider>(() => new VeloxAnalyticsProvider());
@@ -185,7 +185,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
 
         /// <summary>
         /// The mineralogy services the setup tab resolves, made as SetupMineralogySpecificServices
-        /// (AP:311) makes them. Not the segmentation wizard: its steps hold WPF images (no
+        /// makes them. Not the segmentation wizard: its steps hold WPF images (no
         /// PresentationCore under Mono).
         /// </summary>
         public void AddMineralogyServices()

@@ -8,7 +8,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
     public class BseImageParameterViewModelTests : BrukerTileSetFixture
     {
         /// <summary>
-        /// B6: the percentage is written as a fraction of the dataset's BSE threshold; with no
+        /// The percentage is written as a fraction of the dataset's BSE threshold; with no
         /// calibration for the tile set's imaging settings and no Nanomin connection, the tooltip
         /// asks for the connection first.
         /// </summary>

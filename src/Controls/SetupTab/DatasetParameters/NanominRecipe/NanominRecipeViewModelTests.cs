@@ -8,7 +8,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.NanominRecip
     public class NanominRecipeViewModelTests : BrukerTileSetFixture
     {
         /// <summary>
-        /// B7 behind the licence check: without the NanomineralReports option no recipe list is
+        /// Behind the licence check: without the NanomineralReports option no recipe list is
         /// offered, while the chosen recipe still goes to the dataset's ProcessingRecipe.
         /// </summary>
         [Test]

@@ -9,7 +9,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.Segmentation
     public class SegmentationSettingsViewModelTests : BrukerTileSetFixture
     {
         /// <summary>
-        /// B8: reading the selection gives a tile set without settings the first available ones
+        /// Reading the selection gives a tile set without settings the first available ones
         /// and writes that name to its dataset; choosing other settings writes their name.
         /// </summary>
         [Test]

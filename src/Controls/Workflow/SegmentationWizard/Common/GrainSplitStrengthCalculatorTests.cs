@@ -5,7 +5,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Common
 {
     /// <summary>
-    /// D7: the grain step's strength slider sets the advanced grain settings, unrounded.
+    /// The grain step's strength slider sets the advanced grain settings, unrounded.
     /// </summary>
     [TestFixture]
     public class GrainSplitStrengthCalculatorTests

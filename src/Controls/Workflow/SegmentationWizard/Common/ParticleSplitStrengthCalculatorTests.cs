@@ -6,7 +6,7 @@ using Rhino.Mocks;
 namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Common
 {
     /// <summary>
-    /// D6: the particle step's strength slider sets the split settings the segmentor is run with.
+    /// The particle step's strength slider sets the split settings the segmentor is run with.
     /// </summary>
     [TestFixture]
     public class ParticleSplitStrengthCalculatorTests
