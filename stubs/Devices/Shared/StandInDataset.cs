@@ -139,6 +139,10 @@ namespace Maps.Stubs.Devices
                 var log = Path.Combine(Folder, "acquisition-log.csv");
                 File.AppendAllText(log, $"{tile.X},{tile.Y},{tile.Z},{string.Join(";", channels)}{Environment.NewLine}");
                 Results.AddExtraFile("Acquisition log", log);
+                if (!stopRequested)
+                {
+                    OnTileAcquired(tile);
+                }
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is OpenCVException)
             {
@@ -163,6 +167,11 @@ namespace Maps.Stubs.Devices
                 stopRequested = true;
                 AcquisitionReporter.Report(FdiState.Stopping, "Stopping");
             }
+        }
+
+        /// <summary>Called once a tile's images are written, unless the acquisition was stopped; an IOException fails the acquisition.</summary>
+        protected virtual void OnTileAcquired(IAcquisitionParameters tile)
+        {
         }
 
         public void StartBatchAcquisition() => IsBatchAcquiring = true;

@@ -14,7 +14,7 @@ namespace Maps.Stubs.Devices
     {
         private readonly NumberParameter dwellTime = new NumberParameter("Dwell time", 1e-5, 1e-7, 1);
         private readonly ElementsParameter elements = new ElementsParameter();
-        private readonly TextParameter acquisitionMode = new TextParameter("Acquisition mode", "Mapping", "Mapping", "Points");
+        private readonly TextParameter acquisitionMode = new TextParameter("Acquisition mode", "Mapping", "Mapping", "Points", "Grid", "Centroid (beta)");
         private readonly NumberParameter xRaySpacing = new NumberParameter("X-ray spacing", 1e-6, 1e-9, 1e-3);
         private readonly NumberParameter grainSize = new NumberParameter("Grain size", 1e-6, 0, 1e-3);
         private readonly NumberParameter bseThreshold = new NumberParameter("BSE threshold", 0.2, 0, 1);
@@ -56,14 +56,20 @@ namespace Maps.Stubs.Devices
 
         public IProcessingRecipe ProcessingRecipe => processingRecipe;
 
-        /// <summary>The hint of the first available parameter that is not valid, or null.</summary>
-        public string FirstInvalidHint => All.Where(p => p.IsAvailable && !p.IsValid).Select(p => p.IsValidHint).FirstOrDefault();
+        /// <summary>
+        /// The hint of the first available parameter that is not valid, or null. The grid mode does not use the
+        /// grain size, the centroid mode not the X-ray spacing.
+        /// </summary>
+        public string FirstInvalidHint => All.Where(p => p.IsAvailable && !p.IsValid && IsUsed(p)).Select(p => p.IsValidHint).FirstOrDefault();
 
         private IEnumerable<IDataSetParameter> All => new IDataSetParameter[]
         {
             dwellTime, elements, acquisitionMode, xRaySpacing, grainSize, bseThreshold, tileImageHfw,
             externalDatasetId, bseDwellTime, bseHighVoltage, systemType, processingRecipe
         };
+
+        private bool IsUsed(IDataSetParameter parameter) =>
+            !(parameter == grainSize && acquisitionMode.Value == "Grid") && !(parameter == xRaySpacing && acquisitionMode.Value == "Centroid (beta)");
 
         public void CopyFrom(IDataSetParameters other)
         {
@@ -81,7 +87,7 @@ namespace Maps.Stubs.Devices
             processingRecipe.Value = other.ProcessingRecipe.Value;
         }
 
-        /// <summary>Raised when any parameter's validity changes.</summary>
+        /// <summary>Raised when any parameter's validity changes, and when the acquisition mode changes.</summary>
         public event EventHandler ValidityChanged
         {
             add
@@ -90,6 +96,8 @@ namespace Maps.Stubs.Devices
                 {
                     parameter.IsValidChanged += value;
                 }
+
+                acquisitionMode.ValueChanged += value;
             }
 
             remove
@@ -98,6 +106,8 @@ namespace Maps.Stubs.Devices
                 {
                     parameter.IsValidChanged -= value;
                 }
+
+                acquisitionMode.ValueChanged -= value;
             }
         }
     }

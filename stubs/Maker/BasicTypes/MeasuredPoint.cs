@@ -7,6 +7,14 @@ namespace Fei.Applications.NanoMineral.BasicTypes.Models
     [DataContract]
     public class MeasuredPoint
     {
+        public MeasuredPoint(int tileX, int tileY, int x, int y)
+        {
+            TileX = tileX;
+            TileY = tileY;
+            X = x;
+            Y = y;
+        }
+
         [DataMember] public int TileX { get; private set; }
         [DataMember] public int TileY { get; private set; }
         [DataMember] public int X { get; private set; }

@@ -12,9 +12,14 @@ namespace Maps.Common.Utils
     {
         private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-        /// <exception cref="FileNotFoundException">The file does not exist.</exception>
+        /// <exception cref="FileNotFoundException">The file does not exist (also when its folder is missing).</exception>
         public IniParser(string path)
         {
+            if (!File.Exists(path))
+            {
+                throw new FileNotFoundException("The ini file does not exist.", path);
+            }
+
             var section = string.Empty;
             foreach (var rawLine in File.ReadAllLines(path))
             {
