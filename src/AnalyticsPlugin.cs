@@ -119,9 +119,10 @@ namespace Maps.Analytics.Plugin
             RegisterControls();
 
             // Runs on the thread pool and is not awaited, so Initialize returns before the
-            // analytics services finish initializing, and anything thrown there does not reach the
-            // caller.
-            Task.Run(() => AnalyticsServices.Current.InitializeServices());
+            // analytics services finish initializing; anything thrown there is logged, as it does
+            // not reach the caller.
+            Task.Run(() => AnalyticsServices.Current.InitializeServices())
+                .ContinueWith(t => Maps.Plugins.Services.Log.Error("Failed to initialize the analytics services", t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void RegisterControls()
@@ -460,13 +461,13 @@ namespace Maps.Analytics.Plugin
             var configProvider = MapsServices.GetService<IConfigurationProvider>();
             var analyticsService = MapsServices.GetService<IAnalyticsService>();
             var fileWrap = new FileWrap();
-            var bseCalibrationFileHandler = new BseCalibrationFileHandler(new PathWrap(), fileWrap, new DirectoryWrap(),
+            var bseCalibrationFileHandler = new Lazy<BseCalibrationFileHandler>(() => new BseCalibrationFileHandler(new PathWrap(), fileWrap, new DirectoryWrap(),
                 new BseCalibrationFileSettings(configProvider, new PathWrap()), new DataContractSerializerWrapperFactory(), 
-                AnalyticsServices.Get<IMicroscopeManager>(), analyticsService, new BseStandardLocationsFactory());
+                AnalyticsServices.Get<IMicroscopeManager>(), analyticsService, new BseStandardLocationsFactory()));
 
-            AnalyticsServices.Register<IBseCalibrationService>(() => new BseCalibrationService(AnalyticsServices.Get<IMicroscopeManager>(), fileWrap, bseCalibrationFileHandler, analyticsService, AnalyticsServices.Get<INanominAppService>(), new BseCalibrationFactory()));
+            AnalyticsServices.Register<IBseCalibrationService>(() => new BseCalibrationService(AnalyticsServices.Get<IMicroscopeManager>(), fileWrap, bseCalibrationFileHandler.Value, analyticsService, AnalyticsServices.Get<INanominAppService>(), new BseCalibrationFactory()));
             AnalyticsServices.Register<IBseStandardPositioningService>(() => new BseStandardPositioningService());
-            AnalyticsServices.Register<IBseCalibrationFileHandler>(() => bseCalibrationFileHandler);
+            AnalyticsServices.Register<IBseCalibrationFileHandler>(() => bseCalibrationFileHandler.Value);
         }
 
         private void SetupMiningTagSuggestionServices()
@@ -492,8 +493,8 @@ namespace Maps.Analytics.Plugin
 
         /// <summary>
         /// Migration happens only when the current mineralogy folder does not exist yet. The folder
-        /// is created before copying, so if the copy fails part-way it is not retried on the next
-        /// start.
+        /// is created before copying and removed again if the copy fails part-way, so the next
+        /// start retries it.
         /// </summary>
         private void MigrateMineralogyIfNeeded(IConfigurationProvider configurationProvider)
         {
@@ -510,7 +511,15 @@ namespace Maps.Analytics.Plugin
                     if (Directory.Exists(oldMineralogyPath))
                     {
                         var directoryCopier = new DirectoryCopier(oldMineralogyPath, defaultMineralogyPath);
-                        directoryCopier.Copy();
+                        try
+                        {
+                            directoryCopier.Copy();
+                        }
+                        catch (Exception)
+                        {
+                            Directory.Delete(defaultMineralogyPath, true);
+                            throw;
+                        }
                         break;
                     }
                 }

@@ -149,7 +149,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
             provider.IsAvailable.Should().BeFalse();
             provider.GetHealthStatus().Should().Be(AnalyticsHealthStatus.Disabled);
             veloxService.Connect();
-            providerChanges.Should().Be(1);
+            providerChanges.Should().Be(2, "closing and reconnecting each change the provider");
             provider.IsAvailable.Should().BeTrue();
         }
     }

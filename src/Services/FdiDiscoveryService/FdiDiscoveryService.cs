@@ -72,8 +72,8 @@ namespace Maps.Analytics.Plugin.Services.FdiDiscoveryService
         }
 
         /// <summary>
-        /// Runs on the watcher's thread after construction, and replaces the list while callers may
-        /// still be enumerating AvailableFdiProviders.
+        /// Runs on the watcher's thread after construction. The new list is built apart and then
+        /// swapped in whole, so callers enumerating AvailableFdiProviders keep the list they got.
         /// </summary>
         private void RefreshAvailableFdiProviders()
         {
@@ -83,14 +83,14 @@ namespace Maps.Analytics.Plugin.Services.FdiDiscoveryService
 
             Log.Info($"Found {foundXmls.Count} xml definitions: {string.Join(" ", foundXmls)}");
 
-            // Cleared before reloading, so a definition whose file is gone drops out of the list.
-            availableFdiProviders.Clear();
+            // Built from scratch, so a definition whose file is gone drops out of the list.
+            var foundFdiProviders = new List<FdiDefinition>();
             foreach (var foundXml in foundXmls)
             {
-                AddFoundFdiDefinition(foundXml);
+                AddFoundFdiDefinition(foundXml, foundFdiProviders);
             }
 
-            availableFdiProviders = FilterFdiDefinitions(availableFdiProviders);
+            availableFdiProviders = FilterFdiDefinitions(foundFdiProviders);
             AvailableFdiProvidersChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -98,7 +98,7 @@ namespace Maps.Analytics.Plugin.Services.FdiDiscoveryService
         /// An unreadable file still appears, as an entry marked invalid, so users can see it
         /// failed; a root element not named Fdi is skipped with no entry.
         /// </summary>
-        private void AddFoundFdiDefinition(string foundXml)
+        private void AddFoundFdiDefinition(string foundXml, List<FdiDefinition> fdiDefinitions)
         {
             try
             {
@@ -116,19 +116,19 @@ namespace Maps.Analytics.Plugin.Services.FdiDiscoveryService
                     };
 
                     //don't expose Bruker EVO UI, since this is what we run
-                    if (fdi.Name != "Bruker") availableFdiProviders.Add(fdi);
+                    if (fdi.Name != "Bruker") fdiDefinitions.Add(fdi);
                 }
             }
             catch (Exception)
             {
                 Log.Info($"Failed to add fdi provider from {foundXml}");
-                availableFdiProviders.Add(new FdiDefinition()
+                fdiDefinitions.Add(new FdiDefinition()
                     {Name = "Unreadable definition", XmlPath = foundXml, IsValid = false});
             }
         }
 
         /// <summary>
-        /// Keeps one definition per Id. When several share an Id, the one whose XML sits in this
+        /// Keeps one definition per Id. When several share an Id, the one whose FDI sits in this
         /// assembly's folder wins; otherwise the first in enumeration order is kept. Unreadable
         /// entries have a null Id and so fall into one group.
         /// </summary>
@@ -139,7 +139,7 @@ namespace Maps.Analytics.Plugin.Services.FdiDiscoveryService
             {
                 if (g.Count() > 1)
                 {
-                    var preferredFdi = g.FirstOrDefault(i => Path.GetDirectoryName(i.XmlPath) == exeAssemblyDirectoryPath);
+                    var preferredFdi = g.FirstOrDefault(i => Path.GetDirectoryName(i.FdiPath) == exeAssemblyDirectoryPath);
                     if (preferredFdi != null)
                     {
                         Log.Info($"Added valid provider from {preferredFdi.XmlPath}");

@@ -67,6 +67,7 @@ namespace Maps.Analytics.Plugin.Services.NanominWcfService
 
         private bool Connect(string endpoint)
         {
+            NanominServiceClient client = null;
             try
             {
                 var binding = new NetTcpBinding()
@@ -85,7 +86,7 @@ namespace Maps.Analytics.Plugin.Services.NanominWcfService
                 binding.ReliableSession.InactivityTimeout = ServerTimeouts.InactivityTimeout;
                 var address = new EndpointAddress(endpoint);
                 var callback = new NanominServiceCallback();
-                var client = new NanominServiceClient(callback, binding, address);
+                client = new NanominServiceClient(callback, binding, address);
                 // Unsubscribing before subscribing keeps the handlers attached exactly once per
                 // channel.
                 Nanomin = client.ChannelFactory.CreateChannel();
@@ -104,15 +105,17 @@ namespace Maps.Analytics.Plugin.Services.NanominWcfService
             }
             catch (Exception)
             {
-                // Any failure only means this endpoint was unreachable; the caller moves on to the
-                // next one.
+                // Any failure only means this endpoint was unreachable; the attempt's client is
+                // aborted, and with its channel factory the channel it created, and the caller
+                // moves on to the next one.
+                client?.Abort();
                 return false;
             }
         }
 
         private void OnWcfConnectionFaulted(object sender, System.EventArgs e)
         {
-            if (IsConnected)
+            if (IsConnected && ReferenceEquals(sender, Nanomin))
             {
                 Log.Trace($"Connection to Nanomin service at {currentConnectedServiceEndpoint} disconnected.");
                 IsConnected = false;
@@ -122,7 +125,7 @@ namespace Maps.Analytics.Plugin.Services.NanominWcfService
 
         private void OnWcfConnectionClosed(object sender, System.EventArgs e)
         {
-            if (IsConnected)
+            if (IsConnected && ReferenceEquals(sender, Nanomin))
             {
                 Log.Trace($"Connection to Nanomin service at {currentConnectedServiceEndpoint} disconnected.");
                 IsConnected = false;

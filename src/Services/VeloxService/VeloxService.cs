@@ -204,13 +204,14 @@ namespace Maps.Analytics.Plugin.Services.VeloxService
             // not raise status changes for a closed provider.
             if (VeloxManager?.HealthCheck != null)
             {
-                // Close raises no status events itself; callers that need listeners refreshed must
-                // do so themselves.
                 VeloxManager.HealthCheck.StatusChanged -= HealthCheck_StatusChanged;
                 VeloxManager.HealthCheck.HintChanged -= HealthCheck_HintChanged;
             }
 
             VeloxManager = null;
+            ProviderChanged?.Invoke(this, EventArgs.Empty);
+            ConnectedStatusChanged?.Invoke(this, EventArgs.Empty);
+            ConnectedStatusHintChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

@@ -48,8 +48,8 @@ namespace Maps.Analytics.Plugin.Services.VeloxService
         }
 
         /// <summary>
-        /// Connect stores the Velox selection and tells listeners; health changes of the device are
-        /// forwarded until Close detaches them.
+        /// Connect stores the Velox selection; Connect and Close tell listeners; health changes of
+        /// the device are forwarded until Close detaches them.
         /// </summary>
         [Test]
         public void ConnectSelectsVeloxAndForwardsItsHealthUntilClosed()
@@ -73,8 +73,9 @@ namespace Maps.Analytics.Plugin.Services.VeloxService
             events.Should().Equal("provider", "status", "status");
 
             velox.Close();
+            events.Should().Equal(new[] { "provider", "status", "status", "provider", "status" }, "Close tells listeners the provider is gone");
             health.Report(HealthStatus.Inactive, "Velox back");
-            events.Should().HaveCount(3, "a closed connection's health is no longer followed");
+            events.Should().HaveCount(5, "a closed connection's health is no longer followed");
             velox.ConnectedStatus.Should().Be(ConnectedStatus.Disabled);
         }
 

@@ -4,7 +4,7 @@ namespace Maps.Analytics.Plugin.Common.MiningTags.Validation
     {
         /// <summary>
         /// Rejects null with a message. Doubles pass through as they are, and any other input is
-        /// parsed as text. A value of zero passes, because only negatives fail.
+        /// parsed as text. Zero and negatives fail.
         /// </summary>
         public bool Validate(object input, out string validationError)
         {
@@ -35,7 +35,7 @@ namespace Maps.Analytics.Plugin.Common.MiningTags.Validation
                 convertedValue = result;
             }
 
-            if (convertedValue < 0.0)
+            if (convertedValue <= 0.0)
             {
                 validationError = "Sample weight must be > 0";
                 return false;
