@@ -115,6 +115,17 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
         }
 
         [Test]
+        public void CreateFiducialsCommand_CircularAreaReachesHalfItsWidth()
+        {
+            AnalyticsServices.Get<IFdiService>().SelectFdi(FdiType.Bruker);
+            var size = Length.FromMillimeters(5);
+            holderService.CurrentHolder = new Holder("Holder", new SampleAreaDefinition("Round", new Position(0.0, 0.0, null, null), size, size, true));
+
+            viewModel.CreateFiducialsCommand.CanExecute("0.002;0").Should().BeTrue();
+            viewModel.CreateFiducialsCommand.CanExecute("0.004;0").Should().BeFalse();
+        }
+
+        [Test]
         public void CreateFiducial_SameIdAgain_ReplacesOnlyAfterYesAndCachesSurviveAProjectChange()
         {
             viewModel.CreateFiducial1Command.Execute("0;0");

@@ -103,7 +103,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsLayerDataService
         private void RemoveLayerData(ILayer analyticsTileLayer)
         {
             // Deletes the data folder first; the provider is then told to reset only if layer data
-            // is still cached.
+            // is still cached, and the layer data is dropped last.
             var dataPath = nanominLayerDataHelper.GetDataPath(analyticsTileLayer);
 
             if (Directory.Exists(dataPath))
@@ -121,6 +121,8 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsLayerDataService
                     dataset.Reset();
                 }
             }
+
+            analyticsLayerDataCache.RemoveParameters(analyticsTileLayer);
         }
 
         public IAnalyticsLayerData GetLayerData(ILayer analyticsTileLayer)

@@ -87,6 +87,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsLayerDataService
 
             Directory.Exists(layerDataHelper.GetDataPath(layer)).Should().BeFalse();
             dataset.AssertWasCalled(d => d.Reset());
+            service.GetLayerData(layer).Should().BeNull();
         }
 
         /// <summary>

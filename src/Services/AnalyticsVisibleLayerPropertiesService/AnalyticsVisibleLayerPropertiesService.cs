@@ -145,12 +145,12 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
             {
                 ((INotifyCollectionChanged)visibleLayer.ChannelDefinitions).CollectionChanged -=
                     ChannelDefinitions_CollectionChanged;
-                // Tile layer properties live on their layer data rather than in the cache, and
-                // their adapter entry is kept, so only other layers are dropped here.
+                adapterCache.Remove(visibleLayer.ChannelDefinitions);
+                // Tile layer properties live on their layer data rather than in the cache, so only
+                // other layers' properties are dropped here.
                 if (!(visibleLayer is ITileLayer))
                 {
                     visibleLayerPropertiesCache.RemoveParameters(visibleLayer);
-                    adapterCache.Remove(visibleLayer.ChannelDefinitions);
                 }
             }
         }
@@ -371,17 +371,20 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
                     result = (IAnalyticsVisibleLayerProperties)((ICloneable)analyticsVisibleLayerProperties).Clone();
                     // Fix Channel Guid.
                     var channelProperties = new Dictionary<Guid, Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.VisibleLayerData.IAnalyticsChannelProperties>(result.ChannelProperties);
+                    // Every source guid is removed before any is re-added, so a target guid equal
+                    // to a source guid keeps the properties added under it.
                     foreach (var channel in channelProperties)
                     {
                         result.RemoveChannelProperties(channel.Key);
+                    }
+                    foreach (var channel in channelProperties)
+                    {
                         // First throws if the source layer lacks the channel or the target has no
-                        // channel with the same display name; the catch then returns the partly
-                        // remapped clone. Duplicate names map to the first match.
+                        // channel with the same display name; the catch then returns null.
+                        // Duplicate names map to the first match.
                         var origChannelName =
                             sourceLayer.ChannelDefinitions.First(c => c.Guid == channel.Key).DisplayName;
                         var chanGuid = targetLayer.ChannelDefinitions.First(c => c.DisplayName == origChannelName).Guid;
-                        // Re-adding under a target guid that equals a source guid not yet visited
-                        // lets a later pass remove it again.
                         result.AddChannelProperties(chanGuid, channel.Value);
                     }
                 }
@@ -389,6 +392,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
             catch (Exception error)
             {
                 Log.Error("Exception in AnalyticsVisibleLayerPropertiesService.CopyAnalyticsProperties.", error);
+                result = null;
             }
 
             return result;

@@ -12,6 +12,7 @@ using Maps.Plugins.Interfaces.Services.AnalyticsService;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.Dataset;
 using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.TileLayer.LayerData;
+using Maps.Plugins.Interfaces.Services.AnalyticsService.AnalyticsProvider.VisibleLayerData;
 using Maps.Plugins.Interfaces.Services.ServiceLocator;
 using Maps.Plugins.Services;
 using Maps.Plugins.Services.AnalyticsService;
@@ -135,7 +136,7 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
         public void GetVisibleLayerProperties_TileLayer_AnalyticsDataIsEnabled()
         {
             var tileLayerStub = MockRepository.GenerateStub<ITileLayer>();
-            var analyticsLayerDataMock = MockRepository.GenerateMock<IAnalyticsLayerData>();
+            var analyticsLayerDataMock = MockRepository.GenerateStub<IAnalyticsLayerData>();
             analyticsLayerDataMock.IsAcquisitionEnabled = true;
             analyticsLayerDataServiceStub
                 .Stub(o => o.GetLayerData(tileLayerStub))
@@ -402,6 +403,44 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsVisibleLayerPropertiesService
 
             propCacheMock.VerifyAllExpectations();
             Assert.AreEqual(0, propertiesCreatedCount);
+        }
+
+        [Test]
+        public void TileLayerRemovedAndAddedAgain()
+        {
+            var tileLayerStub = MockRepository.GenerateStub<ITileLayer>();
+            tileLayerStub
+                .Stub(o => o.ChannelDefinitions)
+                .Return(new ReadOnlyObservableCollection<IChannelDefinition>(new ObservableCollection<IChannelDefinition>()));
+            var service = new AnalyticsVisibleLayerPropertiesService(propCacheMock);
+            var args = new LayerEventArgs(tileLayerStub);
+
+            layersManagerServiceStub.Raise(o => o.LayerAdded += null, layersManagerServiceStub, args);
+            layersManagerServiceStub.Raise(o => o.LayerRemoved += null, layersManagerServiceStub, args);
+            Assert.DoesNotThrow(() => layersManagerServiceStub.Raise(o => o.LayerAdded += null, layersManagerServiceStub, args));
+            GC.KeepAlive(service);
+        }
+
+        [Test]
+        public void CopyAnalyticsProperties_TargetLacksAChannelName_ReturnsNull()
+        {
+            var channel = MockRepository.GenerateStub<IChannelDefinition>();
+            channel.Guid = Guid.NewGuid();
+            channel.DisplayName = "Au";
+            var sourceVisibleLayerProperties = new AnalyticsVisibleLayerProperties();
+            sourceVisibleLayerProperties.AddChannelProperties(channel.Guid, MockRepository.GenerateStub<IAnalyticsChannelProperties>());
+            var sourceLayerStub = MockRepository.GenerateStub<IMultiChannelVisibleLayer>();
+            sourceLayerStub
+                .Stub(o => o.ChannelDefinitions)
+                .Return(new ReadOnlyObservableCollection<IChannelDefinition>(new ObservableCollection<IChannelDefinition> { channel }));
+            propCacheMock.Stub(o => o.GetParameters(sourceLayerStub)).Return(sourceVisibleLayerProperties);
+            var targetLayerStub = MockRepository.GenerateStub<IMultiChannelVisibleLayer>();
+            targetLayerStub
+                .Stub(o => o.ChannelDefinitions)
+                .Return(new ReadOnlyObservableCollection<IChannelDefinition>(new ObservableCollection<IChannelDefinition>()));
+
+            var service = new AnalyticsVisibleLayerPropertiesService(propCacheMock);
+            Assert.IsNull(service.CopyAnalyticsProperties(sourceLayerStub, targetLayerStub));
         }
 
         [Test]

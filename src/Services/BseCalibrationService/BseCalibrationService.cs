@@ -247,8 +247,12 @@ namespace Maps.Analytics.Plugin.Services.BseCalibrationService
 
 			// Works on a clone so the caller's bitmap stays unmodified.
 			var targetImage = (Bitmap)sourceImage.Clone();
-			// Can return null here; the adjust methods then fail when the curve is called.
 			IBseCalibrationCurve curve = GetBseCalibrationCurve(calibration);
+			// A calibration without chosen standards leaves the copy unchanged.
+			if (curve == null)
+			{
+				return targetImage;
+			}
 
 			if (targetImage.PixelFormat == PixelFormat.Format8bppIndexed)
 			{
@@ -435,6 +439,9 @@ namespace Maps.Analytics.Plugin.Services.BseCalibrationService
 					break;
 				case PixelFormat.Format16bppGrayScale:
 					converted = PixelFormats.Gray16;
+					break;
+				case PixelFormat.Format24bppRgb:
+					converted = PixelFormats.Bgr24;
 					break;
 				case PixelFormat.Format32bppArgb:
 					converted = PixelFormats.Bgr32;

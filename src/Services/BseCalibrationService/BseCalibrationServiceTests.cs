@@ -93,6 +93,16 @@ namespace Maps.Analytics.Plugin.Services.BseCalibrationService
         }
 
         [Test]
+        public void CalibratingAnImageWithNoChosenStandardReturnsAnUnchangedCopy()
+        {
+            var calibration = new BseCalibration(new List<BseStandard> { new BseStandard() });
+            using (var image = new System.Drawing.Bitmap(2, 2, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            {
+                ((BseCalibrationService)CreateServiceUnderTest()).CalibrateImage(calibration, image).Should().NotBeSameAs(image);
+            }
+        }
+
+        [Test]
         public void SavingCalibrationForwardsActionToFileHandler()
         {
             var service = CreateServiceUnderTest();

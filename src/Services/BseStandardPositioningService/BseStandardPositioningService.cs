@@ -38,9 +38,8 @@ namespace Maps.Analytics.Plugin.Services.BseStandardPositioningService
 		{
 			var standardLocations = ReadStandardLocations();
 			var currentLocation = FindSavedLocation(bseStandardName, standardLocations);
-			// An entry present but not set is not rejected here, so the stage is driven to
-			// whatever GetAsPosition returns for it.
-			if (currentLocation == null)
+			// A standard that is listed but has no position saved is rejected like an unknown one.
+			if (currentLocation == null || !currentLocation.IsSet)
 			{
 				throw new InvalidOperationException("No stage position set for " + bseStandardName + " standard.");
 			}

@@ -79,6 +79,15 @@ namespace Maps.Analytics.Plugin.Services.BseStandardPositioningService
                 });
         }
         [Test]
+        public void DriveToStandard_ListedWithoutSavedPosition_Throws()
+        {
+            var serviceUnderTest = new BseStandardPositioningService();
+            locations.StandardLocations.Add(CreateBasicLocation());
+
+            Assert.Throws<InvalidOperationException>(() => serviceUnderTest.DriveToStandard("testStandardName"));
+        }
+
+        [Test]
         public void SaveStandardPositioning_ExpectedStandardsSaved()
         {
             // Arrange

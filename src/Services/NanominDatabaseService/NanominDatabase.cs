@@ -172,8 +172,9 @@ namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
             {
                 point.ShiftTile(tileOffsetX, tileOffsetY);
             }
-            // Shifted tile coordinates make the spatial index stale, so it is rebuilt in the same
-            // unit of work.
+            // Shifted tile coordinates make the spatial index stale; the index SQL reads the
+            // database itself, so the shifts are saved before it is rebuilt.
+            db.SaveChanges();
             GenerateMeasuredPointIndex();
         }
     }

@@ -42,8 +42,8 @@ namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
         }
 
         /// <summary>
-        /// Every write goes into one context and is committed by the single SaveChanges at the end;
-        /// an exception before it leaves the database unchanged.
+        /// Every write goes into one context and is committed by the single SaveChanges before the
+        /// index is regenerated; an exception before it leaves the database unchanged.
         /// </summary>
         public void UpdateTileLayerEntryWithFinalResult(ITileLayer tileLayer, string stitchedBsePyramidPath, IEnumerable<CornerStagePosition> cornerPositions, IEnumerable<FiducialPosition> fiducialPositions)
         {
@@ -66,9 +66,9 @@ namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
                 SaveSkipEdgeParticleChoice(tileLayerEntry, tileLayer);
 
                 // Regenerating the index runs SQL directly against the database rather than
-                // through pending changes, so it happens before the entity changes are committed.
-                db.GenerateMeasuredPointIndex();
+                // through pending changes, so it happens after the entity changes are committed.
                 db.SaveChanges();
+                db.GenerateMeasuredPointIndex();
             }
         }
 

@@ -188,8 +188,8 @@ namespace Maps.Analytics.Plugin.Services.SampleFiducialService
 				double distance = System.Math.Sqrt(Math.Pow(stageLocation.X - sampleAreaCenterStage.X, 2)
 													+ Math.Pow(stageLocation.Y - sampleAreaCenterStage.Y, 2));
 				// Taking into account both width and height, the radius would be constrained by whichever is bigger between
-				// width and height, but we're only dealing with the widths for now
-				return distance <= sampleArea.Width.Meters;
+				// width and height, but we're only dealing with the widths for now: the radius is half the width
+				return distance <= sampleArea.Width.Meters / 2;
 			}
 
 			double halfWidth = sampleArea.Width.Meters / 2;

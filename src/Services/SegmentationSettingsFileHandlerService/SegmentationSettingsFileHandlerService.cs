@@ -126,8 +126,8 @@ namespace Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService
 			}
 
 			cachedSegmentationSettings.Clear();
-			// Default is added before the files are read; a file named Default.xml would then make
-			// Add throw on the duplicate key.
+			// Default is added before the files are read; a file named Default.xml then replaces
+			// its entry, as saving under that name does.
 			cachedSegmentationSettings.Add(DefaultSettingsName, CreateDefaultSegmentationSettings());
 			var settingsFiles = Directory.GetFiles(mineralogySystemDataDir, "*.xml");
 			// With no files on disk the method returns early and raises no change notice, leaving
@@ -142,7 +142,7 @@ namespace Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService
 				string settingsName = Path.GetFileNameWithoutExtension(file);
 				// Every file is parsed eagerly at load time, so one unreadable file makes
 				// ReadFromFile fail the whole load and the constructor with it.
-				cachedSegmentationSettings.Add(settingsName, ReadSettingsFromFile(file));
+				cachedSegmentationSettings[settingsName] = ReadSettingsFromFile(file);
 			}
 
 			// We should expect some singleton service to notify all other UI components to display updated collection of settings

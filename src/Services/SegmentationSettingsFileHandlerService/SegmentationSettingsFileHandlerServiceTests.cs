@@ -65,6 +65,14 @@ namespace Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService
         }
 
         [Test]
+        public void SaveSettings_NamedDefault_ALaterStartStillLoads()
+        {
+            service.SaveSettings("Default", service.GetSettings("Default")).Should().BeTrue();
+
+            CreateService().AllSettingsNames.Should().BeEquivalentTo("Default");
+        }
+
+        [Test]
         public void GetSettings_DefaultIsBuiltInAndUnknownOrEmptyNamesThrow()
         {
             var defaults = service.GetSettings("Default");
