@@ -97,6 +97,9 @@ namespace Maps.Analytics.Plugin.Services
                     // database path is only overwritten with a full download; the temp file itself
                     // is left in place until the next startup cleanup.
                     File.Copy(newMreDbTempFilePath, mreDbFilePath, overwrite: true);
+                    // The hash read before the download is recorded, so an update on the server
+                    // during the download is fetched by the next sync.
+                    localHash = remoteHash;
 
                     Log.Info("Mre Database updated at: " + mreDbFilePath);
                 }
@@ -143,10 +146,6 @@ namespace Maps.Analytics.Plugin.Services
                 }
 
                 cacheFile.Close();
-                // The hash is requested again after the download and is not compared with the one
-                // read earlier, so an update on the server in between is recorded under the newer
-                // hash.
-                localHash = nanominAppService.GetMreDatabaseHash();
                 Log.Info($"New Mre Db saved locally in {newMreDbTempFilePath}");
             }
 
@@ -159,9 +158,8 @@ namespace Maps.Analytics.Plugin.Services
         /// <returns></returns>
         private string GetNewlocalFilePath()
         {
-            // Path.GetTempFileName creates an empty file in the temp folder; only its name is
-            // reused here, and the prefixed name below is a different file.
-            var tempFileName = Path.GetFileName(Path.GetTempFileName());
+            // A random name only; no file is created for it.
+            var tempFileName = Path.GetRandomFileName();
             return Path.Combine(tempLocationForCacheCopy, tempCopyFileNamePrefix + tempFileName);
         }
 

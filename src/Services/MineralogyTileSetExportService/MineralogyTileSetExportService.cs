@@ -107,6 +107,7 @@ namespace Maps.Analytics.Plugin.Services.MineralogyTileSetExportService
         {
             if (disposing)
             {
+                configurationService.Configuration.MineralogyTileSetExportLocationChanged -= ConfigurationOnMineralogyTileSetExportLocationChanged;
                 fileSystemWatcher?.Dispose();
             }
         }

@@ -41,11 +41,14 @@ namespace Maps.Analytics.Plugin.Services.MiningTagSuggestionService
 
             List<string> filteredSuggestions = new List<string>();
 
-            foreach (var suggestion in allSuggestions)
+            lock (miningTagSuggestionLUTLock)
             {
-                if (suggestion.ToLower().Contains(filter.ToLower()))
+                foreach (var suggestion in allSuggestions)
                 {
-                    filteredSuggestions.Add(suggestion);
+                    if (suggestion.ToLower().Contains(filter.ToLower()))
+                    {
+                        filteredSuggestions.Add(suggestion);
+                    }
                 }
             }
 
