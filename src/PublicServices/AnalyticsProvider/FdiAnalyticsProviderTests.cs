@@ -286,6 +286,32 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
         }
 
         [Test]
+        public void CanAcquire_ChangesWhenACalibrationIsCreatedWithoutTheMineralogyLicence()
+        {
+            configurationService.Configuration.BseCalibrationSupported = true;
+            var dataset = Get(layer);
+            var changes = 0;
+            dataset.CanAcquireChanged += (s, e) => changes++;
+
+            bseCalibration.Raise(b => b.CalibrationCreated += null, bseCalibration, EventArgs.Empty);
+
+            changes.Should().Be(1);
+        }
+
+        [Test]
+        public void Acquire_StoresTheResultFilesInTheProjectTheDatasetWasMadeForOnly()
+        {
+            var project = new ConfigurationProvider(Path.Combine(root, "Project"));
+            var dataset = (FdiAnalyticsDataset)provider.GetDataset(layer, project);
+            dataset.Setup();
+
+            dataset.Acquire(new AcquisitionParameters());
+
+            File.Exists(Path.Combine(dataset.Workspace, "acquisition-log.csv")).Should().BeTrue();
+            Directory.Exists(dataset.GetExtraFilesDirectory()).Should().BeFalse();
+        }
+
+        [Test]
         public void SaveAndCopy_StoreTheLayerDataAndTakeOverAnotherDataset()
         {
             var source = Get(layer);

@@ -117,6 +117,19 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
         }
 
         [Test]
+        public void Acquire_StoresTheResultFilesInTheProjectTheDatasetWasMadeFor()
+        {
+            var project = new ConfigurationProvider(Path.Combine(root, "Project"));
+            var dataset = (VeloxAnalyticsDataset)provider.GetDataset(layer, project);
+            dataset.Setup();
+
+            dataset.Acquire(new AcquisitionParameters());
+
+            File.Exists(Path.Combine(dataset.Workspace, "acquisition-log.csv")).Should().BeTrue();
+            Directory.Exists(dataset.GetExtraFilesDirectory()).Should().BeFalse();
+        }
+
+        [Test]
         public void Acquire_OnADatasetThatIsNotSetUp_FailsAfterFiveAttempts()
         {
             var dataset = (VeloxAnalyticsDataset)provider.GetDataset(layer, configurationProvider);

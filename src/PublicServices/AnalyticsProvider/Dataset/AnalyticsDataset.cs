@@ -83,28 +83,11 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                 CanAcquireChanged?.Invoke(this, EventArgs.Empty);
             };
             
-            // Each of these sources can change the outcome of CanAcquire. They all raise
-            // CanAcquireChanged so that the state is queried again instead of being cached.
-            fdiDataset.CanAcquireChanged += (sender, args) =>
-            {
-                CanAcquireChanged?.Invoke(this, EventArgs.Empty);
-            };
+            HookUpFdiDataset(null);
 
-            fdiDataset.CanAcquireHintChanged += (sender, args) =>
-            {
-                CanAcquireChanged?.Invoke(this, EventArgs.Empty);
-            };
-
-            fdiDataset.SetupHintChanged += (sender, args) =>
-            {
-                SetupHintChanged?.Invoke(this, EventArgs.Empty);
-            };
-            
-            fdiDataset.AcquisitionReporter.StateChanged += AcquisitionReporter_StateChanged;
-
-            // Calibration and export location only take part in ValidateCanAcquire through the
-            // mineralogy checks. These handlers are therefore attached only when that license is
-            // active at construction time.
+            // The export location takes part in ValidateCanAcquire only through the mineralogy
+            // checks, the calibration also wherever BSE calibration is supported. Each handler is
+            // attached when its check applies at construction time.
             if (IsMineralogyLicensed)
             {
                 BseCalibrationService.CalibrationCreated += (sender, args) =>
@@ -118,16 +101,13 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                 };
 
             }
-            fdiDataset.AcquisitionReporter.DescriptionChanged += AcquisitionReporterOnDescriptionChanged;
-
-            // DatasetParameters is left null when the external tool exposes no parameters.
-            // HasNanominRecipeSelected and NanominProcessingRecipe check for that null.
-            if (FdiService.Fdi.HasDatasetParameters)
+            else if (Configuration.Configuration.BseCalibrationSupported)
             {
-                DatasetParameters = new AnalyticsDatasetParameters.AnalyticsDatasetParameters(fdiDataset.Parameters);
+                BseCalibrationService.CalibrationCreated += (sender, args) =>
+                {
+                    CanAcquireChanged?.Invoke(this, EventArgs.Empty);
+                };
             }
-            fdiDataset.Results.ChannelListChanged += Results_ChannelListChanged;
-            fdiDataset.Results.ImageResultAvailable += Results_ImageResultAvailable;
 
             // The aspect ratio check applies only to tile layers. The provider can be set after
             // construction, so the hook is done both on AnalyticsProviderSet and immediately when
@@ -144,6 +124,51 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                     HookUpToAspectRatioSettingChanging();
                 }
             }
+        }
+
+        /// <summary>
+        /// Moves this dataset's handlers from the previous external dataset, if any, to the current
+        /// one and wraps the current one's parameters. Each of the external dataset's CanAcquire
+        /// sources raises CanAcquireChanged so that the state is queried again instead of being
+        /// cached.
+        /// </summary>
+        private void HookUpFdiDataset(IDataset previousFdiDataset)
+        {
+            if (previousFdiDataset != null)
+            {
+                previousFdiDataset.CanAcquireChanged -= FdiDataset_CanAcquireChanged;
+                previousFdiDataset.CanAcquireHintChanged -= FdiDataset_CanAcquireChanged;
+                previousFdiDataset.SetupHintChanged -= FdiDataset_SetupHintChanged;
+                previousFdiDataset.AcquisitionReporter.StateChanged -= AcquisitionReporter_StateChanged;
+                previousFdiDataset.AcquisitionReporter.DescriptionChanged -= AcquisitionReporterOnDescriptionChanged;
+                previousFdiDataset.Results.ChannelListChanged -= Results_ChannelListChanged;
+                previousFdiDataset.Results.ImageResultAvailable -= Results_ImageResultAvailable;
+            }
+
+            fdiDataset.CanAcquireChanged += FdiDataset_CanAcquireChanged;
+            fdiDataset.CanAcquireHintChanged += FdiDataset_CanAcquireChanged;
+            fdiDataset.SetupHintChanged += FdiDataset_SetupHintChanged;
+            fdiDataset.AcquisitionReporter.StateChanged += AcquisitionReporter_StateChanged;
+            fdiDataset.AcquisitionReporter.DescriptionChanged += AcquisitionReporterOnDescriptionChanged;
+
+            // DatasetParameters is left null when the external tool exposes no parameters.
+            // HasNanominRecipeSelected and NanominProcessingRecipe check for that null.
+            if (FdiService.Fdi.HasDatasetParameters)
+            {
+                DatasetParameters = new AnalyticsDatasetParameters.AnalyticsDatasetParameters(fdiDataset.Parameters);
+            }
+            fdiDataset.Results.ChannelListChanged += Results_ChannelListChanged;
+            fdiDataset.Results.ImageResultAvailable += Results_ImageResultAvailable;
+        }
+
+        private void FdiDataset_CanAcquireChanged(object sender, EventArgs e)
+        {
+            CanAcquireChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void FdiDataset_SetupHintChanged(object sender, EventArgs e)
+        {
+            SetupHintChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -200,13 +225,15 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
         #region Analytics Template Initializers
 
         /// <summary>
-        /// Replaces the current dataset with one created from the template. Handlers attached in
-        /// the constructor stay on the previous dataset and are not moved to the new one.
+        /// Replaces the current dataset with one created from the template. The handlers and
+        /// parameters move from the previous dataset to the new one.
         /// </summary>
         public void ApplyTemplate(IAnalyticsTemplate analyticsTemplate)
         {
             IsAcquisitionEnabled = analyticsTemplate.IsAcquisitionEnabled;
+            var previousFdiDataset = fdiDataset;
             fdiDataset = FdiService.Fdi.CreateDataset(analyticsTemplate.AnalyticsDatasetId, Workspace);
+            HookUpFdiDataset(previousFdiDataset);
             // Ties the new dataset to this layer. Its id is then written into the layer data so
             // the same dataset is found again on the next load.
             fdiDataset.Parameters.ExternalDatasetId.Value = layer.Guid;
@@ -216,7 +243,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             CanAcquireChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        public IAnalyticsDatasetParameters DatasetParameters { get; }
+        public IAnalyticsDatasetParameters DatasetParameters { get; private set; }
 
         public bool HasNanominRecipeSelected =>
             DatasetParameters != null &&
@@ -713,7 +740,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
         {
             if (fdiDataset.Results.ExtraFiles?.Count > 0)
             {
-                var directoryPath = GetExtraFilesDirectory();
+                var directoryPath = GetExtraFilesDirectory(configurationProvider);
                 if (!Directory.Exists(directoryPath))
                 {
                     Directory.CreateDirectory(directoryPath);

@@ -79,12 +79,18 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             this.analyticsLayerData.MiningTagsAreValidChanged += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
             this.HookUpFdiDataset(null);
 
-            // The calibration and export-location events are wired only when mineralogy is
-            // licensed at construction time. A later activation does not add them.
+            // The calibration and export-location events are wired when mineralogy is licensed at
+            // construction time; without it, the calibration event is wired when BSE calibration
+            // is supported, as ValidateCanAcquire then checks the calibration. A later activation
+            // does not add them.
             if (this.IsMineralogyLicensed)
             {
                 this.BseCalibrationService.CalibrationCreated += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
                 this.MineralogyTileSetExportService.MineralogyTileSetExportLocationChanged += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
+            }
+            else if (this.Configuration.Configuration.BseCalibrationSupported)
+            {
+                this.BseCalibrationService.CalibrationCreated += (sender, args) => this.CanAcquireChanged?.Invoke(this, EventArgs.Empty);
             }
 
             // The aspect ratio hook is made now if a provider is current, and again on each
@@ -687,7 +693,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             // being copied.
             if (this.fdiDataset.Results.ExtraFiles?.Count > 0)
             {
-                var path = this.GetExtraFilesDirectory();
+                var path = this.GetExtraFilesDirectory(this.configurationProvider);
                 if (!System.IO.Directory.Exists(path))
                 {
                     System.IO.Directory.CreateDirectory(path);

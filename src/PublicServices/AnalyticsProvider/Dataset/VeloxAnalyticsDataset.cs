@@ -566,7 +566,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
             if (veloxDataset.Results.ExtraFiles?.Count > 0)
             {
                 // Get container directory to store velox results in
-                var directory = GetExtraFilesDirectory();
+                var directory = GetExtraFilesDirectory(configurationProvider);
                 // Directory.Exists gives false for an empty path, so a non-tile layer would reach
                 // CreateDirectory with "", which throws.
                 if (!Directory.Exists(directory))
