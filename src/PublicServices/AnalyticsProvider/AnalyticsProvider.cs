@@ -78,6 +78,9 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
 
         private void FdiService_FdiChanged(object sender, EventArgs e)
         {
+            // The back end hooked so far stops reporting its status here.
+            if (Fdi != null)
+                Fdi.HealthCheck.StatusChanged -= HealthCheck_StatusChanged;
             Fdi = FdiService.Fdi;
 
             if (Fdi != null)

@@ -596,13 +596,16 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
         }
 
         /// <summary>
-        /// Only the two Results handlers are removed here. The other subscriptions made in the
-        /// constructor stay attached.
+        /// Only the Results and acquisition reporter handlers are removed here. The other
+        /// subscriptions made in the constructor stay attached.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
+                veloxDataset.AcquisitionReporter.StateChanged -= AcquisitionReporter_StateChanged;
+                veloxDataset.AcquisitionReporter.DescriptionChanged -= AcquisitionReporterOnDescriptionChanged;
+
                 // free the resources that managed code directly references
                 veloxDataset.Results.ChannelListChanged -= Results_ChannelListChanged;
 
