@@ -169,7 +169,8 @@ namespace Maps.Analytics.Plugin.Jobs
 
         /// <summary>
         /// Only a running job can be stopped; Starting and Pending throw. Cancellation is
-        /// cooperative and surfaces later as OperationCanceledException on the worker thread.
+        /// cooperative and surfaces later as OperationCanceledException on the worker thread. Once
+        /// the steps have ended and their token source is disposed, there is nothing left to stop.
         /// </summary>
         public void Stop()
         {
@@ -178,7 +179,13 @@ namespace Maps.Analytics.Plugin.Jobs
                 throw new InvalidOperationException("Can only stop when running or paused.");
             }
 
-            cancelTrigger?.Cancel();
+            try
+            {
+                cancelTrigger?.Cancel();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         /// <summary>
@@ -401,6 +408,8 @@ namespace Maps.Analytics.Plugin.Jobs
             }
             disposed = true;
 
+            mineralogyTileSetExportService.MineralogyTileSetExportLocationChanged -=
+                MineralogyTileSetExportServiceOnMineralogyTileSetExportLocationChanged;
             cancelTrigger?.Dispose();
         }
         #endregion

@@ -59,6 +59,7 @@ namespace Maps.Analytics.Plugin.Controls.Workflow
             {
                 bseValueIsNew = value;
                 OnPropertyChanged(nameof(BseValueIsNew));
+                OnPropertyChanged(nameof(IsInvalid));
             }
         }
 

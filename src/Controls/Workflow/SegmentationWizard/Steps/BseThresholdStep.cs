@@ -57,12 +57,17 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
             get => workflow.ParticleSplitSettings.BackgroundThreshold;
             set
             {
+                // A value outside 0-255 throws InvalidDataException before either setting is
+                // stored.
+                if (value < byte.MinValue || value > byte.MaxValue)
+                {
+                    throw new InvalidDataException($"Bse threshold value must be set within the range of {byte.MinValue}-{byte.MaxValue}");
+                }
+
                 // Both settings objects must hold the same threshold, so they are always written
                 // together.
                 workflow.ParticleSplitSettings.BackgroundThreshold = value;
                 workflow.GrainSegmentationSettings.BackgroundThreshold = value;
-                // Throws InvalidDataException if the value is outside 0-255, but only after both
-                // settings have already been stored.
                 UpdateThresholdImage();
             }
         }
@@ -146,12 +151,22 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
                 }
 
                 // The flag is cleared only after the settings have been applied, so a declined
-                // prompt asks again next time.
-                await ApplyTileSetSettingsToMicroscope();
+                // prompt or a failed update asks again next time.
+                try
+                {
+                    await ApplyTileSetSettingsToMicroscope();
+                }
+                catch (Exception e)
+                {
+                    dialogService.ShowUnexpectedError("Something went wrong when applying the tile set settings to the microscope.", e);
+                    AcquisitionRequestFinished?.Invoke(false);
+                    return;
+                }
 
                 promptForTileSetSettingsRequired = false;
             }
 
+            var imageWasAcquired = false;
             try
             {
                 StepIsBusy = true;
@@ -169,13 +184,18 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
                 workflow.ParticleSplitSettings.BsePixelSizeInMicrons = bsePixelSizeInMicrons;
                 workflow.GrainSegmentationSettings.BsePixelSizeInMicrons = bsePixelSizeInMicrons;
 
-                // The step is marked complete only if every line above succeeded.
-                // AcquisitionRequestFinished still reports true when something threw.
+                // The step is marked complete, and the acquisition reported as done, only if every
+                // line above succeeded.
                 IsCompleted = true;
+                imageWasAcquired = true;
+            }
+            catch (Exception e)
+            {
+                dialogService.ShowUnexpectedError("Something went wrong when acquiring the BSE image.", e);
             }
             finally
             {
-                AcquisitionRequestFinished?.Invoke(true);
+                AcquisitionRequestFinished?.Invoke(imageWasAcquired);
                 StepIsBusy = false;
             }
         }

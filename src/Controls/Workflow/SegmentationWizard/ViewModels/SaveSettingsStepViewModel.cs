@@ -148,8 +148,8 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.ViewModels
         {
             CannotSaveSettingsToolTip = null;
 
-            // Both null and empty count as missing. A name made only of spaces passes this check.
-            if (string.IsNullOrEmpty(SettingsFileName))
+            // Null, empty and a name made only of spaces count as missing.
+            if (string.IsNullOrWhiteSpace(SettingsFileName))
             {
                 CannotSaveSettingsToolTip = "Please enter a name for the segmentation settings";
                 return false;
