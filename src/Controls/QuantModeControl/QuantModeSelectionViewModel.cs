@@ -118,8 +118,8 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
                 }
             }
 
-            // Becomes null when the current layer is not a multi-channel layer, which leaves the
-            // old buttons in place because UpdateState only rebuilds for a non-null layer.
+            // Becomes null when the current layer is not a multi-channel layer, and UpdateState
+            // then removes the buttons.
             CurrentLayer = SelectionService.CurrentLayer as IMultiChannelVisibleLayer;
 
             if (CurrentLayer != null)
@@ -165,7 +165,10 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
                 UpdateGroupMappings();
                 DetermineDefaultGroup();
             }
-
+            else
+            {
+                ModeButtons = new List<ModeButtonViewModel>().AsReadOnly();
+            }
         }
 
         private void DetermineDefaultGroup()

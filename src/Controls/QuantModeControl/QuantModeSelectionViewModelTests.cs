@@ -308,6 +308,29 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
             Assert.IsTrue(channels[4].IsSelectable);
         }
 
+        [Test]
+        public void CurrentLayerChanged_ToALayerWithoutChannels_RemovesTheButtons()
+        {
+            var channels = new ObservableCollection<IChannelDefinition>();
+            var visibleLayerProps = new AnalyticsVisibleLayerProperties();
+            this.StubChannelDataset(channels, visibleLayerProps);
+            var visibleLayerStub = MockRepository.GenerateStub<IMultiChannelVisibleLayer>();
+            visibleLayerStub.Stub(o => o.ChannelDefinitions).Return(new ReadOnlyObservableCollection<IChannelDefinition>(channels));
+            ILayer currentLayer = visibleLayerStub;
+            this.selectionServiceStub.Stub(o => o.CurrentLayer).WhenCalled(c => c.ReturnValue = currentLayer);
+            this.analyticsVisibleLayerPropertiesServiceStub.Stub(o => o.GetVisibleLayerProperties(visibleLayerStub)).Return(visibleLayerProps);
+            var vm = new QuantModeSelectionViewModel();
+            this.selectionServiceStub.Raise(o => o.CurrentLayerChanged += null, this.selectionServiceStub, EventArgs.Empty);
+            Assert.AreEqual(3, vm.ModeButtons.Count);
+
+            // A layer that is not a multi-channel layer has no groups, so no mode button is left
+            // to select a group of the previous layer.
+            currentLayer = MockRepository.GenerateStub<ILayer>();
+            this.selectionServiceStub.Raise(o => o.CurrentLayerChanged += null, this.selectionServiceStub, EventArgs.Empty);
+
+            Assert.IsEmpty(vm.ModeButtons);
+        }
+
         #region Private Methods
 
         /// <summary>

@@ -69,7 +69,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             // Create the setup dialog view model and show it as a modal dialog.
             var setupDialogVM = new SetupDialogViewModel();
             setupDialogVM.ShowDialog();
-            if (setupDialogVM.Result == MessageDialog.Result.OK)
+            if (setupDialogVM.Result == MessageDialog.Result.Ok)
             {
                 // Apply the setup to the dataset.
                 var setupResult = dataset.Setup();
@@ -80,7 +80,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
                     // Use a new dialog to collect any missing parameters, such as the resolution page size.
                     var df = new MissingSetupParametersViewModel(setupResult);
                     df.ShowDialog();
-                    if (df.Result == MessageDialog.Result.OK)
+                    if (df.Result == MessageDialog.Result.Ok)
                     {
                         // The casts assume the dialog only returns OK with both values set; a null
                         // here would throw.

@@ -70,6 +70,15 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
                                            "SetupCommand");
             SelectionService.CurrentLayerChanged += Selection_CurrentLayerChanged;
             AnalyticsService.AnalyticsProviderChanged += AnalyticsServiceOnAnalyticsProviderChanged;
+            // A provider already present gets the connection-status handlers here; a later one
+            // gets them in AnalyticsServiceOnAnalyticsProviderChanged.
+            providerService = AnalyticsService.Current?.ProviderService;
+            if (providerService != null)
+            {
+                providerService.ConnectedStatusChanged += ProviderService_ConnectedStatusChanged;
+                providerService.ConnectedStatusHintChanged += ProviderService_ConnectedStatusHintChanged;
+            }
+
             // The Velox view model is built here only if Velox is already in use at construction.
             // Otherwise UpdateParametersViewModels creates it lazily once the provider becomes
             // Velox.
@@ -92,18 +101,20 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
         /// </summary>
         private void AnalyticsServiceOnAnalyticsProviderChanged(object sender, EventArgs e)
         {
-            if (AnalyticsService?.Current != null)
+            // The handlers are detached from the provider service they were attached to before
+            // being attached to the new one. This way the replaced provider no longer calls this
+            // instance, and each status change runs the handlers exactly once.
+            if (providerService != null)
             {
-                // The handlers are detached before being attached. This way a repeated provider
-                // change never leaves this instance subscribed twice. Each status change then runs
-                // the handlers exactly once.
-                AnalyticsService.Current.ProviderService.ConnectedStatusChanged -=
-                    ProviderService_ConnectedStatusChanged;
-                AnalyticsService.Current.ProviderService.ConnectedStatusHintChanged -=
-                    ProviderService_ConnectedStatusHintChanged;
-                AnalyticsService.Current.ProviderService.ConnectedStatusChanged += ProviderService_ConnectedStatusChanged;
-                AnalyticsService.Current.ProviderService.ConnectedStatusHintChanged +=
-                    ProviderService_ConnectedStatusHintChanged;
+                providerService.ConnectedStatusChanged -= ProviderService_ConnectedStatusChanged;
+                providerService.ConnectedStatusHintChanged -= ProviderService_ConnectedStatusHintChanged;
+            }
+
+            providerService = AnalyticsService?.Current?.ProviderService;
+            if (providerService != null)
+            {
+                providerService.ConnectedStatusChanged += ProviderService_ConnectedStatusChanged;
+                providerService.ConnectedStatusHintChanged += ProviderService_ConnectedStatusHintChanged;
             }
 
             OnPropertyChanged(nameof(Hint));
@@ -111,6 +122,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             Log.Info($"Setup button hint changed to {Hint}");
             OnPropertyChanged(nameof(IsEdsAcquisitionChecked));
             OnPropertyChanged(nameof(IsVeloxUsed));
+            OnPropertyChanged(nameof(IsSetupButtonRequired));
 
             UpdateParametersViewModels();
             SetupCommand.RaiseCanExecuteChanged();
@@ -137,12 +149,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
                 }
 
                 SelectionService.CurrentLayerChanged -= Selection_CurrentLayerChanged;
-                if (AnalyticsService?.Current != null)
+                if (providerService != null)
                 {
-                    AnalyticsService.Current.ProviderService.ConnectedStatusChanged -=
-                        ProviderService_ConnectedStatusChanged;
-                    AnalyticsService.Current.ProviderService.ConnectedStatusHintChanged -=
-                        ProviderService_ConnectedStatusHintChanged;
+                    providerService.ConnectedStatusChanged -= ProviderService_ConnectedStatusChanged;
+                    providerService.ConnectedStatusHintChanged -= ProviderService_ConnectedStatusHintChanged;
                 }
 
                 SelectionService.CurrentLayerChanged -= SelectionService_CurrentLayerChanged;
@@ -484,6 +494,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             Log.Info($"Setup button hint changed to {Hint}");
             OnPropertyChanged(nameof(IsEdsAcquisitionChecked));
             OnPropertyChanged(nameof(IsVeloxUsed));
+            OnPropertyChanged(nameof(IsSetupButtonRequired));
 
             UpdateParametersViewModels();
             SetupCommand.RaiseCanExecuteChanged();
@@ -933,6 +944,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
 
 
         private ILayer selectedLayer;
+        /// <summary>
+        /// The provider service the connection-status handlers are attached to.
+        /// </summary>
+        private IAnalyticsProviderService providerService;
         /// <summary>
         /// Starts as an empty result, so the fallback reads in Setup and the toggle have an object
         /// before any setup has run.

@@ -145,6 +145,21 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             Assert.IsTrue(setupTabViewModel.IsSetup);
         }
 
+        /// <summary>
+        /// A status change of the provider present when the view model was built refreshes the
+        /// hint and the setup button.
+        /// </summary>
+        [Test]
+        public void ConnectedStatusChanged_ProviderPresentAtConstruction_RaisesHintAndSetupButton()
+        {
+            var raised = new List<string>();
+            setupTabViewModel.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            fdiService.Raise(f => f.ConnectedStatusChanged += null, fdiService, EventArgs.Empty);
+
+            raised.Should().Contain(new[] { nameof(SetupTabViewModel.Hint), nameof(SetupTabViewModel.IsSetupButtonRequired) });
+        }
+
         [Test]
         public void EnableEDSAcquisition_NoAnalyticsService_NoEnabled()
         {

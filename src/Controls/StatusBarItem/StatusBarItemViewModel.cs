@@ -105,7 +105,7 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
         {
             get
             {
-                return AnalyticsProviderService.ConnectedStatusHint;
+                return AnalyticsProviderService?.ConnectedStatusHint;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
         {
             get
             {
-                return AnalyticsProviderService.ConnectedStatus;
+                return AnalyticsProviderService?.ConnectedStatus ?? ConnectedStatus.Disabled;
             }
         }
     }

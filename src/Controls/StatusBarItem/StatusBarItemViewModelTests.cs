@@ -89,9 +89,7 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
             ConnectedStatus originalConnectedStatus = statusBarItemViewModel.ConnectedStatus;
             ConnectedStatus newConnectedStatus = GetADifferentConnectedStatus(originalConnectedStatus);
 
-            // AreNotSame on enum values compares boxed copies, so it passes even for equal values;
-            // it does not prove the statuses differ.
-            Assert.AreNotSame(originalConnectedStatus, newConnectedStatus);
+            Assert.AreNotEqual(originalConnectedStatus, newConnectedStatus);
 
             // The stub is set after construction so the view model must re-read the service when
             // the event fires, not keep its initial value.
@@ -103,7 +101,7 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
 
             ConnectedStatus actualConnectedStatus = statusBarItemViewModel.ConnectedStatus;
 
-            Assert.AreNotSame(originalConnectedStatus, actualConnectedStatus);
+            Assert.AreNotEqual(originalConnectedStatus, actualConnectedStatus);
         }
 
         [Test]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using FluentAssertions;
 using Maps.Analytics.Plugin.Common;
 using Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters;
@@ -68,6 +69,29 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
 
             layerData.SampleWeight.Should().Be(2);
             layerData.ValidationErrors.Should().NotContain(MiningTag.SampleWeight.ToString());
+        }
+
+        /// <summary>
+        /// The weight is shown in the invariant culture, and the shown text is read back as the
+        /// same weight under a locale with a comma decimal separator.
+        /// </summary>
+        [Test]
+        public void SampleWeight_ShownText_IsReadBackUnderACommaDecimalLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                layerData.SampleWeight = 2.5;
+
+                viewModel.SampleWeightTagVM.TagValue = viewModel.SampleWeightTagVM.TagValue;
+
+                layerData.SampleWeight.Should().Be(2.5);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         /// <summary>

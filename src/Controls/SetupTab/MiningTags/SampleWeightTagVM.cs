@@ -19,10 +19,9 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
 
         protected override void Setter(string newValue)
         {
-            // Parsed with the current culture, so a value shown as "2.5" may parse differently
-            // under a locale that uses a comma decimal separator; a null or non-numeric string
-            // throws.
-            CurrentAnalyticsLayerData.SampleWeight = double.Parse(newValue);
+            // Parsed with the invariant culture the getter formats with, so a value shown as
+            // "2.5" is read back as 2.5 whatever the user's locale.
+            CurrentAnalyticsLayerData.SampleWeight = double.Parse(newValue, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -102,9 +102,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
                     }
                  
                     resolution = value;
-                    // This warning is non-blocking, so ErrorMessage does not list it as a setup
+                    // Only a resolution the user may edit (one not reported by Velox) gets this
+                    // warning. It is non-blocking, so ErrorMessage does not list it as a setup
                     // step.
-                    ResolutionError = new ValidationError($"Selected resolution might not be the same as in Velox.\n{ensureValueMatchesErrorMessage}", true);
+                    ResolutionError = isResolutionEnabled ? new ValidationError($"Selected resolution might not be the same as in Velox.\n{ensureValueMatchesErrorMessage}", true) : null;
                     OnPropertyChanged(nameof(Resolution));
                     OnPropertyChanged(nameof(SetupResult));
                 }

@@ -83,17 +83,18 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
         }
 
         /// <summary>
-        /// A square resolution the microscope offers is taken over with only a non-blocking
-        /// warning, and the setup result carries it on to the tile set.
+        /// A square resolution the microscope offers is taken over without the warning meant for
+        /// a resolution read from Velox's ini file, and the setup result carries it on to the
+        /// tile set.
         /// </summary>
         [Test]
-        public void FromVeloxCommand_SquareResolution_IsTakenWithANonBlockingWarning()
+        public void FromVeloxCommand_SquareResolution_IsTakenWithoutAWarning()
         {
             host.VeloxDevice(host.Selection.CurrentLayer).ResolutionHeight = 512;
 
             viewModel.FromVeloxCommand.Execute(null);
 
-            viewModel.ResolutionError.IsNotBlocking.Should().BeTrue();
+            viewModel.ResolutionError.Should().BeNull();
             viewModel.SetupResult.ResolutionWidth.Should().Be(512);
             viewModel.SetupResult.ResolutionHeight.Should().Be(512);
             viewModel.SetupResult.IsProviderSetupProperly.Should().BeTrue();

@@ -107,7 +107,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
                     DispatcherService.Invoke(new Action(() =>
                     {
                         List<AdjustableSingleImage> imagesList = new List<AdjustableSingleImage>();
-                        Mat mat = Cv2.ImRead(snapshot, ImreadModes.AnyDepth);
+                        using Mat mat = Cv2.ImRead(snapshot, ImreadModes.AnyDepth);
                         // Scaling by 1/256 maps the 16-bit range 0 to 65535 onto 0 to 255; 65535
                         // becomes 255.
                         mat.ConvertTo(mat, MatType.CV_8UC1, 1/256.0);//convert from 16bit to 8bit. We need to do this as none of our processing services can handle 16bit image.
@@ -117,7 +117,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
 
                         if (configurationService.Configuration.BseCalibrationSupported)
                         {
-                            var calibratedBseImage            = mat.ToBitmap();
+                            using var calibratedBseImage      = mat.ToBitmap();
                             // Written beside the snapshot under a fixed name, so each calibrated
                             // grab replaces the previous calibrated file.
                             var calibratedBseImageSavePath = Path.Combine(Path.GetDirectoryName(snapshot), "calibratedImage.tif");

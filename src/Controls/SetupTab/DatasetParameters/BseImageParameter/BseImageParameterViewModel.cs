@@ -32,6 +32,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
 
         private AnalyticsLayerData currentAnalyticsLayerData;
         /// <summary>
+        /// The tile layer whose acquisition parameter changes are watched.
+        /// </summary>
+        private ITileLayer watchedTileLayer;
+        /// <summary>
         /// Restarted on every acquisition parameter change so a burst of changes refreshes the
         /// calibration state once, 500 ms after the last one.
         /// </summary>
@@ -221,7 +225,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
             {
                 // Stops here if disposal already ran, since UpdateBseCalibrationState uses the
                 // timer and the timer is set to null under the same lock.
-                if (IsBseCalibrationSupported)
+                if (debounceTimer != null && IsBseCalibrationSupported)
                 {
                     UpdateBseCalibrationState();
                 }
@@ -253,13 +257,18 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
             bseCalibrationService.CalibrationCreated += BseCalibrationService_CalibrationCreated;
 
             // remove watchers 
-            if (selectionService.CurrentLayer is ITileLayer tileLayer)
+            if (watchedTileLayer != null)
             {
-                // Only the layer current at hookup time is watched; after the selection changes,
-                // the old layer keeps this handler until StartWatching or OnDispose runs again.
-                tileLayer.AcquisitionParameterChanged -= AcquisitionParameterChanged;
+                watchedTileLayer.AcquisitionParameterChanged -= AcquisitionParameterChanged;
+            }
+
+            // Only the layer current at hookup time is watched, until StartWatching or OnDispose
+            // runs again.
+            watchedTileLayer = selectionService.CurrentLayer as ITileLayer;
+            if (watchedTileLayer != null)
+            {
                 // hookup watcher 
-                tileLayer.AcquisitionParameterChanged += AcquisitionParameterChanged;
+                watchedTileLayer.AcquisitionParameterChanged += AcquisitionParameterChanged;
             }
         }
 
@@ -406,8 +415,9 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
 
         private bool CanStartBseWorkflow()
         {
-            // Calibration may start only once the job director reports a completed job.
-            return jobDirector.State == JobState.Completed ;
+            // Calibration may start only while no job runs (the job director is idle or reports a
+            // completed job) and no other workflow is in progress.
+            return (jobDirector.State == JobState.Idle || jobDirector.State == JobState.Completed) && !workflowService.WorkflowInProgress;
         }
 
         /// <summary>
@@ -467,9 +477,9 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
                 // remove watchers
                 bseCalibrationService.CalibrationCreated -= BseCalibrationService_CalibrationCreated;
 
-                if (selectionService.CurrentLayer is ITileLayer tileLayer)
+                if (watchedTileLayer != null)
                 {
-                    tileLayer.AcquisitionParameterChanged -= AcquisitionParameterChanged;
+                    watchedTileLayer.AcquisitionParameterChanged -= AcquisitionParameterChanged;
                 }
 
                 jobDirector.StateChanged -= JobDirector_StateChanged;

@@ -60,12 +60,13 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.ElementsPara
         private string GetFlattenedElementList(System.Collections.Generic.List<string> elementsList)
         {
             var s = "";
+            var count = 0;
             foreach (var element in elementsList)
             {
                 s += element;
-                // Compares by value, so a repeated element equal to the last one gets no
-                // separator: A, B, A yields "A, BA".
-                if (elementsList.Last() != element)
+                // Counts the elements, so every element but the last is followed by a separator,
+                // also one equal to the last: A, B, A yields "A, B, A".
+                if (++count < elementsList.Count)
                 {
                     s += ", ";
                 }

@@ -75,8 +75,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.Segmentation
 
         public SegmentationSettingsViewModel()
         {
-            // The command can run only while the acquisition job director is Ready;
-            // JobDirector_StateChanged re-queries it on every state change.
+            // The command can run only while the acquisition job director is Ready and a dataset
+            // is watched; JobDirector_StateChanged and StartWatching re-query it.
             StartSegmentationWizardWorkflowCommand = new MapsCommand(_ => StartSegmentationWizardWorkflow(), CanStartSegmentationWizard);
             jobDirector.StateChanged += JobDirector_StateChanged;
 
@@ -123,11 +123,12 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.Segmentation
             // But the UI would need to react to changes if it should be necessary in the future.
             currentDataSet.SegmentationSettingsNameChanged += CurrentDataSet_SegmentationSettingsNameChanged;
             OnPropertyChanged(nameof(SelectedSettings));
+            StartSegmentationWizardWorkflowCommand.RaiseCanExecuteChanged();
         }
 
         private bool CanStartSegmentationWizard()
         {
-            return (jobDirector.State == JobState.Ready);
+            return jobDirector.State == JobState.Ready && currentDataSet != null;
         }
 
         private void CurrentDataSet_SegmentationSettingsNameChanged()
