@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Maps.Analytics.Plugin.Common.MiningTags.Validation
 {
     public class SampleWeightTagValidation : IMiningTagValidation
@@ -24,8 +26,9 @@ namespace Maps.Analytics.Plugin.Common.MiningTags.Validation
                 // Non-string input becomes null here and fails TryParse, so it gets the
                 // "numerical" message.
                 var stringInput = input as string;
-                // Parsing uses the current culture, so "1,5" may parse differently per machine.
-                var Success = double.TryParse(stringInput, out double result);
+                // Parsed with the invariant culture the tag shows and stores the weight in; a comma
+                // is not a number character there, so "1,5" fails instead of becoming 15.
+                var Success = double.TryParse(stringInput, NumberStyles.Float, CultureInfo.InvariantCulture, out double result);
                 if (!Success)
                 {
                     validationError = "Sample weight must be a numerical value";

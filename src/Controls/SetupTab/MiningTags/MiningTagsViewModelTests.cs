@@ -73,7 +73,8 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
 
         /// <summary>
         /// The weight is shown in the invariant culture, and the shown text is read back as the
-        /// same weight under a locale with a comma decimal separator.
+        /// same weight under a locale with a comma decimal separator; a comma is refused there
+        /// rather than read as a thousands separator.
         /// </summary>
         [Test]
         public void SampleWeight_ShownText_IsReadBackUnderACommaDecimalLocale()
@@ -86,6 +87,10 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.MiningTags
 
                 viewModel.SampleWeightTagVM.TagValue = viewModel.SampleWeightTagVM.TagValue;
 
+                layerData.SampleWeight.Should().Be(2.5);
+                Action commaWeight = () => viewModel.SampleWeightTagVM.TagValue = "2,5";
+
+                commaWeight.Should().Throw<ValidationException>();
                 layerData.SampleWeight.Should().Be(2.5);
             }
             finally
