@@ -183,7 +183,7 @@ namespace Maps.Analytics.Plugin.Controls.ContextMenu
             // tile layer with acquired tiles, and acquisition enabled.
             selectedLayer.Stub(tl => tl.HasAcquiredTiles).Return(true);
             selectionService.Stub(ss => ss.CurrentLayer).Return(selectedLayer);
-            // The view model now offers the command when the tile's analytics folder exists.
+            // The view model offers the command when the tile's analytics folder exists.
             configurationProvider.Stub(c => c.GetTileLayerDataFolder(selectedLayer)).Return("layerFolder");
             directory.Stub(d => d.Exists(Arg<string>.Is.Anything)).Return(true);
 
