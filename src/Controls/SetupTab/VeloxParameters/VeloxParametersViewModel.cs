@@ -42,11 +42,11 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
         /// resolution.
         /// </summary>
         public VeloxParametersViewModel(
-            IMicroscopeManager mm,
-            ISelectionService ss)
+            IMicroscopeManager microscopeManager,
+            ISelectionService selectionService)
         {
-            MicroscopeManager = mm;
-            SelectionService = ss;
+            MicroscopeManager = microscopeManager;
+            SelectionService = selectionService;
             QuantificationSelectionViewModel = new QuantificationSelectionViewModel();
 
             FromVeloxCommand = new MapsCommand(
@@ -216,13 +216,12 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
             {
                 // A zero dimension becomes null, so callers can tell "no resolution" apart from a
                 // real size.
-                var result = new AnalyticsSetupResult()
+                return new AnalyticsSetupResult()
                 {
                     ResolutionWidth = Resolution.Resolution.Width == 0 ? (int?)null : Resolution.Resolution.Width,
                     ResolutionHeight = Resolution.Resolution.Height == 0 ? (int?)null : Resolution.Resolution.Height,
                     IsProviderSetupProperly = !HasDetectorError,
                 };
-                return result;
             }
         }
 
@@ -304,15 +303,15 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.VeloxParameters
             var arraySplit = resolutionString?.Substring(6, resolutionString.Length - 7).Split(' ');
 
             if (arraySplit != null
-                && int.TryParse(arraySplit[0], out var intResult))
+                && int.TryParse(arraySplit[0], out var width))
             {
-                setupResult.ResolutionWidth = intResult;
+                setupResult.ResolutionWidth = width;
             }
 
             if (arraySplit != null
-                && int.TryParse(arraySplit[1], out var intResult2))
+                && int.TryParse(arraySplit[1], out var height))
             {
-                setupResult.ResolutionHeight = intResult2;
+                setupResult.ResolutionHeight = height;
             }
         }
     }
