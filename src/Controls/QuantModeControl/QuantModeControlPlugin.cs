@@ -23,7 +23,7 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
         /// </summary>
         public bool CanServe(IVisibleLayer item)
         {
-            if (item is IVisibleLayer visibleLayerItem)
+            if (item is IVisibleLayer)
             {
                 return true;
             }

@@ -26,7 +26,7 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
         /// Maps a group Guid to its channels; emptied and refilled on every UpdateState.
         /// </summary>
         private Dictionary<Guid, List<IChannelDefinition>> channelGroupMapping = new Dictionary<Guid, List<IChannelDefinition>>();
-        private IMultiChannelVisibleLayer CurrentLayer;
+        private IMultiChannelVisibleLayer currentLayer;
         private Guid? selectedModeGuid;
         private IAnalyticsVisibleLayerProperties properties;
         private IAnalyticsLayerDataService analyticsLayerDataService => AnalyticsServices.Get<IAnalyticsLayerDataService>();
@@ -56,11 +56,11 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
             {
                 analyticsVisibleLayerPropertiesService.PropertiesCreated -= AnalyticsVisibleLayerPropertiesService_PropertiesCreated;
                 SelectionService.CurrentLayerChanged -= SelectionService_CurrentLayerChanged;
-                if (CurrentLayer != null)
+                if (currentLayer != null)
                 {
-                    if (CurrentLayer.ChannelDefinitions is INotifyCollectionChanged currentLayer)
+                    if (currentLayer.ChannelDefinitions is INotifyCollectionChanged channelDefinitions)
                     {
-                        currentLayer.CollectionChanged -= ChannelDefinitions_CollectionChanged;
+                        channelDefinitions.CollectionChanged -= ChannelDefinitions_CollectionChanged;
                         if (properties != null)
                         {
                             properties.PropertyChanged -= AnalyticsProperties_PropertyChanged;
@@ -71,7 +71,7 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
                     }
                 }
 
-                CurrentLayer = null;
+                currentLayer = null;
             }
             base.OnDispose(disposing);
         }
@@ -82,7 +82,7 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
         /// </summary>
         private void AnalyticsVisibleLayerPropertiesService_PropertiesCreated(object sender, PropertiesCreatedEventArgs e)
         {
-            if (CurrentLayer == e.VisibleLayer)
+            if (currentLayer == e.VisibleLayer)
             {
                 RefreshForCurrentLayer();
             }
@@ -99,13 +99,13 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
         /// </summary>
         private void RefreshForCurrentLayer()
         {
-            if (CurrentLayer != null)
+            if (currentLayer != null)
             {
                 // Only layers whose channel list raises change notifications are subscribed to and
                 // given properties; other layers end up with no buttons.
-                if (CurrentLayer.ChannelDefinitions is INotifyCollectionChanged currentLayer)
+                if (currentLayer.ChannelDefinitions is INotifyCollectionChanged channelDefinitions)
                 {
-                    currentLayer.CollectionChanged -= ChannelDefinitions_CollectionChanged;
+                    channelDefinitions.CollectionChanged -= ChannelDefinitions_CollectionChanged;
                     if (properties != null)
                     {
                         properties.PropertyChanged -= AnalyticsProperties_PropertyChanged;
@@ -120,14 +120,14 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
 
             // Becomes null when the current layer is not a multi-channel layer, and UpdateState
             // then removes the buttons.
-            CurrentLayer = SelectionService.CurrentLayer as IMultiChannelVisibleLayer;
+            currentLayer = SelectionService.CurrentLayer as IMultiChannelVisibleLayer;
 
-            if (CurrentLayer != null)
+            if (currentLayer != null)
             {
-                if (CurrentLayer.ChannelDefinitions is INotifyCollectionChanged newlayer)
+                if (currentLayer.ChannelDefinitions is INotifyCollectionChanged newChannelDefinitions)
                 {
-                    newlayer.CollectionChanged += ChannelDefinitions_CollectionChanged;
-                    properties = analyticsVisibleLayerPropertiesService.GetVisibleLayerProperties(CurrentLayer);
+                    newChannelDefinitions.CollectionChanged += ChannelDefinitions_CollectionChanged;
+                    properties = analyticsVisibleLayerPropertiesService.GetVisibleLayerProperties(currentLayer);
                     if (properties != null)
                     {
                         properties.PropertyChanged += AnalyticsProperties_PropertyChanged;
@@ -156,7 +156,7 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
             // Cleared first because UpdateModeButtons uses Add, which throws on a duplicate key.
             channelGroupMapping.Clear();
             
-            if (CurrentLayer != null)
+            if (currentLayer != null)
             {
                 // Order matters: buttons and empty group lists must exist before
                 // UpdateGroupMappings fills them and enables buttons, and both before the default
@@ -202,7 +202,7 @@ namespace Maps.Analytics.Plugin.Controls.QuantModeControl
                 {
                     if (kvp.Value.ChannelGroupGuid != null)
                     {
-                        IChannelDefinition channel = CurrentLayer.ChannelDefinitions.FirstOrDefault(o => o.Guid == kvp.Key);
+                        IChannelDefinition channel = currentLayer.ChannelDefinitions.FirstOrDefault(o => o.Guid == kvp.Key);
                         if (channel != null)
                         {
                             // Relies on UpdateModeButtons having created a list for every group; a
