@@ -31,11 +31,11 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.GrainSize
             OnPropertyChanged(nameof(GrainSize));
         }
 
-        private void SetGrainSize(Length newXRaySpacing)
+        private void SetGrainSize(Length newGrainSize)
         {
             // Converted to meters whatever unit the editor used, matching what GetGrainSize reads
             // back.
-            grainSize.Value = newXRaySpacing.GetValue(LinearUnit.Meters);
+            grainSize.Value = newGrainSize.GetValue(LinearUnit.Meters);
         }
 
         private Length GetGrainSize()
