@@ -20,10 +20,9 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
         {
             if (AnalyticsProviderService != null)
             {
-                AnalyticsProviderService.ConnectedStatusChanged += FdiStatus_ConnectedStatusChanged;
-                AnalyticsProviderService.ConnectedStatusHintChanged += FdiStatus_ConnectedStatusHintChanged;
-                AnalyticsProviderService.ProviderChanged += Fdi_FdiChanged;
-                ShowSimulatorDialog = new MapsCommand(_ => SetupFdi(), CanSetupFdi);
+                AnalyticsProviderService.ConnectedStatusChanged += ProviderService_ConnectedStatusChanged;
+                AnalyticsProviderService.ConnectedStatusHintChanged += ProviderService_ConnectedStatusHintChanged;
+                AnalyticsProviderService.ProviderChanged += ProviderService_ProviderChanged;
             }
             ShowSimulatorDialog = new MapsCommand(_ => SetupFdi(), CanSetupFdi);
         }
@@ -40,15 +39,15 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
 
                 if (AnalyticsProviderService != null)
                 {
-                    AnalyticsProviderService.ConnectedStatusChanged -= FdiStatus_ConnectedStatusChanged;
-                    AnalyticsProviderService.ConnectedStatusHintChanged -= FdiStatus_ConnectedStatusHintChanged;
-                    AnalyticsProviderService.ProviderChanged -= Fdi_FdiChanged;
+                    AnalyticsProviderService.ConnectedStatusChanged -= ProviderService_ConnectedStatusChanged;
+                    AnalyticsProviderService.ConnectedStatusHintChanged -= ProviderService_ConnectedStatusHintChanged;
+                    AnalyticsProviderService.ProviderChanged -= ProviderService_ProviderChanged;
                 }
             }
             base.OnDispose(disposing);
         }
 
-        private void Fdi_FdiChanged(object sender, EventArgs e)
+        private void ProviderService_ProviderChanged(object sender, EventArgs e)
         {
             ShowSimulatorDialog.RaiseCanExecuteChanged();
         }
@@ -90,12 +89,12 @@ namespace Maps.Analytics.Plugin.Controls.StatusBarItem
 
         public Plugins.Interfaces.IMapsCommand ShowSimulatorDialog { get; }
 
-        private void FdiStatus_ConnectedStatusHintChanged(object sender, EventArgs e)
+        private void ProviderService_ConnectedStatusHintChanged(object sender, EventArgs e)
         {
             OnPropertyChanged(nameof(ConnectedStatusHint));
         }
 
-        private void FdiStatus_ConnectedStatusChanged(object sender, EventArgs e)
+        private void ProviderService_ConnectedStatusChanged(object sender, EventArgs e)
         {
             OnPropertyChanged(nameof(ConnectedStatus));
             OnPropertyChanged(nameof(ConnectedStatusHint));
