@@ -126,8 +126,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
                             // the list when calibration is supported.
                             imagesList.Add(new AdjustableSingleImage("Calibrated", calibratedBseImageSavePath));
                         }
-                        var acq = new AdjustableSingleImage("Original",  snapshot);
-                        imagesList.Add(acq);
+                        imagesList.Add(new AdjustableSingleImage("Original",  snapshot));
 
                         AdjustableSingleImageViewModel.UpdateImages(imagesList);
 

@@ -150,7 +150,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
             selectionServiceHandler.SelectedLayersChanged += SelectionServiceHandler_SelectedLayersChanged;
             
             debounceTimer = new Timer(500);
-            debounceTimer.Elapsed += acquisitionParameterDebounceTimerElapsed;
+            debounceTimer.Elapsed += DebounceTimer_Elapsed;
 
             workflowService.WorkflowStarted += WorkflowService_WorkflowStarted;
             workflowService.WorkflowEnded += WorkflowService_WorkflowEnded;
@@ -219,7 +219,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
         /// Runs off the UI thread, so property change notifications raised from here arrive on a
         /// worker thread.
         /// </summary>
-        private void acquisitionParameterDebounceTimerElapsed(object sender, ElapsedEventArgs e)
+        private void DebounceTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             lock (lockDebounceTimer)
             {
@@ -460,7 +460,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab.DatasetParameters.BseImagePara
                 lock (lockDebounceTimer)
                 {
                     if (debounceTimer != null)
-                        debounceTimer.Elapsed -= acquisitionParameterDebounceTimerElapsed;
+                        debounceTimer.Elapsed -= DebounceTimer_Elapsed;
                     debounceTimer?.Dispose();
                     debounceTimer = null;
                 }
