@@ -416,7 +416,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
                             if (AnalyticsService.IsAvailable)
                             {
                                 tl.GetAnalyticsDataset()
-                                  .CanAcquireChanged -= SetupTabViewModel_CanAcquireChanged;
+                                  .CanAcquireChanged -= AnalyticsDataset_CanAcquireChanged;
                             }
 
                             tl.AllTilesAreAcquiredChanged -= SelectedTileLayer_AllTilesAreAcquiredChanged;
@@ -433,7 +433,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
                             if (AnalyticsService.IsAvailable)
                             {
                                 tl.GetAnalyticsDataset()
-                                  .CanAcquireChanged += SetupTabViewModel_CanAcquireChanged;
+                                  .CanAcquireChanged += AnalyticsDataset_CanAcquireChanged;
                             }
 
                             tl.AllTilesAreAcquiredChanged += SelectedTileLayer_AllTilesAreAcquiredChanged;
@@ -456,7 +456,7 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
             OnPropertyChanged(nameof(IsEnabled));
         }
 
-        private void SetupTabViewModel_CanAcquireChanged(object sender, EventArgs e)
+        private void AnalyticsDataset_CanAcquireChanged(object sender, EventArgs e)
         {
             OnPropertyChanged(nameof(IsSetup));
         }
@@ -684,9 +684,9 @@ namespace Maps.Analytics.Plugin.Controls.SetupTab
         /// </summary>
         void SetUpdatedValuesToTileSet(IAnalyticsSetupResult setupResult)
         {
-            bool IntegratedMode = AnalyticsService?.Current != null && AnalyticsService.Current.IntegratedAcquistionSupported &&
+            bool integratedMode = AnalyticsService?.Current != null && AnalyticsService.Current.IntegratedAcquistionSupported &&
                                   IsEdsAcquisitionChecked;
-            if (IntegratedMode)
+            if (integratedMode)
             {
                 return;
             }
