@@ -198,7 +198,7 @@ namespace Maps.Analytics.Plugin.Jobs
             {
                 // The token source is stored in the field so Stop can reach it and is disposed
                 // when the steps end, before Completed is raised.
-                using (cancelTrigger = this.cancelTrigger = new CancellationTokenSource())
+                using (cancelTrigger = new CancellationTokenSource())
                 {
                     State = JobState.Running;
 

@@ -68,8 +68,7 @@ namespace Maps.Analytics.Plugin.Jobs
         {
             Log.Info($"Getting final stitched info for mineralogy tile set '{CurrentMineralogyJob.MineralogyTileLayer.DisplayName}'.");
           
-            var cornerStagePositionsNoRotation = positionsCalculator.GetStitchedLayerCornerStagePositionsNoRotation(CurrentMineralogyJob.MineralogyStitchedLayer).ToArray();
-            return cornerStagePositionsNoRotation;
+            return positionsCalculator.GetStitchedLayerCornerStagePositionsNoRotation(CurrentMineralogyJob.MineralogyStitchedLayer).ToArray();
         }
      
         private void SaveStitchedInfo(
