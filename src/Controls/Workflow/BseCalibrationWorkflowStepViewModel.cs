@@ -144,11 +144,10 @@ namespace Maps.Analytics.Plugin.Controls.Workflow
         {
             get
             {
-                var message = "One or more measured standards does not have a valid measurement. Please check the following:" + Environment.NewLine + Environment.NewLine +
-                              "•Verify current standard imaging settings match with tile set image settings." + Environment.NewLine +
-                              "•Verify standard locations." + Environment.NewLine +
-                              "•Verify standards in these locations match the selected standard in the drop down.";
-                return message;
+                return "One or more measured standards does not have a valid measurement. Please check the following:" + Environment.NewLine + Environment.NewLine +
+                       "•Verify current standard imaging settings match with tile set image settings." + Environment.NewLine +
+                       "•Verify standard locations." + Environment.NewLine +
+                       "•Verify standards in these locations match the selected standard in the drop down.";
             }
         }
 

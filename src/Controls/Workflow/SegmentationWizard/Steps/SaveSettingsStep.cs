@@ -46,7 +46,7 @@ namespace Maps.Analytics.Plugin.Controls.Workflow.SegmentationWizard.Steps
             {
                 IsCompleted = true;
 
-                var analyticsDataset = ((ILayer)workflow.AssociatedTileLayer).GetAnalyticsDataset();
+                var analyticsDataset = workflow.AssociatedTileLayer.GetAnalyticsDataset();
                 analyticsDataset.SegmentationSettingsName = settingsName;
 
                 workflow.MoveNext();
