@@ -157,9 +157,9 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
             return AnalyticsHealthStatus.Disabled;
         }
 
-        private AnalyticsHealthStatus TranslateHealthStatus(ConnectedStatus fdiStatus)
+        private AnalyticsHealthStatus TranslateHealthStatus(ConnectedStatus veloxStatus)
         {
-            switch (fdiStatus)
+            switch (veloxStatus)
             {
                 case ConnectedStatus.Connected:
                     return AnalyticsHealthStatus.Connected;
@@ -170,7 +170,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider
                 default:
                     // Any status value not listed here throws instead of being mapped to a
                     // default.
-                    throw new NotImplementedException(string.Format("missing implementation for translating provider status: {0}", fdiStatus));
+                    throw new NotImplementedException(string.Format("missing implementation for translating provider status: {0}", veloxStatus));
             }
         }
 

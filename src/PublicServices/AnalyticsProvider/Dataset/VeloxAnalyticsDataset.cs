@@ -496,10 +496,10 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                 }
             }
 
-            CreateNewFdiDataset();
+            CreateNewVeloxDataset();
         }
 
-        private void CreateNewFdiDataset()
+        private void CreateNewVeloxDataset()
         {
             veloxDataset = VeloxService.CreateDataset();
             // Fresh layer data is created here, so any loaded data is discarded. The new provider
