@@ -451,10 +451,10 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                     acquisitionException = null;
                     break;
                 }
-                catch (FdiAcquisitionException ex1)
+                catch (FdiAcquisitionException ex)
                 {
-                    Log.Error($"Error trying to perform FDI acquisition job: {ex1.Message}\n\nAttempt {attempt} out of {maxAttempts}", ex1);
-                    acquisitionException = ex1;
+                    Log.Error($"Error trying to perform FDI acquisition job: {ex.Message}\n\nAttempt {attempt} out of {maxAttempts}", ex);
+                    acquisitionException = ex;
                 }
             }
 
@@ -603,9 +603,9 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                     // a height of 442 needs a width of 511 to 513, because 442 × 512/442 = 512.
                     // For "3:2", a height of 400 needs a width of 600. Any other ratio value
                     // passes.
-                    if (layer is ITileLayer tileLayer1)
+                    if (layer is ITileLayer tile)
                     {
-                        tileLayer1.GetScanResolution(out var resWidth, out var resHeight);
+                        tile.GetScanResolution(out var resWidth, out var resHeight);
                         var aspectRatio = AnalyticsService.Current.SelectedAspectRatio;
                         
                         var correctRatio = true;

@@ -549,7 +549,7 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                     {
                         tile.GetScanResolution(out var scanResolutionX, out var scanResolutionY);
                         var targetAspectRatio = this.AnalyticsService.Current?.SelectedAspectRatio;
-                        var boundaryOfValidation = true;
+                        var correctRatio = true;
                         // Any other ratio, or none selected, passes this check.
                         switch (targetAspectRatio)
                         {
@@ -557,15 +557,15 @@ namespace Maps.Analytics.Plugin.PublicServices.AnalyticsProvider.Dataset
                                 // The expected X resolution is Y scaled by 512/442, within less
                                 // than one pixel. For example, Y = 442 requires X between 511 and
                                 // 513 exclusive.
-                                boundaryOfValidation = Math.Abs((((scanResolutionY * 512) / (double)442) - scanResolutionX)) < 1;
+                                correctRatio = Math.Abs((((scanResolutionY * 512) / (double)442) - scanResolutionX)) < 1;
                                 break;
                             case "3:2":
                                 // For 3:2, Y = 1000 requires X strictly between 1499 and 1501.
-                                boundaryOfValidation = Math.Abs((((scanResolutionY * 3) / (double)2) - scanResolutionX)) < 1;
+                                correctRatio = Math.Abs((((scanResolutionY * 3) / (double)2) - scanResolutionX)) < 1;
                                 break;
                         }
 
-                        if (!boundaryOfValidation)
+                        if (!correctRatio)
                         {
                             this.CanAcquireHint = "Scan resolution is not the correct aspect ratio (" + targetAspectRatio + ").";
                             return false;
