@@ -30,7 +30,7 @@ namespace Maps.Analytics.Plugin.Services.MreDatabaseService
             // notification can arrive.
             UpdateDatabaseAccessor();
             
-            mreDatabaseSyncService.DbChanged += MreDbAccessService_DbChanged;
+            mreDatabaseSyncService.DbChanged += MreDatabaseSyncService_DbChanged;
         }
 
         /*
@@ -49,7 +49,7 @@ namespace Maps.Analytics.Plugin.Services.MreDatabaseService
             Log.Info("mre database accessor updated");
         }
 
-        private void MreDbAccessService_DbChanged(object sender, EventArgs e)
+        private void MreDatabaseSyncService_DbChanged(object sender, EventArgs e)
         {
             UpdateDatabaseAccessor();
         }

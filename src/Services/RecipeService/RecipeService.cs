@@ -36,11 +36,11 @@ namespace Maps.Analytics.Plugin.Services.RecipeService
 			this.nanominAppService = nanominAppService;
 
 			this.mreDatabaseService.MreDatabaseUpdated += MreDatabaseService_MreDatabaseUpdated;
-			this.nanominAppService.IsConnectedToNanominWcfServiceChanged += NanominWcfService_IsConnectedChanged;
+			this.nanominAppService.IsConnectedToNanominWcfServiceChanged += NanominAppService_IsConnectedToNanominWcfServiceChanged;
 			Log.Info("Initialized");
 		}
 
-		private void NanominWcfService_IsConnectedChanged(object sender, EventArgs e)
+		private void NanominAppService_IsConnectedToNanominWcfServiceChanged(object sender, EventArgs e)
 		{
 			Log.Info($"updating recipes via connection update");
 			UpdateRecipeList();
