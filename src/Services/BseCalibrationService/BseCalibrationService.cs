@@ -199,18 +199,18 @@ namespace Maps.Analytics.Plugin.Services.BseCalibrationService
 		public List<BseStandard> GetBseCalibrationReferences()
 		{
 			Log.Info("GetAvailabeRecipes");
-			List<BseStandard> availableRecipes = new List<BseStandard>();
+			List<BseStandard> availableStandards = new List<BseStandard>();
 			using (IXRayDbContext context = mreDatabaseService.GetMreDatabaseContext())
 			{
 				List<BseCalibrationReference> references = context.BseCalibrationList.ToList();
 				foreach (BseCalibrationReference reference in references)
 				{
-					availableRecipes.Add(new BseStandard { Name = reference.Name, ChemicalFormula = reference.ChemicalFormula });
+					availableStandards.Add(new BseStandard { Name = reference.Name, ChemicalFormula = reference.ChemicalFormula });
 				}
 			}
 
-			Log.Info($"AvailabeRecipes: {string.Join(",", availableRecipes.Select(i => i.ToString()))}");
-			return availableRecipes;
+			Log.Info($"AvailabeRecipes: {string.Join(",", availableStandards.Select(i => i.ToString()))}");
+			return availableStandards;
 		}
 
 		public double GetCalibratedBsePercent(string standardChemicalFormula)

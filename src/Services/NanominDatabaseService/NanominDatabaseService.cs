@@ -72,14 +72,14 @@ namespace Maps.Analytics.Plugin.Services.NanominDatabaseService
             }
         }
 
-        public void UpdateTileLayerEntryWithNewTileSet(ITileLayer newTileLayer, string databaseFile)
+        public void UpdateTileLayerEntryWithNewTileSet(ITileLayer newTileLayer, string directoryContainingDb)
         {
             if (newTileLayer == null)
             {
                 throw new InvalidOperationException($"Cannot update tile layer entry with new tile set when no new tile set is provided");
             }
 
-            using (var db = nanominDatabaseFactory.Create(databaseFile))
+            using (var db = nanominDatabaseFactory.Create(directoryContainingDb))
             {
                 db.UpdateTileSetId(newTileLayer.Guid);
                 db.SaveChanges();
