@@ -168,12 +168,11 @@ namespace Maps.Analytics.Plugin.Services.SegmentationSettingsFileHandlerService
 				MinimumGrainSizeInMicrons = defaultMinimumGrainSizeInMicrons.Value
 			};
 
-			var analyticsSettings = new SampleSegmentationSettings()
+			return new SampleSegmentationSettings()
 			{
 				ParticleSplitterSettings = particleSplitterSettings,
 				GrainSegmentationSettings = grainSegmentationSettings
 			};
-			return analyticsSettings;
 		}
 
 		private SampleSegmentationSettings ReadSettingsFromFile(string fileName)
