@@ -10,13 +10,13 @@ namespace Maps.Analytics.Plugin.Services.AnalyticsLayerDataService
         /// <summary>
         /// Gets analytics specific layer data for the given tile layer
         /// </summary>
-        IAnalyticsLayerData GetLayerData(ILayer analtyicsTileLayer);
+        IAnalyticsLayerData GetLayerData(ILayer analyticsTileLayer);
 
         /// <summary>
         /// Gets or creates analytics data for a layer. OnExportLayer carries that data over to the
         /// target layer in another project.
         /// </summary>
-        IAnalyticsLayerData CreateLayerData(ILayer analtyicsTileLayer);
+        IAnalyticsLayerData CreateLayerData(ILayer analyticsTileLayer);
 
         /// <summary>
         /// Links a fiducial annotation to a sample area.

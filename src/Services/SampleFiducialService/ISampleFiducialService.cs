@@ -16,7 +16,7 @@ namespace Maps.Analytics.Plugin.Services.SampleFiducialService
         /// DoesFiducialExistsInSampleArea checks that pair.
         /// </summary>
         void CreateFiducial(PointD stageLocation, ISampleAreaDefinition sampleArea, int fiducialId);
-        bool DoesFiducialExistsInSampleArea(ISampleAreaDefinition sampleArea, int fiduicalId);
+        bool DoesFiducialExistsInSampleArea(ISampleAreaDefinition sampleArea, int fiducialId);
         IEnumerable<IAnnotationLayer> GetFiducialsInSampleArea(ISampleAreaDefinition sampleArea);
     }
 }
