@@ -221,15 +221,15 @@ namespace Maps.Analytics.Plugin
 
             var holderService = MapsServices.GetService<IHolderService>();
             var csvParser = new MeasurementSetupCsvParser();
-            var tileSetTempalteService = MapsServices.GetService<ITileSetTemplatesService>();
+            var tileSetTemplatesService = MapsServices.GetService<ITileSetTemplatesService>();
 
             // The lambda resolves IMiningTagValidationFactory, which is registered only on the
             // next statement. This holds only as long as the factory is not invoked before that
             // registration.
             AnalyticsServices.Register<IMineralogyCsvImportService>(() =>
                 new MineralogyCsvImportService(MapsServices.GetService<ILayersManagerService>(), csvParser, holderService,
-                    tileSetTempalteService, AnalyticsServices.Get<IAnalyticsLayerDataService>(),
-                    new MineralogyCsvImportValidation(holderService, csvParser, tileSetTempalteService, AnalyticsServices.Get<IMiningTagValidationFactory>(),
+                    tileSetTemplatesService, AnalyticsServices.Get<IAnalyticsLayerDataService>(),
+                    new MineralogyCsvImportValidation(holderService, csvParser, tileSetTemplatesService, AnalyticsServices.Get<IMiningTagValidationFactory>(),
                         AnalyticsServices.Get<IAnalyticsService>(), MapsServices.GetService<IDialogService>(), MapsServices.GetService<ICoreDialogService>()), AnalyticsServices.Get<IMicroscopeManager>()));
 
             AnalyticsServices.Register<IMiningTagValidationFactory>(() => new MiningTagValidationFactory());
@@ -478,17 +478,17 @@ namespace Maps.Analytics.Plugin
 
         private void SetupBseCalibrationWorkflow(IUIPopulationService uiPopulationService)
         {
-            var w = new BseCalibrationWorkflow();
+            var bseCalibrationWorkflow = new BseCalibrationWorkflow();
             var step = new BseCalibrationWorkflowStep();
-            w.Steps = new List<IWorkflowStep> { step };
+            bseCalibrationWorkflow.Steps = new List<IWorkflowStep> { step };
 
             var viewModel = new BseCalibrationWorkflowStepViewModel(step);
             var view = new BseCalibrationWorkflowStepView { DataContext = viewModel };
 
-            var c = new WorkflowStepControlContainer(step, view);
-            uiPopulationService.AddControl(c);
+            var stepControl = new WorkflowStepControlContainer(step, view);
+            uiPopulationService.AddControl(stepControl);
 
-            _workflows.Add(w);
+            _workflows.Add(bseCalibrationWorkflow);
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using Maps.Plugins.Interfaces.Workflow;
 namespace Maps.Analytics.Plugin
 {
     /// <summary>
-    /// Interface for the Analytics Plugin. Shouldn't have defaults. Implement in AnalyticsPluginImpl.
+    /// Interface for the Analytics Plugin. Shouldn't have defaults. Implemented by AnalyticsPlugin.
     /// </summary>
     public interface IAnalyticsPlugin : IPluginFactory,
         IServiceLocator,
