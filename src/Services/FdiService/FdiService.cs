@@ -76,7 +76,7 @@ namespace Maps.Analytics.Plugin.Services.FdiService
         {
             get
             {
-                // Only NotSelected avoids touching Fdi, so every other case relies on Fdi being
+                // Only Disabled avoids touching Fdi, so every other case relies on Fdi being
                 // non-null.
                 switch (ConnectedStatus)
                 {

@@ -10,10 +10,13 @@ namespace Maps.Analytics.Plugin.Services.NanominAppService
     public interface IUsableRecipeProvider
     {
         /// <summary>
-        /// Raised when the recipe list has been loaded.
+        /// The names of the usable recipes.
         /// </summary>
         List<string> RecipeNames { get; }
 
+        /// <summary>
+        /// Raised when the recipe list has been loaded.
+        /// </summary>
         event EventHandler RecipesAvailable;
 
         /// <summary>

@@ -19,8 +19,7 @@ namespace Maps.Analytics.Plugin.Services.NanominAppService
         public string GetDataPath(ILayer tileLayer)
         {
             string mapsProjectFolder = configurationProvider.GetPluginProjectFolder(PluginIds.AnalyticsPlugin);
-            var dataDir = MapsDataSource.GetDataPath(mapsProjectFolder, tileLayer.Guid.ToString());
-            return dataDir;
+            return MapsDataSource.GetDataPath(mapsProjectFolder, tileLayer.Guid.ToString());
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Maps.Analytics.Plugin.Services.NanominWcfService
 			}
 		}
 
-		private static IMreDatabaseSyncService mreDbAccessService
+		private static IMreDatabaseSyncService mreDatabaseSyncService
 		{
 			get
 			{
@@ -55,7 +55,7 @@ namespace Maps.Analytics.Plugin.Services.NanominWcfService
 			LoggingService.LogInfo("New mre db recieved", nameof(NanominServiceCallback));
 			// The database sync runs on the WCF callback thread, so a slow sync holds up this
 			// callback until it finishes.
-			mreDbAccessService.SyncMreDatabase();
+			mreDatabaseSyncService.SyncMreDatabase();
 		}
 	}
 
