@@ -45,10 +45,10 @@ namespace Maps.Analytics.Plugin.Common.DirectoryCopier
             }
 
             var files = dir.GetFiles();
-            foreach (var t in files)
+            foreach (var file in files)
             {
-                var tempPath = Path.Combine(destDirName, t.Name);
-                t.CopyTo(tempPath, false);
+                var tempPath = Path.Combine(destDirName, file.Name);
+                file.CopyTo(tempPath, false);
             }
 
             if (copySubDirs)

@@ -24,9 +24,9 @@ namespace Maps.Analytics.Plugin.Common.MiningTags.Validation
                 return true;
             }
 
-            foreach (var invaliFileNameChar in invaliFileNameChars)
+            foreach (var invalidFileNameChar in invalidFileNameChars)
             {
-                if (typedInput.Contains(invaliFileNameChar))
+                if (typedInput.Contains(invalidFileNameChar))
                 {
                     // The message lists a fixed set, while the check uses the platform's full
                     // invalid set, which also includes control characters.
@@ -38,6 +38,6 @@ namespace Maps.Analytics.Plugin.Common.MiningTags.Validation
             return true;
         }
 
-        private readonly char[] invaliFileNameChars = System.IO.Path.GetInvalidFileNameChars();
+        private readonly char[] invalidFileNameChars = System.IO.Path.GetInvalidFileNameChars();
     }
 }
