@@ -188,8 +188,7 @@ namespace Maps.Analytics.Plugin.Common
 			var now = System.DateTime.Now;
 			// Fields are not zero-padded, so these names do not sort in time order as plain text.
 			// The milliseconds keep two saves within the same second in separate directories.
-			var directoryString = $"{now.Year}-{now.Month}-{now.Day}_{now.Hour}-{now.Minute}-{now.Second}-{now.Millisecond}";
-			return directoryString;
+			return $"{now.Year}-{now.Month}-{now.Day}_{now.Hour}-{now.Minute}-{now.Second}-{now.Millisecond}";
 		}
 	}
 }

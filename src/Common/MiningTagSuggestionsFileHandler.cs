@@ -46,8 +46,7 @@ namespace Maps.Analytics.Plugin.Common
 
             try
             {
-                var suggestions = miningTagsDataContractSerializer.Read(miningTagSuggestionsFile);
-                return suggestions;
+                return miningTagsDataContractSerializer.Read(miningTagSuggestionsFile);
             }
             catch (Exception ex)
             {

@@ -42,10 +42,10 @@ namespace Maps.Analytics.Plugin.Common
                 var driveLetter = originalPath[0];
                 if (driveLetter >= 'a' && driveLetter <= 'z' || driveLetter >= 'A' && driveLetter <= 'Z')
                 {
-                    var driveStringBuilder = WNetGetConnection(originalPath.Substring(0, 2), rootStringBuilder, ref length);
+                    var result = WNetGetConnection(originalPath.Substring(0, 2), rootStringBuilder, ref length);
 
                     // A nonzero result is a Win32 error, in which case the original path is kept.
-                    if (driveStringBuilder != 0)
+                    if (result != 0)
                     {
                         return originalPath;
                     }
@@ -53,9 +53,7 @@ namespace Maps.Analytics.Plugin.Common
                     // Removes the drive root, so for example "X:\a\b" leaves "a\b", which is then
                     // joined to the share's UNC root.
                     var restOfUrl = Path.GetFullPath(originalPath).Substring(Path.GetPathRoot(originalPath).Length);
-                    var uncPath = Path.Combine(rootStringBuilder.ToString().TrimEnd(), restOfUrl);
-
-                    return uncPath;
+                    return Path.Combine(rootStringBuilder.ToString().TrimEnd(), restOfUrl);
                 }
             }
 

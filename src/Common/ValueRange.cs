@@ -41,8 +41,7 @@ namespace Maps.Analytics.Plugin.Common
         /// </summary>
         public int GetValue(double powerRatio)
         {
-            var result = (int) Math.Round(GetExactValue(powerRatio));
-            return result;
+            return (int) Math.Round(GetExactValue(powerRatio));
         }
     }
 }
