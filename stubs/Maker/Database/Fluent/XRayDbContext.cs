@@ -53,9 +53,13 @@ namespace Fei.Applications.NanoMineral.Database.Fluent
             content.TileSetIdLookup.Add(new TileSetIdLookup(newExternalId, tileSetId));
         }
 
+        /// <summary>Runs at once on the database file, without the pending changes; a later SaveChanges keeps it.</summary>
         public int ExecuteSql(string sql)
         {
             content.ExecutedSql.Add(sql);
+            var storedContent = XRayDatabaseContent.Load(DbConnection.FilePath);
+            storedContent.ExecutedSql.Add(sql);
+            storedContent.Save(DbConnection.FilePath);
             return 0;
         }
 
